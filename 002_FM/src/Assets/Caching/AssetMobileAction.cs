@@ -1,0 +1,25 @@
+namespace FM.Assets.Caching
+{
+    public enum AssetMobileAction
+    {
+        Unknown,
+        
+        Edit,
+
+        Delete,
+
+        AddEnergyMeasurement,
+
+        ShowCompletedTask,
+
+        ShowUpcomingTasks,
+
+        AddTaskForAsset,
+
+        AddReportingForAsset,
+
+        ShowRecurringWorkOrders,
+
+        ShowServiceAgreements
+    }
+}

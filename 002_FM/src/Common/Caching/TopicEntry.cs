@@ -1,0 +1,9 @@
+using Common.Caching;
+using FM.Service;
+
+namespace FM.Common.Caching
+{
+    class TopicEntry : CacheEntry<TopicMobile>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace FM.Common.ViewModels
+{
+  public enum SelectLocationType
+  {
+    OnlyBuilding,
+
+    LotAndGPS,
+    
+    GPS,
+
+    BuildingLotAndGps
+  }
+}

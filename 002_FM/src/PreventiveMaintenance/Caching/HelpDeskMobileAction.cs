@@ -1,0 +1,13 @@
+namespace FM.PreventiveMaintenance.Caching
+{
+    public enum HelpDeskMobileAction
+    {
+        Unknown,
+
+        Edit,
+
+        Start,
+
+        Delete
+    }
+}

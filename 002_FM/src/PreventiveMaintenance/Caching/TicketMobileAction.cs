@@ -1,0 +1,13 @@
+namespace FM.PreventiveMaintenance.Caching
+{
+    public enum TicketMobileAction
+    {
+        Unknown,
+        
+        Edit,
+
+        Start,
+
+        Delete
+    }
+}

@@ -1,0 +1,11 @@
+using System.Reflection;
+
+namespace FM.Service
+{
+	[Obfuscation(Feature = "renaming", Exclude = true, ApplyToMembers = true)]
+	public enum BuildingActionEnum
+	{
+		Unknown,
+		Edit
+	}
+}

@@ -1,0 +1,14 @@
+using System.Reflection;
+
+namespace FM.Service
+{
+	[Obfuscation(Feature = "renaming", Exclude = true, ApplyToMembers = true)]
+	public enum ContactTypeEnum
+	{
+		Unknown,
+		ContactPerson,
+		User,
+		Reporter,
+		Custom
+	}
+}

@@ -1,0 +1,10 @@
+using HelpDesk.Models;
+
+namespace FMHelpDesk.DependencyServices
+{
+    public interface ILocalNotificationService
+    {
+        void SetNotification(Notification notification);
+        void CancelPendingNotifications();
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Common.Caching;
+using Common.Utilities;
+using FM.Common.Caching;
+using FM.Controls;
+using FM.Rooms.Caching;
+using FM.Service;
+using SQLite;
+using Xamarin.Forms;
+
+namespace HelpDesk.Helpers
+{
+    public class OfflineCache
+    {
+        public static OfflineCache Instance = new OfflineCache();
+        public bool HasBeenInitialized;
+        public object BuildingLock = new object();
+
+        public List<BuildingInfo> Buildings = new List<BuildingInfo>();
+
+        private ExtendedSQLiteConnection database;
+        public ObservableCollection<MapEntry> BuildingMapEntries = new ObservableCollection<MapEntry>();
+        public event EventHandler CacheInitialized;
+
+        private OfflineCache()
+        {
+            database = Utilities.GetDatabase("HelpDeskDatabase.db3");
+
+            LayerFieldCache.Instance = new LayerFieldCache(database);
+            LotCache.Instance = new LotCache(database);
+            TopicCache.Instance = new TopicCache(database);
+            BuildingCache.Instance = new BuildingCache(database);
+
+            RoomReportCache.Instance = new RoomReportCache(database);
+        }
+
+        public static void Initialize()
+        {
+            OfflineCache.Instance.LoadDataFromDB();
+        }
+
+        private void LoadDataFromDB()
+        {
+            try
+            {
+                LotCache.Instance.Update();
+                BuildingCache.Instance.RegionId = FM.Database.Settings.RegionMasterId;
+                BuildingCache.Instance.Update();
+                LayerFieldCache.Instance.Update();
+                TopicCache.Instance.Update();
+                RoomReportCache.Instance.Update();
+            }
+            finally
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    HasBeenInitialized = true;
+                    CacheInitialized?.Invoke(this, null);
+                });
+            }
+        }
+
+        public void UpdateOfflineData()
+        {
+            TopicCache.Instance.CacheChanged += CacheChanged;
+            TopicCache.Instance.Update(updateNow: false);
+
+            LotCache.Instance.CacheChanged += CacheChanged;
+            LotCache.Instance.Update(updateNow: false);
+
+            BuildingCache.Instance.CacheChanged += CacheChanged;
+            BuildingCache.Instance.RegionId = FM.Database.Settings.RegionMasterId;
+            BuildingCache.Instance.Update(updateNow: false);
+
+            LayerFieldCache.Instance.CacheChanged += CacheChanged;
+            LayerFieldCache.Instance.Update(updateNow: false);
+
+            TopicCache.Instance.CacheChanged += CacheChanged;
+            TopicCache.Instance.Update(updateNow: false);
+
+            RoomReportCache.Instance.CacheChanged += CacheChanged;
+            RoomReportCache.Instance.Update(updateNow: false);
+        }
+
+        private void CacheChanged(object sender, EventArgs e)
+        {
+            if (TopicCache.Instance.Updating || LayerFieldCache.Instance.Updating || LotCache.Instance.Updating || BuildingCache.Instance.Updating)
+                return;
+
+            TopicCache.Instance.CacheChanged -= CacheChanged;
+            LotCache.Instance.CacheChanged -= CacheChanged;
+            BuildingCache.Instance.CacheChanged -= CacheChanged;
+            LayerFieldCache.Instance.CacheChanged -= CacheChanged;
+            RoomReportCache.Instance.CacheChanged -= CacheChanged;
+
+            HasBeenInitialized = true;
+            CacheInitialized?.Invoke(this, null);
+        }
+
+        public void Clear()
+        {
+            TopicCache.Instance.Clear();
+            LotCache.Instance.Clear();
+            BuildingCache.Instance.Clear();
+            LayerFieldCache.Instance.Clear();
+            RoomReportCache.Instance.Clear();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using FM.PreventiveMaintenance;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace HelpDesk.Views
+{
+    public partial class NoticeBoardPage : ContentPage
+    {
+        public NoticeBoardPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

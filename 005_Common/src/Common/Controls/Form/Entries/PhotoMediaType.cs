@@ -1,0 +1,8 @@
+namespace Common.Controls.Form.Entries
+{
+    public enum PhotoMediaType
+    {
+        Camera,
+        Photos
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Controls.Form
+{
+    public interface IFormViewEntry
+    {
+        void DisposeFormEntryView();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Common.Controls.Form
+{
+    public interface IFormViewSection
+    {
+        void DisposeFormSectionView();
+    }
+
+}

@@ -1,0 +1,6 @@
+using Xamarin.Forms;
+
+namespace Common.Extensions
+{
+    public enum BottombarOrientation {LeftToRight, RightToLeft };
+}

@@ -1,0 +1,6 @@
+using Xamarin.Forms;
+
+namespace Common.Models
+{
+    public enum RowFormatting { Vertical, Horizontal, Auto }
+}

@@ -1,0 +1,15 @@
+using Common.Models;
+using Common.Utilities;
+using Common.Utilities.Geometry;
+using Calbedex.Shared.Geometry3D;
+
+namespace Common.Overlay
+{
+    public enum TextDrawingMode
+    {
+        Circle,
+        CircleWithText,
+        OvalWithText,
+        TextOnly
+    }
+}

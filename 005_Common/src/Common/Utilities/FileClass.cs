@@ -1,0 +1,13 @@
+namespace Common.Utilities
+{
+    public enum FileClass
+    {
+        Image,
+        Document,
+        Drawing,
+        Unknown,
+        MovieClip,
+        SoundClip,
+        Compressed,
+    }
+}

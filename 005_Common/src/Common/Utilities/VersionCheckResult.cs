@@ -1,0 +1,10 @@
+namespace Common.Utilities
+{
+    public enum VersionCheckResult
+    {
+        Unknown,
+        OK,
+        UpdateRequired,
+        UpdateAvailable
+    }
+}

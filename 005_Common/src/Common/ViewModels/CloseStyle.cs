@@ -1,0 +1,8 @@
+namespace Common.ViewModels
+{
+    public enum CloseStyle
+    {
+        Close,
+        Back
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common.ViewModels
+{
+    public class PhotoViewModel : ViewModelBase
+    {
+        public PhotoViewModel()
+        {
+            
+        }
+    }
+}

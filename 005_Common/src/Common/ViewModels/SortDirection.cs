@@ -1,0 +1,10 @@
+namespace Common.ViewModels
+{
+    /// <summary>
+    /// Sort direction
+    /// </summary>
+    public enum SortDirection
+    {
+        Ascending, Descending
+    }
+}

@@ -1,0 +1,6 @@
+using Xamarin.Forms;
+
+namespace Common.Views
+{
+    public enum ScreenOrientation { Unknown, Portrait, Landscape }
+}
