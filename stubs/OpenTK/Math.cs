@@ -32,6 +32,15 @@ namespace OpenTK
 			return left.X * right.X + left.Y * right.Y + left.Z * right.Z;
 		}
 
+		/// <summary>Scales this vector to length 1.</summary>
+		public void Normalize()
+		{
+			float length = (float)Math.Sqrt(Dot(this, this));
+			X /= length;
+			Y /= length;
+			Z /= length;
+		}
+
 		/// <summary>The point (x, y, z, 1) times mat, without the w divide.</summary>
 		public static Vector3 TransformPosition(Vector3 pos, Matrix4 mat)
 		{

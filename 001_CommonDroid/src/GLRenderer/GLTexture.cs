@@ -239,7 +239,7 @@ namespace Common.Droid.GLRenderer
 							png.read (d, pngdec);
 							w = png.ihdr.width;
 							h = png.ihdr.height;
-							format = pngdec.Format;
+							format = (PixelFormat)pngdec.Format;
 							buffer = pngdec.Buffer;
                         }
                         catch (Exception) { }
