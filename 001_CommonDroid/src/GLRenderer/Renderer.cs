@@ -13,7 +13,6 @@ using Android.Content;
 using Android.Opengl;
 using Android.Views;
 using Common.DependencyServices;
-using Calbedex.Shared.Geometry;
 using Calbedex.Shared.Geometry3D;
 using OpenTK;
 using OpenTK.Graphics.ES20;

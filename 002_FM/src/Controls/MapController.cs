@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common.Controls;
-using Dalux.Shared.Geometry2D;
+using Calbedex.Shared.Geometry2D;
 using FM.Service;
 using Xamarin.Forms;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dalux.Shared.Geometry3D;
+using Calbedex.Shared.Geometry3D;
 using BIMProxy;
 
 namespace FM.Models

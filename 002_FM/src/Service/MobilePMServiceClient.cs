@@ -1,4 +1,5 @@
-using DaluxID.ClientLib.RPC;
+using CalbedexID.ClientLib.RPC;
+using Dalux = Calbedex;
 using System;
 using System.Collections.Generic;
 

@@ -11,7 +11,6 @@ using Android.Widget;
 using Common.Controls.Form;
 using Common.Controls.Form.Entries;
 using Common.Utilities;
-using CalbedexSharedNetStandard.Utilities;
 using Xamarin.Forms.Platform.Android;
 
 namespace Common.Droid.Controls.FormEntries

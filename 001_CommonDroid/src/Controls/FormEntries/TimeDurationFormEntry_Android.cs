@@ -12,7 +12,6 @@ using Android.Widget;
 using Common.Controls.Form;
 using Common.Extensions;
 using Common.Utilities;
-using CalbedexSharedNetStandard.Utilities;
 using Xamarin.Forms.Platform.Android;
 namespace Common.Droid.Controls.FormEntries
 {

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Common.Caching;
 using Common.Models;
 using Common.Utilities;
-using Dalux.Shared.Geometry2D;
+using Calbedex.Shared.Geometry2D;
 using FM.Controls;
 using FM.Service;
 using Xamarin.Forms;

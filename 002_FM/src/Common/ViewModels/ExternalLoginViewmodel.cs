@@ -2,7 +2,6 @@ using System;
 using Common.ViewModels;
 using CalbedexID.ClientLib.Portable;
 using Xamarin.Forms;
-using CalbedexID.ClientLib;
 using FM.Common;
 using FM.Common.Models;
 using Common.Models;

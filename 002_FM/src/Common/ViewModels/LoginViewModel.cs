@@ -6,13 +6,12 @@ using Common.DependencyServices;
 using Common.Models;
 using Common.Utilities;
 using Common.ViewModels;
-using DaluxID.ClientLib.Portable;
-using DaluxID.ClientLib.Utilities;
+using CalbedexID.ClientLib.Portable;
 using FM.Common.Caching;
 using FM.Common.Models;
 using FM.Service;
 using Xamarin.Forms;
-using static Common.Utilities.DaluxUtil;
+using static Common.Utilities.CalbedexUtil;
 
 namespace FM.Common.ViewModels
 {
@@ -506,7 +505,7 @@ namespace FM.Common.ViewModels
                     IsBusy = false;
                     var msg = L.T("An error occurred");
 
-                    if ((e as DaluxID.ClientLib.RPC.BaseClient.ServerException)?.ResultCode == "UnknownUser")
+                    if ((e as CalbedexID.ClientLib.RPC.BaseClient.ServerException)?.ResultCode == "UnknownUser")
                         msg = L.T("Unknown user");
 
                     ForgotPasswordChanged?.Invoke(this, msg);

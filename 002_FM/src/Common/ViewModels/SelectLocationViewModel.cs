@@ -6,7 +6,7 @@ using Common;
 using Common.Caching;
 using Common.Utilities;
 using Common.ViewModels;
-using Dalux.Shared.Geometry2D;
+using Calbedex.Shared.Geometry2D;
 using FM.Common.Caching;
 using FM.Common.Helpers;
 using FM.Common.Models;

@@ -9,7 +9,7 @@ using FM.PreventiveMaintenance.Caching;
 using FM.Service;
 using Xamarin.Forms;
 using L = Common.Utilities.L;
-using DaluxUtil = Common.Utilities.DaluxUtil;
+using DaluxUtil = Common.Utilities.CalbedexUtil;
 
 namespace FM.Common.ViewModels
 {

@@ -9,7 +9,7 @@ using System.IO.Compression;
 using System.Xml.Linq;
 using Common.DependencyServices;
 
-using Dalux.Shared.Geometry3D;
+using Calbedex.Shared.Geometry3D;
 
 namespace Common.BimEngine
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Dalux.Shared.Geometry3D;
-using Dalux.Shared.Geometry2D;
+using Calbedex.Shared.Geometry3D;
+using Calbedex.Shared.Geometry2D;
 
 using Common.DependencyServices;
 

@@ -11,7 +11,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Common.DependencyServices;
 using Common.Utilities;
-using CalbedexID.ClientLib.RPC.BaseClient;
+using static CalbedexID.ClientLib.RPC.BaseClient;
 using SQLite;
 using Xamarin.Forms;
 

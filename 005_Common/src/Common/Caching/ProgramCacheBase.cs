@@ -12,7 +12,7 @@ using System.Xml.Linq;
 using Common.DependencyServices;
 using Common.Utilities;
 using Calbedex.Shared.Xml;
-using CalbedexID.ClientLib.RPC.BaseClient;
+using static CalbedexID.ClientLib.RPC.BaseClient;
 using SQLite;
 
 namespace Common.Caching

@@ -1,7 +1,6 @@
 using Common.Controls;
 using Common.DependencyServices;
 using Common.Extensions;
-using CalbedexShared.Misc;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;

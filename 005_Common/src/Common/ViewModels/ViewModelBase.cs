@@ -1,6 +1,5 @@
 using Common.Annotations;
 using Common.Utilities;
-using CalbedexShared.Misc;
 using Xamarin.Forms;
 using System;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using Common.Models;
 using Common.Utilities;
-using CalbedexShared.Misc;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;

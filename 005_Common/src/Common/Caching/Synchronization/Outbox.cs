@@ -12,7 +12,7 @@ using System.Linq;
 using Common.DependencyServices;
 using Common.Models;
 using Common.Utilities;
-using CalbedexID.ClientLib.RPC.BaseClient;
+using static CalbedexID.ClientLib.RPC.BaseClient;
 using Xamarin.Forms;
 
 namespace Common.Caching.Synchronization

@@ -7,7 +7,7 @@
 using System;
 using Common.Models;
 using Common.Utilities;
-using CalbedexID.ClientLib.RPC.BaseClient;
+using static CalbedexID.ClientLib.RPC.BaseClient;
 using SQLite;
 
 namespace Common.Caching.Synchronization
