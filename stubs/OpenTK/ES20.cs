@@ -212,8 +212,9 @@ namespace OpenTK.Graphics.ES20
 
 	/// <summary>
 	/// Every call returns at once. Gen and create calls hand out increasing names; getters answer as a
-	/// working GL ES 2.0 context with no extensions: shaders compile, programs link, framebuffers are
-	/// complete, there is no error, and read-backs leave the caller's buffer as it is.
+	/// working GL ES 2.0 context with no extensions and no vertex texture units (so the renderer makes
+	/// no 3D scene renderer): shaders compile, programs link, framebuffers are complete, there is no
+	/// error, and read-backs leave the caller's buffer as it is.
 	/// </summary>
 	public static class GL
 	{
