@@ -47,7 +47,7 @@ namespace OpenTK
 			return Vector4.Transform(new Vector4(pos, 1), mat).Xyz;
 		}
 
-		/// <summary>A normal times the inverse transpose of mat's upper 3x3, so that it stays normal to transformed planes.</summary>
+		/// <summary>A normal times the transposed inverse of mat (its upper 3x3), so that it stays normal to transformed planes.</summary>
 		public static Vector3 TransformNormal(Vector3 norm, Matrix4 mat)
 		{
 			mat.Invert();
