@@ -9,7 +9,7 @@ using FM.Common.ViewModels;
 using FM.Service;
 using Xamarin.Forms;
 
-namespace FM
+namespace FM.Service
 {
     public class WS
     {

@@ -8,7 +8,7 @@ using Calbedex.Shared.Geometry2D;
 using FM.Common.Caching;
 using FM.Common.Models;
 using FM.Service;
-using FM.Service.WS;
+using static FM.Service.WS;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using CalbedexUtil = Common.Utilities.CalbedexUtil;

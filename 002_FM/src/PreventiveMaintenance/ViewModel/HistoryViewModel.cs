@@ -4,7 +4,7 @@ using Common.Utilities;
 using Common.ViewModels;
 using FM.Service;
 using Xamarin.Forms;
-using FM.Service.WS;
+using static FM.Service.WS;
 using FM.Common.Models;
 using Common.Interfaces;
 

@@ -6,7 +6,7 @@ using Common.Extensions;
 using FM.Common.Models;
 using Common.Utilities;
 using FM.Service;
-using FM.Service.WS;
+using static FM.Service.WS;
 
 namespace FM.PreventiveMaintenance.Views
 {

@@ -1,0 +1,6 @@
+namespace FM.Service
+{
+	public class AssetReport
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace FM.Service
+{
+	public class MobileEstate
+	{
+		public int MasterID { get; set; }
+	}
+}

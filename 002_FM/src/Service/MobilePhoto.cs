@@ -1,0 +1,7 @@
+namespace FM.Service
+{
+	public class MobilePhoto
+	{
+		public byte[] Data { get; set; }
+	}
+}

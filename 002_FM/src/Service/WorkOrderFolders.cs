@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace FM.Service
+{
+	public class WorkOrderFolders
+	{
+		public List<WorkOrderFolder> Folders { get; set; }
+	}
+}
