@@ -196,7 +196,7 @@ namespace FM.Controls
 
         public BuildingMap()
         {
-            TileProvider = OpenStreetMapTileProviderLatLong.Create(OpenStreetMapTileProviderLatLong.Type.OSMMapnikForCoordinateSystem);
+            TileProvider = OpenStreetMapTileProviderLatLong.Create(OpenStreetMapTileProviderLatLong.Type.Map);
             tileRender.MapChanged += MapChangedCalled;
 
             CurrentLocationOverlay = new BitmapOverlayElement(TileProvider, renderer);
@@ -389,7 +389,7 @@ namespace FM.Controls
 
                         var selected = SelectedEntry != null && SelectedEntry.ID == entry.ID;
 
-                        var polygon = new PolygonOverlayElement(tileRender.TileProvider, entry.Coordinates)
+                        var polygon = new PolygonOverlayElement(tileRender.TileProvider, entry.Coordinates, true)
                         {
                             ScaleWithZoom = true,
                             Color = selected ? GetSelectedEntryColor(entry) : GetEntryColor(entry)
@@ -440,7 +440,7 @@ namespace FM.Controls
                     foreach (var entry in Buildings)
                     {
                         var selected = SelectedEntry != null && SelectedEntry.ID == entry.ID;
-                        var polygon = new PolygonOverlayElement(tileRender.TileProvider, entry.Coordinates)
+                        var polygon = new PolygonOverlayElement(tileRender.TileProvider, entry.Coordinates, true)
                         {
                             ScaleWithZoom = true,
                             Color = selected ? GetSelectedEntryColor(entry) : GetEntryColor(entry)

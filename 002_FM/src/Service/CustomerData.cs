@@ -11,7 +11,7 @@ namespace FM.Service
 		public string CustomerEmail { get; set; }
 		public string EmergencyPhoneNo { get; set; }
 		public string CustomerReceiptText { get; set; }
-		public string CompanyLogoUrl { get; set; }
+		public byte[] CompanyLogo { get; set; }
 		public bool IncludeExtendedInfo { get; set; }
 		public bool HasContactInfo { get; set; }
 		public bool HasRightsToComplain { get; set; }

@@ -190,5 +190,7 @@ namespace FM.Service
 		PRJ_ProjectBuildingLink = 194,
 		DrawingDiscipline = 195,
 		OAM_WorkorderData_Account_Link = 196,
+		OutsideLot = 197,
+		Reporting = 198,
     }
 }

@@ -65,23 +65,23 @@ namespace HelpDesk.Helpers
         public void UpdateOfflineData()
         {
             TopicCache.Instance.CacheChanged += CacheChanged;
-            TopicCache.Instance.Update(updateNow: false);
+            TopicCache.Instance.Update(loadFromCache: false);
 
             LotCache.Instance.CacheChanged += CacheChanged;
-            LotCache.Instance.Update(updateNow: false);
+            LotCache.Instance.Update(loadFromCache: false);
 
             BuildingCache.Instance.CacheChanged += CacheChanged;
             BuildingCache.Instance.RegionId = FM.Database.Settings.RegionMasterId;
-            BuildingCache.Instance.Update(updateNow: false);
+            BuildingCache.Instance.Update(loadFromCache: false);
 
             LayerFieldCache.Instance.CacheChanged += CacheChanged;
-            LayerFieldCache.Instance.Update(updateNow: false);
+            LayerFieldCache.Instance.Update(loadFromCache: false);
 
             TopicCache.Instance.CacheChanged += CacheChanged;
-            TopicCache.Instance.Update(updateNow: false);
+            TopicCache.Instance.Update(loadFromCache: false);
 
             RoomReportCache.Instance.CacheChanged += CacheChanged;
-            RoomReportCache.Instance.Update(updateNow: false);
+            RoomReportCache.Instance.Update(loadFromCache: false);
         }
 
         private void CacheChanged(object sender, EventArgs e)

@@ -150,7 +150,7 @@ namespace HelpDesk.ViewModels
 
         public void Retry()
         {
-            Outbox<TicketAction>.Instance.Fire(retryFailed: true);
+            Outbox<TicketAction>.Instance.Fire(clearErrors: true);
         }
 
         public void SaveForLater()

@@ -4,5 +4,8 @@ namespace FM.Common.Caching
     {
         FM,
         HelpDesk,
+        Mobile,
+        Opsearch,
+        MaintenancePlanning,
     }
 }

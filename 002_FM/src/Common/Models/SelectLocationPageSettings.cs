@@ -15,7 +15,7 @@ namespace FM.Common.Models
         public uint LotColor = 0x99005588u;
         public uint SelectedLotColor = 0x99ff0000u;
         public SelectLocationType Type = SelectLocationType.BuildingLotAndGps;
-        public LocationContext LocationContext = WS.IsHelpDesk ? LocationContext.Helpdesk : LocationContext.MaintenancePlanning;
+        public LocationContext LocationContext = WS.IsHelpDesk ? LocationContext.HelpDesk : LocationContext.MaintenancePlanning;
 
         public SelectLocationPageSettings(SelectLocationType type, LocationContext locationContext)
         {

@@ -426,6 +426,23 @@ namespace FM.Common.ViewModels
                         OnConfigSettingsLoaded);
                 });
         }
+        public void OnConfigSettingsLoaded(MobileCyvaNixInstanceSettings settings)
+        {
+            CyvaNixSettings.Instance.RealmID = settings.RealmID;
+            CyvaNixSettings.Instance.ExternalLoginButtonText = settings.ExternalLoginButtonText;
+            CyvaNixSettings.Instance.ExternalLoginText = settings.ExternalLoginText;
+            CyvaNixSettings.Instance.ExternalLoginUrl = settings.ExternalLoginUrl;
+            CyvaNixSettings.Instance.ExternalLoginHelperLink = settings.ExternalLoginHelperLink;
+            CyvaNixSettings.Instance.CalbedexIDUrl = settings.CalbedexIDUrl;
+            CyvaNixSettings.Instance.Save();
+
+            IsBusy = false;
+            CustomerHasBeenLoaded = true;
+            OnPropertyChanged(nameof(ExternalLoginButtonText));
+            OnPropertyChanged(nameof(ExternalLoginText));
+            OnPropertyChanged(nameof(ShowExternalLogin));
+            DispatchCustomerLoaded();
+        }
         public void UpdateLanguage()
         {
             CustomerNumberPlaceholder = L.T("Customer");

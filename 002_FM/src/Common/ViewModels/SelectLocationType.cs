@@ -8,6 +8,8 @@ namespace FM.Common.ViewModels
     
     GPS,
 
-    BuildingLotAndGps
+    BuildingLotAndGps,
+
+    spaceSelection = BuildingLotAndGps
   }
 }

@@ -20,7 +20,7 @@ namespace FM.Common.Views
 {
     public class NewQrScanPage : ZXingScannerPage
     {
-        public NewQrScanPage(string infoText, bool showManualButton) : base(null, new QROverlay())
+        public NewQrScanPage(string infoText, bool showManualButton = false) : base(null, new QROverlay())
         {
             NavigationPage.SetHasNavigationBar(this, false);
             NavigationPage.SetBackButtonTitle(this, L.T("Back"));

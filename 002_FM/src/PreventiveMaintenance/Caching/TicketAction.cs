@@ -24,6 +24,7 @@ namespace FM.PreventiveMaintenance.Caching
         public TicketAction(TicketMobile helpDesk, TicketMobileAction action = TicketMobileAction.Edit)
         {
             helpDesk.GUID = Guid.NewGuid().ToString();
+            ObjectGuid = helpDesk.GUID;
 
             if (WS.IsHelpDesk)
             {
@@ -49,6 +50,7 @@ namespace FM.PreventiveMaintenance.Caching
         {
             switch (Data.Action)
             {
+                case TicketMobileAction.Create:
                 case TicketMobileAction.Edit:
                     if (WS.IsHelpDesk)
                     {

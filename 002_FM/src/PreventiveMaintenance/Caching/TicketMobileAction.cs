@@ -8,6 +8,8 @@ namespace FM.PreventiveMaintenance.Caching
 
         Start,
 
-        Delete
+        Delete,
+
+        Create
     }
 }

@@ -10,6 +10,8 @@ namespace Common.Overlay
         Circle,
         CircleWithText,
         OvalWithText,
-        TextOnly
+        TextOnly,
+        Center,
+        SignBubble
     }
 }
