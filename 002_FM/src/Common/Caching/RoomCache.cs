@@ -4,7 +4,6 @@ using System.Linq;
 using FM.Service;
 using Common.Caching;
 using SQLite;
-using Common.DLabs;
 
 namespace FM.Common.Caching
 {

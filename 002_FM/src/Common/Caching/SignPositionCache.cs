@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FM.Service;
 using System.Linq;
-using Common.DLabs;
 using Common.Caching;
 
 namespace FM.Common.Caching

@@ -1,5 +1,4 @@
 using System;
-using FM.Common.BarCodeProvider;
 using Common.Caching;
 using Common.DependencyServices;
 using Common.Utilities;
@@ -11,10 +10,7 @@ using FM.Assets.Caching;
 using FM.Asset.Caching;
 using static FM.Service.WS;
 using FM.Common.Helpers;
-using FM.Keyboard.Caching;
 using Common.Models;
-using Common.KoDi;
-using FM.Activities;
 
 namespace FM.Common.Caching
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Common.DependencyServices;
 using Common.Extensions;
-using Common.Strings;
 using MR.Gestures;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -7,6 +7,7 @@ using Common.ViewModels;
 using Calbedex.Shared.Geometry2D;
 using FM.Common.Caching;
 using FM.Common.Models;
+using FM.Rooms.Caching;
 using FM.Service;
 using static FM.Service.WS;
 using Plugin.Connectivity;

@@ -18,7 +18,7 @@ namespace FM.Common.Views
         {
             ViewModel = new EditLayerFieldEnumViewModel(layerField, selectedValueMasterID);
             BindingContext = ViewModel;
-            SetBinding(TitleProperty, nameof(ViewModel.PageTitle));
+            this.SetBinding(TitleProperty, nameof(ViewModel.PageTitle));
 
             var searchBar = new SearchBar { Placeholder = L.T("Search") };
             searchBar.TextChanged += (s, e) => ViewModel.PerformSearch(e.NewTextValue);

@@ -5,7 +5,6 @@ using FM.Common.Caching;
 using FM.Common.Controls;
 using FM.Common.Helpers;
 using FM.Common.Models;
-using FM.Common.Utilities;
 using FM.Common.ViewModels;
 using FM.Service;
 using FM.PreventiveMaintenance.Caching;

@@ -1,5 +1,4 @@
 using System;
-using Common.Controls;
 using Common.Utilities;
 using FM.Common.Caching;
 using FM.Common.Models;
@@ -9,7 +8,7 @@ using Xamarin.Forms;
 namespace FM.Common.Views
 {
     /// <summary>Lists the buildings and lots to pick a placement from, nearest first when the position is known.</summary>
-    public class SelectLocationFromListPage : ContentPage, IPoppingPage
+    public class SelectLocationFromListPage : ContentPage, global::Common.Controls.IPoppingPage
     {
         public event EventHandler<SelectedLocation> LocationSelected;
 
@@ -19,7 +18,7 @@ namespace FM.Common.Views
         {
             ViewModel = new SelectLocationFromListViewModel(type, context, 0);
             BindingContext = ViewModel;
-            SetBinding(TitleProperty, nameof(ViewModel.PageTitle));
+            this.SetBinding(TitleProperty, nameof(ViewModel.PageTitle));
 
             var searchBar = new SearchBar { Placeholder = L.T("Search") };
             searchBar.TextChanged += (s, e) => ViewModel.PerformSearch(e.NewTextValue);

@@ -19,7 +19,7 @@ namespace FM.Common.Views
             Type = type;
             ViewModel = new SelectOrganizationViewModel(type, selectedMasterID, selectedSectionMasterID, 0, 0);
             BindingContext = ViewModel;
-            SetBinding(TitleProperty, nameof(ViewModel.PageTitle));
+            this.SetBinding(TitleProperty, nameof(ViewModel.PageTitle));
 
             var searchBar = new SearchBar { Placeholder = L.T("Search") };
             searchBar.TextChanged += (s, e) => ViewModel.PerformSearch(e.NewTextValue);

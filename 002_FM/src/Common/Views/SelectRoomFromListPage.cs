@@ -21,7 +21,7 @@ namespace FM.Common.Views
             ViewModel.RoomSelected += (s, room) => RoomSelected?.Invoke(this, room);
             ViewModel.AllRoomsSelected += (s, e) => RoomSelected?.Invoke(this, new RoomMobile());
             BindingContext = ViewModel;
-            SetBinding(TitleProperty, nameof(ViewModel.PageTitle));
+            this.SetBinding(TitleProperty, nameof(ViewModel.PageTitle));
 
             var searchBar = new SearchBar { Placeholder = L.T("Search") };
             searchBar.TextChanged += (s, e) => ViewModel.PerformSearch(e.NewTextValue);

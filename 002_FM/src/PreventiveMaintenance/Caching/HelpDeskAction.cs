@@ -3,7 +3,6 @@ using Common.Caching;
 using Common.Caching.Synchronization;
 using FM.Database;
 using FM.Service;
-using Common.Service;
 
 namespace FM.PreventiveMaintenance.Caching
 {

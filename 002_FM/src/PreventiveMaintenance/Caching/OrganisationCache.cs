@@ -4,7 +4,6 @@ using Common.Caching;
 using Common.Utilities;
 using FM.Database;
 using FM.Service;
-using Common.Service;
 using Language = Common.Utilities.Language;
 
 namespace FM.PreventiveMaintenance.Caching
@@ -132,7 +131,7 @@ namespace FM.PreventiveMaintenance.Caching
         public SectionUser FindCurrentUser()
         {
             var activeSectionMasterIDs = Sections.Select(s => s.MasterID);
-            return SectionUsers?.FirstOrDefault(x => activeSectionMasterIDs.Contains(x.SectionID) && x.Email.ToLower() == Common.Models.UserData.Email.ToLower());
+            return SectionUsers?.FirstOrDefault(x => activeSectionMasterIDs.Contains(x.SectionID) && x.Email.ToLower() == global::Common.Models.UserData.Email.ToLower());
         }
     }
 

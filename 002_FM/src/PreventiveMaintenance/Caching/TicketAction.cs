@@ -2,7 +2,6 @@ using System;
 using Common.Caching.Synchronization;
 using FM.Database;
 using FM.Service;
-using Common.Service;
 
 namespace FM.PreventiveMaintenance.Caching
 {
@@ -35,9 +34,9 @@ namespace FM.PreventiveMaintenance.Caching
             }
             else
             {
-                helpDesk.UserEmail = Common.Models.UserData.Email;
-                helpDesk.UserPhoneNo = Common.Models.UserData.PhoneNumber;
-                helpDesk.UserName = Common.Models.UserData.DisplayedName;
+                helpDesk.UserEmail = global::Common.Models.UserData.Email;
+                helpDesk.UserPhoneNo = global::Common.Models.UserData.PhoneNumber;
+                helpDesk.UserName = global::Common.Models.UserData.DisplayedName;
                 helpDesk.RegionMasterID = 0;
             }
 

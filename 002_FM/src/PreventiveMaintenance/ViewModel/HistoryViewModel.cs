@@ -6,7 +6,6 @@ using FM.Service;
 using Xamarin.Forms;
 using static FM.Service.WS;
 using FM.Common.Models;
-using Common.Interfaces;
 
 namespace FM.PreventiveMaintenance.ViewModel
 {

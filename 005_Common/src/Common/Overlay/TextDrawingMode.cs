@@ -10,8 +10,6 @@ namespace Common.Overlay
         Circle,
         CircleWithText,
         OvalWithText,
-        TextOnly,
-        Center,
-        SignBubble
+        TextOnly
     }
 }
