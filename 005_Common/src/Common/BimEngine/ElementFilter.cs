@@ -1,8 +1,5 @@
 using BIMProxy;
 using Common.DependencyServices;
-using Common.SiteInspection;
-using Common.Utils;
-using Sdk;
 using System;
 using System.Collections.Generic;
 using System.IO;

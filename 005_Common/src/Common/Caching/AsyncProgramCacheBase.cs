@@ -94,7 +94,7 @@ namespace Common.Caching
         }
         protected int CreateTableLocked<T>()
         {
-            return Database.Execute(db => db.CreateTable<T>(CreateFlags.None));
+            return Database.Execute(db => (int)db.CreateTable<T>(CreateFlags.None));
         }
 
         public virtual void Clear() { }

@@ -83,7 +83,7 @@ namespace Common.Caching
 			CreateTableLocked<KeyValueEntry>();
 		}
 
-		protected int CreateTableLocked<T>() => Database.Execute(db => db.CreateTable<T>());
+		protected int CreateTableLocked<T>() => Database.Execute(db => (int)db.CreateTable<T>());
 
 		#region KeyValueCache
 		class KeyValueEntry : CacheEntry<object>

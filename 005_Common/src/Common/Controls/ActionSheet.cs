@@ -7,6 +7,7 @@ using MR.Gestures;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Grid = MR.Gestures.Grid;
 
 namespace Common.Controls
 {

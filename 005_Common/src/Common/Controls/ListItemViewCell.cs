@@ -64,7 +64,7 @@ namespace Common.Controls
             AccessoryImage.SetBinding(Image.SourceProperty, "AccessoryImage");
             // Binding to Accessory makes the ListItem getter run, and that getter sets the
             // AccessoryImage and ShowAccessory values the accessory image is bound to.
-            SetBinding(Extensions.CellExtensions.AccessoryProperty, "Accessory");
+            this.SetBinding(Extensions.CellExtensions.AccessoryProperty, "Accessory");
 
             ContentGrid = new Grid { RowSpacing = 1.0, ColumnSpacing = 1.0 };
             SetupGrid(CellOrientation);

@@ -370,7 +370,8 @@ namespace Common.Controls
             Add,
             None,
             Move,
-            StartMove
+            StartMove,
+            Measure
         }
     }
 }

@@ -16,6 +16,8 @@ using Calbedex.Shared.Geometry3D;
 using MR.Gestures;
 using Xamarin.Forms;
 using ContentView = MR.Gestures.ContentView;
+using StackLayout = Xamarin.Forms.StackLayout;
+using Grid = Xamarin.Forms.Grid;
 using System.Linq;
 using System.Collections.Generic;
 using Calbedex.Shared.Util;
@@ -25,7 +27,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Common.BitmapFont;
 using Common.BimEngine;
-using Common.BimEngine.Loader;
+using static Common.BimEngine.Loader;
 
 namespace Common.Controls
 {
@@ -221,7 +223,7 @@ namespace Common.Controls
             // NewInstance gives every view its own renderer, which Dispose later releases.
             renderer = DependencyService.Get<IRenderer>(DependencyFetchTarget.NewInstance);
 
-            rendererView = renderer.Init(OnDisplay);
+            rendererView = renderer.Init(OnDisplay, true);
             controller = new ViewController();
 
             Content = GetViewContent();
@@ -545,7 +547,7 @@ namespace Common.Controls
             oldIDTexture?.Dispose();
         }
 
-       private void OnDisplay(Rectangle rect)
+       private void OnDisplay(Xamarin.Forms.Rectangle rect)
         {
 	        var width = (int)rect.Width;
 	        var height = (int)rect.Height;

@@ -303,7 +303,7 @@ namespace Common.Controls
             Animate = false;
         }
 
-        protected virtual void OnDisplay(IRenderer renderer, Rectangle rect)
+        protected virtual void OnDisplay(IRenderer renderer, Xamarin.Forms.Rectangle rect)
         {
             // Until TileProvider is assigned there is nothing to draw, and the frame is skipped.
             if (tileRender == null)

@@ -3,7 +3,7 @@
  */
 using Xamarin.Forms;
 
-namespace Common.Controls
+namespace Common.Controls.Tree
 {
 	public class TreeViewCell : Cell
 	{

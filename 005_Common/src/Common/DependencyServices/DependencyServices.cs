@@ -24,7 +24,9 @@ namespace Common.DependencyServices
         Camera,
         Location,
         Storage,
-        PhotoGallery
+        PhotoGallery,
+        Photos = PhotoGallery,
+        Document
     }
 
     /// <summary>
@@ -286,7 +288,9 @@ namespace Common.DependencyServices
     {
         NoConnection,
         Wifi,
-        Mobile
+        Mobile,
+        Cellular = Mobile,
+        NotConnected = NoConnection
     }
 
     /// <summary>

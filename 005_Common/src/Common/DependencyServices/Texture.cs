@@ -45,7 +45,8 @@ namespace Common.DependencyServices
 		{
 			Triangles,
 			Lines,
-			Points
+			Points,
+			Trinalges = Triangles
 		}
 
 		public PrimitiveTopology Topology;
@@ -79,7 +80,10 @@ namespace Common.DependencyServices
 		{
 			Triangles,
 			Lines,
-			Points
+			Points,
+			TriangleList = Triangles,
+			LineList = Lines,
+			PointList = Points
 		}
 
 		public PrimitiveTopology Topology;

@@ -37,6 +37,18 @@ namespace Common.Extensions
         /// add "+" sign.
         /// </summary>
         Add,
+        Plus = Add,
+        PlusButton = Add,
+        DisclosureArrow = DisclosureIndicator,
+        Hidden = Empty,
+        /// <summary>
+        /// An empty checkbox border, for an item that can be checked.
+        /// </summary>
+        CheckmarkBorder,
+        /// <summary>
+        /// A checkmark and a circular ("i") button.
+        /// </summary>
+        CheckmarkDetail,
     }
 
 }

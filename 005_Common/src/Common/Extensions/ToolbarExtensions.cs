@@ -3,7 +3,7 @@ using Common.Utilities;
 
 namespace Common.Extensions
 {
-	public class ToolbarExtensions
+	public static class ToolbarExtensions
 	{
 		public static BindableProperty IsEnabledProperty =
 			BindableProperty.CreateAttached ("IsEnabled", typeof(bool), typeof(ToolbarItem), true, BindingMode.OneWay);
@@ -39,7 +39,7 @@ namespace Common.Extensions
 			return (bool)view.GetValue (IsLeftBarButtonProperty);
 		}
 
-		public static void SetIsLeftBarButton (BindableObject view, bool value)
+		public static void SetIsLeftBarButton (this BindableObject view, bool value = true)
 		{
 			view.SetValue (IsLeftBarButtonProperty, value);
 		}

@@ -4,7 +4,6 @@
  */
 using Xamarin.Forms;
 using Common.DependencyServices;
-using Common.ServiceModels;
 
 namespace Common.Models
 {

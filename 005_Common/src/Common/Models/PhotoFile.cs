@@ -15,7 +15,6 @@ using System.Runtime;
 using Common.Controls;
 using Common.DependencyServices;
 using Common.Extensions;
-using Common.ServiceModels;
 using Common.Utilities;
 using Xamarin.Forms;
 
@@ -206,7 +205,10 @@ namespace Common.Models
         {
             JPEG = 0,
             PNG = 1,
-            PDF = 2
+            PDF = 2,
+            Png = PNG,
+            Transparent = PNG,
+            Unspecified = JPEG
         }
 
         /// <summary>

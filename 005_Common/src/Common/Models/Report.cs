@@ -9,12 +9,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Common.Controls;
-using Common.ServiceModels.Entities;
 using Common.Utilities;
-using Common.ServiceModels;
 using Common.DependencyServices;
-using Common.Translation;
-using Common.DataSource;
 
 namespace Common.Models
 {

@@ -1,6 +1,5 @@
 using Common.Models;
 using Common.Utilities;
-using Common.Utilities.Geometry;
 using Calbedex.Shared.Geometry3D;
 
 namespace Common.Overlay
@@ -10,6 +9,8 @@ namespace Common.Overlay
         Circle,
         CircleWithText,
         OvalWithText,
-        TextOnly
+        TextOnly,
+        Center,
+        SignBubble
     }
 }

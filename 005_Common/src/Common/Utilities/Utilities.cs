@@ -19,14 +19,14 @@ namespace Common.Utilities
 {
 	public static class Utilities
 	{
-		public static string SanitizePath(string path)
+		public static string SanitizePath(this string path)
 		{
 			// Strips slash, equals, plus, minus and backslash, so "a/b+c-d" becomes "abcd"; null
 			// gives null because ?. short-circuits the whole chain.
 			return path?.Replace("/", "")?.Replace("=", "")?.Replace("+", "")?.Replace("-", "").Replace(@"\", "");
 		}
 
-		public static ExtendedSQLiteConnection GetDatabase(string fileName, bool isCache)
+		public static ExtendedSQLiteConnection GetDatabase(string fileName, bool isCache = false)
 		{
 			// Cache databases go under the platform cache folder, and all others go under the root
 			// folder.
@@ -36,7 +36,7 @@ namespace Common.Utilities
 			return new ExtendedSQLiteConnection(Path.Combine(folder, fileName), true);
 		}
 
-		public static string HTTPSify(string url)
+		public static string HTTPSify(this string url)
 		{
 			if (string.IsNullOrEmpty(url))
 				return url;

@@ -3,6 +3,7 @@ namespace Common.ViewModels
     public enum CloseStyle
     {
         Close,
-        Back
+        Back,
+        X = Close
     }
 }

@@ -5,7 +5,6 @@ using Common.Controls;
 using Common.Controls.Form.Entries;
 using Common.DependencyServices;
 using Common.Models;
-using Common.Resx;
 using Common.Utilities;
 using Common.ViewModels;
 

@@ -9,7 +9,6 @@ using Common.Controls;
 using Common.Utilities;
 using CarouselView.FormsPlugin.Abstractions;
 using System.ComponentModel;
-using Common.Constants;
 
 namespace Common.Views
 {

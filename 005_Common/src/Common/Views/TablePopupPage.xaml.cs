@@ -7,7 +7,6 @@ using Common.Controls;
 using Common.Controls.Form;
 using Common.Converters;
 using Common.Extensions;
-using Common.Services;
 using Common.Utilities;
 
 namespace Common.Views

@@ -191,7 +191,8 @@ namespace TileEngine.TileProvider
 			Map, 			// default OSM maps
 			Osma, 			// alternative rendering of OSM maps
 			Bike, 			// open cycle map overlay
-			MapQuest
+			MapQuest,
+			OSMMapnikForCoordinateSystem = Map
 		};
 	}
 }

@@ -109,7 +109,7 @@ namespace TileEngine.TileProvider
 				
             string url = GetURL(x, y, level);
 
-            System.Threading.Tasks.Task.Run<String>(() =>
+            System.Threading.Tasks.Task.Run(new Func<String>(() =>
                 {
                     if (url.StartsWith("file://"))
                     {
@@ -172,7 +172,7 @@ namespace TileEngine.TileProvider
                     }
 
 					return null;
-				}).ContinueWith(Common.Utilities.CalbedexUtil.ReportError, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
+				})).ContinueWith(Common.Utilities.CalbedexUtil.ReportError, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public void RequestTiles(List<Double3> tiles)

@@ -8,7 +8,6 @@ using System;
 using System.Windows.Input;
 using Common.DependencyServices;
 using Common.Models;
-using Common.TinyIOC;
 using Common.Utilities;
 using Common.Views;
 using Calbedex.Shared.Util;
@@ -19,7 +18,7 @@ using Image = MR.Gestures.Image;
 
 namespace Common.Controls.Camera
 {
-    public partial class AnnotationPhotoPreviewer : StackLayout
+    public partial class AnnotationPhotoPreviewer : Xamarin.Forms.StackLayout
     {
 
         public ICommand TappedCommand;

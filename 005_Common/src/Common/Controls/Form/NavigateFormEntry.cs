@@ -9,7 +9,7 @@ namespace Common.Controls.Form
     public class NavigateFormEntry : FormEntry<string>
     {
         public Action Clicked, DetailClicked;
-        public enum CellOrientation { Horizontal = 1, Vertical = 2 }
+        public enum CellOrientation { Horizontal = 1, Vertical = 2, Right = 3 }
         public string Image;
         public byte[] ImageBytes;
         public CellOrientation Orientation = CellOrientation.Horizontal;

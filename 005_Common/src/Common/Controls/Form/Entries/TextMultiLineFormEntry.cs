@@ -5,7 +5,6 @@
 using System.ComponentModel;
 using Common.DependencyServices;
 using Common.Resources;
-using Common.TinyIOC;
 using Xamarin.Forms;
 
 namespace Common.Controls.Form.Entries

@@ -1,0 +1,9 @@
+/*
+ * Common type of the item filters.
+ */
+namespace Common.Models
+{
+	public interface IFilter
+	{
+	}
+}
