@@ -18,14 +18,14 @@ using Xamarin.Forms;
 
 namespace Common.Extensions {
     public static class PageExtensions {
-        public static Task PushAsyncFixed(this INavigation navigation, Page page, bool animate = true) {
+        public static Task PushAsyncFixed(this INavigation navigation, Page page, bool animated = true) {
             Analytics.TrackPage(page);
 
-            return navigation.PushAsync(page, animate && Device.RuntimePlatform == Device.iOS);
+            return navigation.PushAsync(page, animated && Device.RuntimePlatform == Device.iOS);
         }
 
-        public static Task<Page> PopAsyncFixed(this INavigation navigation, bool animate = true) {
-            return navigation.PopAsync(animate && Device.RuntimePlatform == Device.iOS);
+        public static Task<Page> PopAsyncFixed(this INavigation navigation, bool animated = true) {
+            return navigation.PopAsync(animated && Device.RuntimePlatform == Device.iOS);
         }
 
         public static async Task PushModalAsyncFixed(this INavigation navigation, Page page, bool animate = true) {

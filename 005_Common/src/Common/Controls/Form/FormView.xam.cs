@@ -183,6 +183,23 @@ namespace Common.Controls.Form
 			}
 		}
 
+		/// <summary>
+		/// Makes the form hold the given sections, in their order: sections already shown stay as
+		/// they are, the others are removed and the new ones added.
+		/// </summary>
+		public void UpdateItems(List<FormSection> sections)
+		{
+			lock (UpdateLock)
+			{
+				RemoveSections(Items.Where(x => !sections.Contains(x)).Select(x => x.UID).ToList());
+				foreach (var section in sections.Where(x => !Items.Contains(x)).ToList())
+					AddSection(section, sections.IndexOf(section));
+
+				IsInitialized = true;
+				NotifyItemsChanged();
+			}
+		}
+
 		public void NotifyItemsChanged()
 		{
 			Device.BeginInvokeOnMainThread(() =>
