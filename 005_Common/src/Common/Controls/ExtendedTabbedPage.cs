@@ -47,9 +47,9 @@ namespace Common.Controls
 			child.PropertyChanged += Child_PropertyChanged;
 		}
 
-		protected override void OnChildRemoved(Element child)
+		protected override void OnChildRemoved(Element child, int oldLogicalIndex)
 		{
-			base.OnChildRemoved(child);
+			base.OnChildRemoved(child, oldLogicalIndex);
 			child.PropertyChanged -= Child_PropertyChanged;
 		}
 
