@@ -9,7 +9,7 @@ namespace Common.Extensions
 	{
 		public static FormattedString GetDefaultValueFormattedString(this string text)
 		{
-			return new FormattedString { Spans = { new Span { Text = text, ForegroundColor = Color.Gray } } };
+			return new FormattedString { Spans = { new Span { Text = text, TextColor = Color.Gray } } };
 		}
 	}
 }

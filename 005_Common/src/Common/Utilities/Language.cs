@@ -35,7 +35,7 @@ namespace Common.Utilities
 		public static string Translate(this string key, string defaultText = null)
 		{
 			var current = table;
-			if (key == null || current == null)
+			if (string.IsNullOrEmpty(key) || current == null)
 			{
 				return defaultText ?? key;
 			}
