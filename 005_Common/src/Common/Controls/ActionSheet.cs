@@ -70,14 +70,14 @@ namespace Common.Controls
             if (GetItem(sender)?.Disabled ?? false)
                 return;
 
-            ((Grid)sender).BackgroundColor = CalbedexUtil.CalbedexLightGreenColor;
+            ((MR.Gestures.Grid)sender).BackgroundColor = CalbedexUtil.CalbedexLightGreenColor;
         }
 
         void Grid_OnUp(object sender, DownUpEventArgs e)
         {
             if (GetItem(sender)?.Disabled ?? false)
                 return;
-            ((Grid)sender).BackgroundColor = Color.White;
+            ((MR.Gestures.Grid)sender).BackgroundColor = Color.White;
         }
 
         async void Grid_OnTapped(object sender, TapEventArgs e)

@@ -415,17 +415,17 @@ namespace Common.Controls
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
-            var layout = new StackLayout
+            var layout = new Xamarin.Forms.StackLayout
             {
                 BackgroundColor = new Color(255, 255, 255, 0.7)
             };
             // The binding context is this view, so IsLoading here is the view's own property.
-            layout.SetBinding(StackLayout.IsVisibleProperty, "IsLoading");
+            layout.SetBinding(Xamarin.Forms.StackLayout.IsVisibleProperty, "IsLoading");
             layout.BindingContext = this;
 
             layout.Children.Add(activityIndicator);
 
-            var grid = new Grid
+            var grid = new Xamarin.Forms.Grid
             {
 	            HorizontalOptions = LayoutOptions.FillAndExpand,
 	            VerticalOptions = LayoutOptions.FillAndExpand,

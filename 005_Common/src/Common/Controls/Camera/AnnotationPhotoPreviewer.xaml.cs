@@ -19,7 +19,7 @@ using Image = MR.Gestures.Image;
 
 namespace Common.Controls.Camera
 {
-    public partial class AnnotationPhotoPreviewer : StackLayout
+    public partial class AnnotationPhotoPreviewer : Xamarin.Forms.StackLayout
     {
 
         public ICommand TappedCommand;
