@@ -1,0 +1,71 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using CalbedexID.ClientLib.RPC;
+using FM.Service;
+using Xunit;
+
+namespace HelpDesk.Tests
+{
+	[Collection("SERVICE_BASE_URL")]
+	public class AccountServiceTests
+	{
+		/// <summary>Points SERVICE_BASE_URL at a one-shot loopback listener that answers with reply and hands over the posted command.</summary>
+		static Task<XElement> Serve(string reply)
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			var listener = new HttpListener();
+			listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+			listener.Start();
+			Environment.SetEnvironmentVariable("SERVICE_BASE_URL", $"http://127.0.0.1:{port}");
+			return Task.Run(async () =>
+			{
+				var context = await listener.GetContextAsync();
+				var command = XElement.Load(context.Request.InputStream);
+				var bytes = Encoding.UTF8.GetBytes(reply);
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+				listener.Stop();
+				return command;
+			});
+		}
+
+		[Fact]
+		public async Task AccountInformationIsPostedAsCommandAndReadFromValue()
+		{
+			var served = Serve("<Response Result=\"OK\"><Value><Name>acme</Name><Settings /><BaseUrl>http://h/acme</BaseUrl></Value></Response>");
+			var result = new TaskCompletionSource<Account>();
+			new AccountService().BeginGetAccountInformation("acme", (e, x) => result.SetException(e), a => result.SetResult(a));
+			var account = await result.Task;
+			var command = await served;
+			Assert.Equal("GetAccountInformation", (string)command.Attribute("Name"));
+			Assert.Equal("acme", (string)command.Element("accountName"));
+			Assert.Equal("http://h/acme", account.BaseUrl);
+			Assert.Empty(account.Settings);
+		}
+
+		[Fact]
+		public async Task ErrorCodeAndLostConnectionReachTheErrorHandlerAsServerExceptions()
+		{
+			var served = Serve("<Response Result=\"InvalidUserInput\" Message=\"'x' is not a valid customer name\" />");
+			var failure = new TaskCompletionSource<(Exception, XElement)>();
+			new AccountService().BeginGetAccountInformation("x", (e, x) => failure.SetResult((e, x)), a => failure.SetResult((null, null)));
+			var (error, xml) = await failure.Task;
+			await served;
+			var serverError = Assert.IsType<BaseClient.ServerException>(error);
+			Assert.Equal("InvalidUserInput", serverError.ResultCode);
+			Assert.Equal("'x' is not a valid customer name", serverError.Message);
+			Assert.Equal("Response", xml.Name.LocalName);
+
+			// The listener is gone now, so the next call finds nothing listening.
+			var lost = Assert.IsType<BaseClient.NetworkException>(Record.Exception(() => new AccountService().GetAccountInformation("x")));
+			Assert.Equal("NetworkError", lost.ResultCode);
+		}
+	}
+}
