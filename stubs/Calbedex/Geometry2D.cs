@@ -95,6 +95,9 @@ namespace Calbedex.Shared.Geometry2D
 
 		/// <summary>The nine elements row by row.</summary>
 		public float[] ToArray() => new[] { M11, M12, M13, M21, M22, M23, M31, M32, M33 };
+
+		/// <summary>The same matrix as OpenTK's row-major Matrix3.</summary>
+		public OpenTK.Matrix3 ToMatrix() => new OpenTK.Matrix3(M11, M12, M13, M21, M22, M23, M31, M32, M33);
 	}
 
 	/// <summary>Axis-aligned 2D box; a new box is empty and grows through Update.</summary>

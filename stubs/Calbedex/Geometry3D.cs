@@ -148,6 +148,9 @@ namespace Calbedex.Shared.Geometry3D
 		public static Double4x4 FromArray(double[] a) =>
 			new Double4x4(a[0], a[1], a[2], a[3], a[4], a[5], a[6], a[7], a[8], a[9], a[10], a[11], a[12], a[13], a[14], a[15]);
 
+		/// <summary>The same matrix as OpenTK's row-major Matrix4.</summary>
+		public OpenTK.Matrix4 ToMatrix() => new Float4x4(this).ToMatrix();
+
 		internal double[] ToArray() => new[] { M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44 };
 
 		public static Double4x4 CreateTranslation(Double3 t) =>
@@ -226,6 +229,9 @@ namespace Calbedex.Shared.Geometry3D
 			M31 = (float)a[8]; M32 = (float)a[9]; M33 = (float)a[10]; M34 = (float)a[11];
 			M41 = (float)a[12]; M42 = (float)a[13]; M43 = (float)a[14]; M44 = (float)a[15];
 		}
+
+		/// <summary>The same matrix as OpenTK's row-major Matrix4.</summary>
+		public OpenTK.Matrix4 ToMatrix() => new OpenTK.Matrix4(M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44);
 
 		Double4x4 ToDouble() => new Double4x4(M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44);
 
