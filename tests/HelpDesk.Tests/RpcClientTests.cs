@@ -11,7 +11,7 @@ using Xunit;
 namespace HelpDesk.Tests
 {
 	[Collection("SERVICE_BASE_URL")]
-	public class AccountServiceTests
+	public class RpcClientTests
 	{
 		/// <summary>Points SERVICE_BASE_URL at a one-shot loopback listener that answers with reply and hands over the posted command.</summary>
 		static Task<XElement> Serve(string reply)
@@ -53,18 +53,20 @@ namespace HelpDesk.Tests
 		[Fact]
 		public async Task ErrorCodeAndLostConnectionReachTheErrorHandlerAsServerExceptions()
 		{
-			var served = Serve("<Response Result=\"InvalidUserInput\" Message=\"'x' is not a valid customer name\" />");
+			var served = Serve("<Response Result=\"InvalidUserInput\" Message=\"'x' is not a valid helpdesk id\" />");
+			var client = new MobilePMServiceClient("<RequestInfo Authentication=\"IdAuth:\" />", "https://acme.service.example/acme/service/Preventivemaintenance/MobilePMService.aspx");
 			var failure = new TaskCompletionSource<(Exception, XElement)>();
-			new AccountService().BeginGetAccountInformation("x", (e, x) => failure.SetResult((e, x)), a => failure.SetResult((null, null)));
+			client.BeginGetRegionIdFromHelpDeskId("x", (e, x) => failure.SetResult((e, x)), id => failure.SetResult((null, null)));
 			var (error, xml) = await failure.Task;
-			await served;
+			var command = await served;
+			Assert.Equal("<RequestInfo Authentication=\"IdAuth:\" />", (string)command.Element("requestInfo"));
 			var serverError = Assert.IsType<BaseClient.ServerException>(error);
 			Assert.Equal("InvalidUserInput", serverError.ResultCode);
-			Assert.Equal("'x' is not a valid customer name", serverError.Message);
+			Assert.Equal("'x' is not a valid helpdesk id", serverError.Message);
 			Assert.Equal("Response", xml.Name.LocalName);
 
 			// The listener is gone now, so the next call finds nothing listening.
-			var lost = Assert.IsType<BaseClient.NetworkException>(Record.Exception(() => new AccountService().GetAccountInformation("x")));
+			var lost = await Assert.ThrowsAsync<BaseClient.NetworkException>(() => client.GetRegionIdFromHelpDeskIdAsync("x"));
 			Assert.Equal("NetworkError", lost.ResultCode);
 		}
 	}
