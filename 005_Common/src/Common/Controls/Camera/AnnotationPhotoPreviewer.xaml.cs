@@ -8,7 +8,6 @@ using System;
 using System.Windows.Input;
 using Common.DependencyServices;
 using Common.Models;
-using Common.TinyIOC;
 using Common.Utilities;
 using Common.Views;
 using Calbedex.Shared.Util;
