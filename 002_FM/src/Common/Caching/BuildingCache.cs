@@ -66,7 +66,9 @@ namespace FM.Common.Caching
 
         void Initialize(List<Building> buildings)
         {
-            Clear();
+            BuildingDict = new Dictionary<int, Building>();
+            AccessibleBuildingMapEntries = new List<MapEntry>();
+            HelpDeskBuildingMapEntries = new List<MapEntry>();
             AllBuildings = buildings;
             HelpDeskBuildings = buildings.Where(x => x.ShowInHelpDesk).ToList();
             AccessibleBuildings = buildings.Where(x => x.HasAccessTo).ToList();
