@@ -28,6 +28,7 @@ using Color = Android.Graphics.Color;
 using File = Java.IO.File;
 using Point = Xamarin.Forms.Point;
 using Common.Droid;
+using Rect = Android.Graphics.Rect;
 
 namespace Common.Droid.CustomRenderers
 {

@@ -15,7 +15,6 @@ using Android.Content;
 using Android.Content.Res;
 using Android.Runtime;
 using Android.Support.V4.Content;
-using Android.Support.V4.View;
 using Android.Util;
 using Android.Views;
 using Android.Widget;

@@ -14,6 +14,7 @@ using Common.Droid.CustomRenderers;
 using Common.Droid.Controls.FormEntries;
 using Xamarin.Forms.Platform.Android;
 using Android.Runtime;
+using Container = Common.Droid.Controls.FormEntries.Container;
 
 namespace Common.Droid.CustomRenderers
 {

@@ -7,7 +7,6 @@ using Android.Content;
 using Common.Controls;
 using Common.Droid.CustomRenderers;
 using Common.Droid.Controls;
-using Java.Security;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 

@@ -16,6 +16,8 @@ using Common.Droid.CustomRenderers;
 using Common.Droid.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using View = Android.Views.View;
+using ListView = Android.Widget.ListView;
 
 namespace Common.Droid.CustomRenderers
 {

@@ -2,7 +2,6 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Service.Textservice;
 using Android.Support.V7.App;
 using Android.Util;
 using Android.Views;
@@ -19,7 +18,6 @@ using Android.Database;
 using Android.Net;
 using Common.Droid.Utilities;
 using Common.Extensions;
-using Android.OS.Storage;
 using Common.Droid.Utils;
 
 namespace Common.Droid.DependencyServices

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Android.Content;
-using Android.Graphics.Drawables.Shapes;
 using Android.Runtime;
 using Android.Support.V7.App;
 using Android.Util;

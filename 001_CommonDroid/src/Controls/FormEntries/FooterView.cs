@@ -1,6 +1,5 @@
 using System;
 using Android.Content;
-using Android.InputMethodServices;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;

@@ -2,7 +2,6 @@ using System;
 using Android.Content;
 using Android.Database;
 using Android.Graphics;
-using Android.InputMethodServices;
 using Android.Provider;
 using Android.Runtime;
 using Android.Support.V7.Widget;

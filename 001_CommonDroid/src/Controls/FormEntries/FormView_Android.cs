@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Android.Content;
 using Android.Graphics;
-using Android.InputMethodServices;
 using Android.Runtime;
 using Android.Text;
 using Android.Util;

@@ -6,7 +6,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using Android.Content;
-using Android.Text.Method;
 using Android.Util;
 using System;
 using Java.Lang;

@@ -1,10 +1,8 @@
 using System;
 using Android.Content;
 using Android.Views;
-using Android.Gestures;
 using Android.Views.Animations;
 using Android.Runtime;
-using Android.Preferences;
 using Xamarin.Forms.Platform.Android;
 using Android.Util;
 using Android.Widget;

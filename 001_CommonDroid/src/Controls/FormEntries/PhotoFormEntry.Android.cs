@@ -7,7 +7,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using Android.Content;
-using Android.Text.Method;
 using Android.Util;
 using Java.Lang;
 using Xamarin.Forms;

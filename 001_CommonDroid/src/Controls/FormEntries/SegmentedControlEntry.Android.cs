@@ -7,7 +7,6 @@ using Android.Views;
 using Xamarin.Forms;
 using Common.Utilities;
 using Common.Controls.Form;
-using Java.Net;
 using Common.Droid.Utils;
 using Common.Extensions;
 using Common.Droid.Extensions;
