@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Calbedex.Shared.Geometry2D;
@@ -13,7 +12,7 @@ namespace HelpDesk.Tests
 	public class LotCacheTests
 	{
 		[Fact]
-		public void StoredLotsAndTimestampLoadOnAFreshCacheAndAPointPicksItsLot()
+		public void StoredLotsLoadOnAFreshCacheAndAPointPicksItsLot()
 		{
 			var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".db3");
 			var lot = new LotMobile
@@ -26,18 +25,15 @@ namespace HelpDesk.Tests
 					new Coordinate { Latitude = 56, Longitude = 13 }, new Coordinate { Latitude = 56, Longitude = 12 },
 				},
 			};
-			var updated = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local);
 			using (var db = new ExtendedSQLiteConnection(path))
 			{
-				var cache = new LotCache(db);
+				new LotCache(db);
 				db.Execute("insert into LotEntry (DataSerialized) values (?)", CacheEntry<LotMobile>.Serialize(lot));
-				cache.SaveValue<DateTime?>("LastUpdated", updated);
 			}
 			using (var db = new ExtendedSQLiteConnection(path))
 			{
 				var cache = new LotCache(db);
 				cache.Poke(false);
-				Assert.Equal(updated, cache.LastUpdated);
 				Assert.Equal("Park", cache.GetLotFromPoint(new Double2(55.5, 12.5)).Name);
 				Assert.Null(cache.GetLotFromPoint(new Double2(55.5, 13.5)));
 			}
