@@ -4,5 +4,9 @@ namespace FFImageLoading.Forms
 	public class CachedImage : Xamarin.Forms.Image
 	{
 		public static bool FixedAndroidMotionEventHandler { get; set; }
+
+		public bool DownsampleToViewSize { get; set; }
+
+		public bool FadeAnimationEnabled { get; set; }
 	}
 }
