@@ -7,7 +7,6 @@ using Common.ViewModels;
 using FM;
 using FM.Common.Models;
 using FM.Database;
-using FM.Database.Domain;
 using FM.Service;
 using HelpDesk.Models;
 using Plugin.Connectivity;

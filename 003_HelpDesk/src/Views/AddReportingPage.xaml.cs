@@ -4,6 +4,7 @@ using System.Linq;
 using HelpDesk.ViewModels;
 using Xamarin.Forms;
 using Common.Controls.Form;
+using Common.Controls.Form.Entries;
 using Common.Models;
 using FM.Common.Helpers;
 using FM.Service;
@@ -16,8 +17,6 @@ using FM.Common.Caching;
 using FM.Common.Controls;
 using System;
 using Plugin.Connectivity;
-using FM.Common.Module.AddPrepareFiles;
-using FM.Common.Services;
 
 namespace HelpDesk.Views
 {
@@ -79,6 +78,41 @@ namespace HelpDesk.Views
                 items.Remove(sectionToRemove);
             items.Add(layerFieldSection);
             EditView.UpdateItems(items);
+        }
+
+        List<FormSection> GetFormSections()
+        {
+            var generalSection = new FormSection
+            {
+                Children = new List<FormEntry>
+                {
+                    new NavigateFormEntry(ViewModel, nameof(AddReportingViewModel.TopicName))
+                    {
+                        Label = L.T("Topic"),
+                        Placeholder = L.T("Select topic"),
+                        Clicked = OnTopicClick,
+                        Orientation = NavigateFormEntry.CellOrientation.Right
+                    },
+                    new TextMultiLineFormEntry(ViewModel, nameof(AddReportingViewModel.Description), nameof(AddReportingViewModel.TopicSelected))
+                    {
+                        Label = L.T("Description"),
+                        Placeholder = L.T("Description"),
+                        MinimumLines = 3,
+                        IsRequired = true
+                    },
+                    new TextMultiLineFormEntry(ViewModel, nameof(AddReportingViewModel.PlacementDescription), nameof(AddReportingViewModel.TopicSelected))
+                    {
+                        Label = L.T("Placement description"),
+                        Placeholder = L.T("Placement description"),
+                        MinimumLines = 1
+                    },
+                    new PhotoFormEntry(this, ViewModel, nameof(AddReportingViewModel.Photos), nameof(AddReportingViewModel.TopicSelected))
+                }
+            };
+            var formSections = new List<FormSection> { generalSection };
+            if (ViewModel.TopicSelected)
+                formSections.Add(new FormSection { Children = GetLayerFieldSectionChildren() });
+            return formSections;
         }
 
         List<FormEntry> GetLayerFieldSectionChildren()

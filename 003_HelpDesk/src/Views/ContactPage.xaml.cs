@@ -3,9 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using HelpDesk.ViewModels;
 using Common.Extensions;
-using Common.DatabaseModel;
 using FM.Database;
-using FM.PreventiveMaintenance.ViewModels;
 using Common.Utilities;
 
 namespace HelpDesk.Views

@@ -18,7 +18,7 @@ namespace HelpDesk.Views
 
     bool IsStartPage;
 
-    public HelpDeskLoginPage(bool isStartPage)
+    public HelpDeskLoginPage(bool isStartPage = false)
     {
       IsStartPage = isStartPage;
       InitializeComponent();

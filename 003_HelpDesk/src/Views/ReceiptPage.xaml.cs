@@ -2,7 +2,6 @@ using Common.Utilities;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CyvaNix.ViewModels;
 using Common.ViewModels;
 using FM.Common.ViewModels;
 
