@@ -29,6 +29,9 @@ using File = Java.IO.File;
 using Point = Xamarin.Forms.Point;
 using Common.Droid;
 using Rect = Android.Graphics.Rect;
+using Region = Android.Graphics.Region;
+using Animation = Android.Views.Animations.Animation;
+using Path = System.IO.Path;
 
 namespace Common.Droid.CustomRenderers
 {

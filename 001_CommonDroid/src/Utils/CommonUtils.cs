@@ -18,7 +18,7 @@ using CarouselViewRenderer = CarouselView.FormsPlugin.Android.CarouselViewRender
 
 namespace Common.Droid.Utils
 {
-	public class CommonUtils
+	public static class CommonUtils
 	{
 		public static float PixelDensity = 1.0f;
 		public static ActivityManager ActivityManager;
@@ -43,7 +43,7 @@ namespace Common.Droid.Utils
 			ActivityManager = mainActivity.BaseContext.GetSystemService(Context.ActivityService) as ActivityManager;
 		}
 
-		public static int GetResourceIdFromImageSource(FileImageSource source)
+		public static int GetResourceIdFromImageSource(this FileImageSource source)
 		{
             return GetResourceIdFromImageString(source?.File);
 		}
@@ -65,7 +65,7 @@ namespace Common.Droid.Utils
         /// </summary>
         /// <returns>Android Color.</returns>
         /// <param name="xColor">Xamarin Color.</param>
-        public static Color XamarinColorToAndroidColor(Xamarin.Forms.Color xColor)
+        public static Color XamarinColorToAndroidColor(this Xamarin.Forms.Color xColor)
 		{
 			var c = new Color((int)Math.Max(0.0, xColor.R * 255.0), (int)Math.Max(0.0, xColor.G * 255.0),
 			(int)Math.Max(0.0, xColor.B * 255.0), (int)Math.Max(0.0, (xColor.A * 255.0)));

@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 using ViewGroup = Android.Views.ViewGroup;
+using Android.Views;
 
 namespace Common.Droid.Controls.FormEntries
 {
@@ -48,7 +49,7 @@ namespace Common.Droid.Controls.FormEntries
             var width = (int)context.FromPixels(MeasureSpecFactory.GetSize(widthMeasureSpec));
 
             var request = _child.Element.Measure(width, double.PositiveInfinity, MeasureFlags.IncludeMargins);
-            Layout.LayoutChildIntoBoundingRegion(_child.Element, new Rectangle(0, 0, width, request.Request.Height));
+            Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(_child.Element, new Rectangle(0, 0, width, request.Request.Height));
 
             var realWidth = MeasureSpecFactory.MakeMeasureSpec((int)context.ToPixels(width), MeasureSpecMode.Exactly);
             var realHeight = MeasureSpecFactory.MakeMeasureSpec((int)context.ToPixels(request.Request.Height), MeasureSpecMode.Exactly);

@@ -9,7 +9,8 @@ namespace Common.AR
 {
     public enum UIRotation
     {
-        Rotation0, Rotation90, Rotation180, Rotation270
+        Rotation0, Rotation90, Rotation180, Rotation270,
+        Landscape0 = Rotation0, Portrait90 = Rotation90, Landscape180 = Rotation180, Portrait270 = Rotation270
     }
 
     public enum ARStatus
@@ -24,7 +25,10 @@ namespace Common.AR
         LeftRoom,
         InstallRequested,
         InstallDenied,
-        CameraPermisionDenied
+        CameraPermisionDenied,
+        Cancelled = InstallDenied,
+        NoPermission = CameraPermisionDenied,
+        NotSupported = NotAvailable
     }
 
     public interface IAugmentedRealityService

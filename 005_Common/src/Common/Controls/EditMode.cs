@@ -9,6 +9,9 @@ namespace Common.Controls
         Pencil,
         Circle,
         Box,
-        Text
+        Text,
+        Selection,
+        FreeForm = Pencil,
+        Ellipse = Circle
     }
 }

@@ -4,7 +4,7 @@ namespace Common.DependencyServices
 {
 	public class AlertButton
 	{
-        public enum Type { Destructive, Default, Cancel }
+        public enum Type { Destructive, Default, Cancel, Neutral, Positive, Negative }
 		public AlertButton (string title, Type buttonType, Action clicked)
 		{
 			Title = title;

@@ -24,7 +24,8 @@ namespace Common.DependencyServices
         Camera,
         Location,
         Storage,
-        PhotoGallery
+        PhotoGallery,
+        Document
     }
 
     /// <summary>
@@ -286,7 +287,9 @@ namespace Common.DependencyServices
     {
         NoConnection,
         Wifi,
-        Mobile
+        Mobile,
+        Cellular = Mobile,
+        NotConnected = NoConnection
     }
 
     /// <summary>

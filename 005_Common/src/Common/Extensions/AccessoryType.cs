@@ -37,6 +37,10 @@ namespace Common.Extensions
         /// add "+" sign.
         /// </summary>
         Add,
+        DisclosureArrow = DisclosureIndicator,
+        Hidden = Empty,
+        Plus = Add,
+        PlusButton = Add,
     }
 
 }

@@ -36,7 +36,7 @@ namespace Common.Extensions
 			view.SetValue (IOSSwipeBackEnabledProperty, value);
 		}
 
-		public static string GetBadgeCount (BindableObject view)
+		public static string GetBadgeCount (this BindableObject view)
 		{
 			return (string)view.GetValue (BadgeCountProperty);
 		}
@@ -46,7 +46,7 @@ namespace Common.Extensions
 			view.SetValue (BadgeCountProperty, value);
 		}
 
-		public static ICommand GetToolbarTitleCommand (BindableObject view)
+		public static ICommand GetToolbarTitleCommand (this BindableObject view)
 		{
 			return (ICommand)view.GetValue (ToolbarTitleCommandProperty);
 		}
@@ -56,7 +56,7 @@ namespace Common.Extensions
 			view.SetValue (ToolbarTitleCommandProperty, value);
 		}
 
-		public static bool HasToolbarTitleCommand (BindableObject view)
+		public static bool HasToolbarTitleCommand (this BindableObject view)
 		{
 			return GetToolbarTitleCommand (view) != null;
 		}

@@ -12,7 +12,7 @@ namespace Common.Extensions {
     /// 1. Tinting of Image
     /// </summary>
     [ExcludeFromCodeCoverage]
-    public class ImageExtensions {
+    public static class ImageExtensions {
         #region BindableProperties
 
         public static readonly BindableProperty TintColorProperty =
@@ -32,10 +32,10 @@ namespace Common.Extensions {
 
         #region BindableProperty Helpers/Getter/Setter 
 
-        public static Color GetTintColor(BindableObject view) => (Color)view.GetValue(TintColorProperty);
+        public static Color GetTintColor(this BindableObject view) => (Color)view.GetValue(TintColorProperty);
         public static void SetTintColor(BindableObject view, Color value) => view.SetValue(TintColorProperty, value);
 
-        public static bool GetRotate(BindableObject view) => (bool)view.GetValue(RotateProperty);
+        public static bool GetRotate(this BindableObject view) => (bool)view.GetValue(RotateProperty);
         public static void SetRotate(BindableObject view, bool value) {
             // The current value is read first, and the method returns without calling SetValue
             // when the value already matches, so setting true twice writes only once.
@@ -44,7 +44,7 @@ namespace Common.Extensions {
             view.SetValue(RotateProperty, value);
         }
 
-        public static bool GetAlphaPulse(BindableObject view) => (bool)view.GetValue(AlphaPulseProperty);
+        public static bool GetAlphaPulse(this BindableObject view) => (bool)view.GetValue(AlphaPulseProperty);
         public static void SetAlphaPulse(BindableObject view, bool value) => view.SetValue(AlphaPulseProperty, value);
 
 

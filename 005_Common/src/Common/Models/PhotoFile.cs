@@ -206,7 +206,10 @@ namespace Common.Models
         {
             JPEG = 0,
             PNG = 1,
-            PDF = 2
+            PDF = 2,
+            Unspecified = JPEG,
+            Transparent = PNG,
+            Png = PNG
         }
 
         /// <summary>

@@ -2,5 +2,5 @@ using Xamarin.Forms;
 
 namespace Common.Views
 {
-    public enum ScreenOrientation { Unknown, Portrait, Landscape }
+    public enum ScreenOrientation { Unknown, Portrait, Landscape, Default = Unknown }
 }
