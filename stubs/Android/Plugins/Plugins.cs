@@ -61,7 +61,7 @@ namespace Rg.Plugins.Popup
 				return false;
 			}
 			if (!top.SendBackButtonPressed())
-				Device.BeginInvokeOnMainThread(async () => await PopupNavigation.Instance.RemovePageAsync(top));
+				Device.BeginInvokeOnMainThread(async () => await PopupNavigation.Instance.PopAsync());
 			return true;
 		}
 	}
