@@ -25,6 +25,7 @@ namespace Common.DependencyServices
         Location,
         Storage,
         PhotoGallery,
+        Photos = PhotoGallery,
         Document
     }
 

@@ -61,7 +61,7 @@ namespace Common.Extensions
 			return GetToolbarTitleCommand (view) != null;
 		}
 
-		public static string GetAnalyticsViewName (BindableObject view)
+		public static string GetAnalyticsViewName (this BindableObject view)
 		{
 			return (string)view.GetValue (AnalyticsViewNameProperty);
 		}

@@ -33,7 +33,7 @@ namespace Common.Extensions {
         #region BindableProperty Helpers/Getter/Setter 
 
         public static Color GetTintColor(this BindableObject view) => (Color)view.GetValue(TintColorProperty);
-        public static void SetTintColor(BindableObject view, Color value) => view.SetValue(TintColorProperty, value);
+        public static void SetTintColor(this BindableObject view, Color value) => view.SetValue(TintColorProperty, value);
 
         public static bool GetRotate(this BindableObject view) => (bool)view.GetValue(RotateProperty);
         public static void SetRotate(BindableObject view, bool value) {

@@ -15,7 +15,6 @@ using System.Runtime;
 using Common.Controls;
 using Common.DependencyServices;
 using Common.Extensions;
-using Common.ServiceModels;
 using Common.Utilities;
 using Xamarin.Forms;
 
@@ -207,9 +206,9 @@ namespace Common.Models
             JPEG = 0,
             PNG = 1,
             PDF = 2,
-            Unspecified = JPEG,
+            Png = PNG,
             Transparent = PNG,
-            Png = PNG
+            Unspecified = JPEG
         }
 
         /// <summary>
