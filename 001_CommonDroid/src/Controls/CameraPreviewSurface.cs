@@ -14,8 +14,6 @@ using Android.OS;
 using Android.Support.V4.Content;
 using Android.Util;
 using Android.Views;
-using Common.Droid.Extensions;
-using Common.Droid.Models;
 using Common.Droid.Utilities;
 using Common.Droid.Utils;
 using Common.Extensions;

@@ -6,7 +6,6 @@ using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Common.Bootstrap;
 using Common.Utilities;
 using Java.Lang;
 using Java.Lang.Reflect;

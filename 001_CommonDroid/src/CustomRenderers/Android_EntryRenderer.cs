@@ -5,7 +5,6 @@
  */
 using Android.Widget;
 using Common.Controls;
-using Common.CustomRenderers;
 using Common.Droid.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -1,11 +1,11 @@
 using System;
-using Common.Constants;
 using Common.Controls;
 using Common.Droid.Controls;
 using FFImageLoading.Forms;
 using FFImageLoading.Forms.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using CachedImage = FFImageLoading.Forms.CachedImage;
 namespace Common.Droid.CustomRenderers
 {
     public class CachedImageFixRenderer : CachedImageRenderer

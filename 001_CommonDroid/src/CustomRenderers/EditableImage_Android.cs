@@ -114,7 +114,7 @@ namespace Common.Droid.CustomRenderers
                 Photo.LoadedBitmap = BitmapFactory.DecodeFile(photo.OriginalImagePath);
             }
 
-            imageView.SetImageBitmap(Photo.LoadedBitmap);
+            imageView.SetImageBitmap((Bitmap)Photo.LoadedBitmap);
             RedrawShapes();
         }
 

@@ -147,7 +147,7 @@ namespace Common.Droid.CustomRenderers
 
             // Converts pixels to Forms units for the page. At density 3, a width of 1080 px
             // becomes 360.
-            var density = Resources.System.DisplayMetrics.Density;
+            var density = Android.Content.Res.Resources.System.DisplayMetrics.Density;
             var realWidth = width /density;
             var realHeight = (height - navbarHeight) / density;
 

@@ -9,7 +9,6 @@ using Android.Content;
 using Android.Runtime;
 using Android.Webkit;
 using Common.Controls;
-using Common.CustomRenderers;
 using Common.Droid.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -21,7 +21,6 @@ using Environment = System.Environment;
 using File = System.IO.File;
 using ImageView = Android.Widget.ImageView;
 using ExifLib;
-using Common.Exceptions;
 using Common.Droid.Utils;
 using Android.Runtime;
 using AndroidApp = Android.App.Application;

@@ -7,6 +7,7 @@ using OpenTK;
 using OpenTK.Graphics.ES20;
 using System.Linq;
 using Enumerable = System.Linq.Enumerable;
+using Environment = System.Environment;
 
 // Provides helpers for embedded resources and opengl programs
 

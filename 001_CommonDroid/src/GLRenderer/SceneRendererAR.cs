@@ -65,7 +65,7 @@ namespace Common.Droid.GLRenderer
             for (int i = 0; i < indices.Length; i += 3)
             {
                 var id = (int)(vertexids[indices[i]] & 0xfffff) + sn.IDOffset;
-                var solidcolor = (uint)((newmask != null && id < newmask.Length) ? newmask[id] : -16777216);
+                var solidcolor = (uint)((newmask != null && id < newmask.Length) ? newmask[id] : 0xff000000);
                 if ((solidcolor & 0xff000000) == 0)
                 {
                     continue;

@@ -52,10 +52,10 @@ namespace Common.Droid.Utilities
 
             if (!Common.Utilities.Utilities.IsLocalPath(localPath))
             {
-                DataCache.Instance.GetOrDownload(localPath, failed: (e) =>
+                DataCache.Instance.GetOrDownload(localPath, error: (e) =>
                 {
                     failed?.Invoke(e);
-                }, completed: (res) =>
+                }, callback: (res) =>
                 {
                     imageView.SetImageFromBytes(res.GetBytes());
                     completed?.Invoke();

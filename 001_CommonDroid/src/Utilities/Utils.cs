@@ -21,7 +21,7 @@ namespace Common.Droid.Utilities
         /// </summary>
         public static double GetDensityIndependentPixels(double dp)
         {
-            return  dp * Resources.System.DisplayMetrics.Density;
+            return  dp * Android.Content.Res.Resources.System.DisplayMetrics.Density;
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Common.Controls;
 using Common.Controls.Form;
-using Common.Models.Form;
 using Common.Utilities;
 using Xamarin.Forms;
 

@@ -6,7 +6,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Common.Controls.Form;
-using Common.Controls.Form.Converters;
 using Common.Utilities;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms.Platform.Android;

@@ -8,8 +8,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Common.Controls.Form;
-using Common.Controls.Form.Converters;
-using Common.Controls.Form.Helpers;
 using Common.Droid.Utils;
 using Common.Utilities;
 using Xamarin.Forms.Platform.Android;

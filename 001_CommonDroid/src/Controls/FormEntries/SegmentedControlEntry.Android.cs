@@ -9,7 +9,6 @@ using Common.Utilities;
 using Common.Controls.Form;
 using Common.Droid.Utils;
 using Common.Extensions;
-using Common.Droid.Extensions;
 using Xamarin.Forms.Platform.Android;
 
 namespace Common.Droid.Controls.FormEntries
