@@ -120,6 +120,9 @@ namespace Android.Views
 			var minHeight = attrs.GetAttributeValue(AndroidNamespace, "minHeight");
 			if (minHeight != null)
 				this.minHeight = ResourceTable.Dimension(minHeight);
+			var background = attrs.GetAttributeValue(AndroidNamespace, "background");
+			if (background != null)
+				Background = background.StartsWith("#") ? new ColorDrawable(Color.ParseColor(background)) : ResourceTable.Drawable(ResourceTable.Id(background));
 			var clickable = attrs.GetAttributeValue(AndroidNamespace, "clickable");
 			if (clickable != null)
 				Clickable = clickable == "true";

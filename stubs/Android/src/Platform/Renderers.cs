@@ -58,7 +58,9 @@ namespace Xamarin.Forms.Platform.Android
 
 	/// <summary>
 	/// Hosts the application's pages: it is the application's modal navigation, sends
-	/// Appearing and Disappearing as pages come to the top and leave it, and answers the back key.
+	/// Appearing and Disappearing as pages come into view and leave it (the top page and, down
+	/// through navigation, tabbed and flyout pages, each one's current page), and answers the
+	/// back key.
 	/// </summary>
 	public class Platform : BindableObject, INavigation, IDisposable
 	{
@@ -67,6 +69,7 @@ namespace Xamarin.Forms.Platform.Android
 		readonly Context context;
 		readonly Application application;
 		readonly List<Page> modals = new List<Page>();
+		List<Page> shown = new List<Page>();
 		Page page;
 
 		internal Platform(Context context, Application application)
@@ -90,12 +93,34 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			if (newPage == page)
 				return;
-			(Top as IPageController)?.SendDisappearing();
-			foreach (var modal in modals.ToArray())
-				application.NavigationProxy.PopModalAsync(false);
 			modals.Clear();
 			page = newPage;
-			(page as IPageController)?.SendAppearing();
+			UpdateShown();
+		}
+
+		static Page Shown(Page container) => container is FlyoutPage flyout ? flyout.Detail : (container as IPageContainer<Page>)?.CurrentPage;
+
+		/// <summary>Pages that left the view disappear, the deepest first; pages that came into view appear.</summary>
+		void UpdateShown()
+		{
+			var chain = new List<Page>();
+			for (var p = Top; p != null && !chain.Contains(p); p = Shown(p))
+				chain.Add(p);
+			foreach (var p in shown)
+				p.PropertyChanged -= ShownPropertyChanged;
+			foreach (var p in Enumerable.Reverse(shown).Where(p => !chain.Contains(p)).ToList())
+				((IPageController)p).SendDisappearing();
+			foreach (var p in chain.Where(p => !shown.Contains(p)).ToList())
+				((IPageController)p).SendAppearing();
+			foreach (var p in chain)
+				p.PropertyChanged += ShownPropertyChanged;
+			shown = chain;
+		}
+
+		void ShownPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "CurrentPage" || e.PropertyName == nameof(FlyoutPage.Detail))
+				UpdateShown();
 		}
 
 		public static IVisualElementRenderer GetRenderer(VisualElement bindable) => (IVisualElementRenderer)bindable.GetValue(RendererProperty);
@@ -131,9 +156,8 @@ namespace Xamarin.Forms.Platform.Android
 
 		public Task PushModalAsync(Page modal, bool animated)
 		{
-			(Top as IPageController)?.SendDisappearing();
 			modals.Add(modal);
-			(modal as IPageController)?.SendAppearing();
+			UpdateShown();
 			return Task.CompletedTask;
 		}
 
@@ -144,9 +168,8 @@ namespace Xamarin.Forms.Platform.Android
 			if (modals.Count == 0)
 				throw new InvalidOperationException("PopModalAsync failed because the modal stack is empty.");
 			var modal = modals[modals.Count - 1];
-			(modal as IPageController)?.SendDisappearing();
 			modals.RemoveAt(modals.Count - 1);
-			(Top as IPageController)?.SendAppearing();
+			UpdateShown();
 			return Task.FromResult(modal);
 		}
 
@@ -163,6 +186,8 @@ namespace Xamarin.Forms.Platform.Android
 		public void Dispose()
 		{
 			application.PropertyChanged -= ApplicationPropertyChanged;
+			foreach (var p in shown)
+				p.PropertyChanged -= ShownPropertyChanged;
 			if (application.NavigationProxy.Inner == this)
 				application.NavigationProxy.Inner = null;
 		}
