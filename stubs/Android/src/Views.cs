@@ -247,7 +247,7 @@ namespace Android.Views
 		public void SetWillNotDraw(bool willNotDraw) { }
 
 		/// <summary>Calls the click listener and the Click handlers; true if there were any.</summary>
-		public bool PerformClick()
+		public virtual bool PerformClick()
 		{
 			var handled = onClickListener != null || click != null;
 			onClickListener?.OnClick(this);

@@ -266,11 +266,11 @@ namespace Android.Widget
 
 		public virtual void Toggle() => Checked = !Checked;
 
-		public override bool OnTouchEvent(MotionEvent e)
+		/// <summary>A click toggles the button, then calls the click handlers.</summary>
+		public override bool PerformClick()
 		{
-			if (e.Action == MotionEventActions.Up)
-				Toggle();
-			return base.OnTouchEvent(e);
+			Toggle();
+			return base.PerformClick();
 		}
 
 		public class CheckedChangeEventArgs : EventArgs
