@@ -66,7 +66,6 @@ namespace Xamarin.Forms.Platform.Android
 	{
 		public static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), default(IVisualElementRenderer));
 
-		readonly Context context;
 		readonly Application application;
 		readonly List<Page> modals = new List<Page>();
 		List<Page> shown = new List<Page>();
@@ -74,7 +73,6 @@ namespace Xamarin.Forms.Platform.Android
 
 		internal Platform(Context context, Application application)
 		{
-			this.context = context;
 			this.application = application;
 			application.NavigationProxy.Inner = this;
 			application.PropertyChanged += ApplicationPropertyChanged;
