@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using Common.Controls.Form;
+using Common.Controls.Form.Entries;
+using Common.ViewModels;
+using Xunit;
+
+namespace HelpDesk.Tests
+{
+	public class FormViewTests
+	{
+		class TicketForm : ViewModelBase
+		{
+			string description;
+			public string Description { get => description; set { description = value; OnPropertyChanged(); } }
+
+			bool topicSelected;
+			public bool TopicSelected { get => topicSelected; set { topicSelected = value; OnPropertyChanged(); } }
+		}
+
+		public FormViewTests()
+		{
+			Xamarin.Forms.Forms.Init(new Android.App.Activity(), null);
+		}
+
+		[Fact]
+		public void EntriesFollowTheirViewModelAndUpdateItemsReplacesOnlyTheSectionsThatChanged()
+		{
+			var ticket = new TicketForm { Description = "Leaking tap" };
+			var description = new TextMultiLineFormEntry(ticket, nameof(TicketForm.Description), nameof(TicketForm.TopicSelected));
+			var general = new FormSection { Children = new List<FormEntry> { description } };
+			var properties = new FormSection { UID = "properties", Children = new List<FormEntry> { new LabelFormEntry { Label = "Floor" } } };
+			var form = new FormView { Items = new List<FormSection> { general, properties } };
+
+			Assert.Equal("Leaking tap", description.Value);
+			Assert.False(description.Visible);
+			ticket.TopicSelected = true;
+			Assert.True(description.Visible);
+			description.Value = "Leaking tap in the kitchen";
+			Assert.Equal("Leaking tap in the kitchen", ticket.Description);
+
+			// A new layer-field section under the same UID takes the old one's place; the rest stay.
+			var newProperties = new FormSection { UID = "properties", Children = new List<FormEntry> { new LabelFormEntry { Label = "Room" } } };
+			var sections = new List<FormSection>(form.Items);
+			sections.Remove(properties);
+			sections.Add(newProperties);
+			form.UpdateItems(sections);
+			Assert.Equal(new[] { general, newProperties }, form.Items);
+			Assert.Same(description, general.Children[0]);
+			Assert.Empty(properties.Children);
+		}
+	}
+}
