@@ -247,10 +247,10 @@ namespace Common.Caching
             }
         }
 
-        public void GetOrDownload(string url, Action<Exception> failed, Action<StreamResult> completed)
+        public void GetOrDownload(string url, Action<Exception> error, Action<StreamResult> callback)
         {
             // The callback gets the first result, which belongs to the single URL passed in.
-            GetOrDownload(new List<string> { url }, failed, r => completed.Invoke(r.First()));
+            GetOrDownload(new List<string> { url }, error, r => callback.Invoke(r.First()));
         }
 
         public async Task<StreamResult> GetOrDownload(string url)
