@@ -6,6 +6,7 @@ using Xunit;
 
 namespace HelpDesk.Tests
 {
+	[Collection("Xamarin.Forms")]
 	public class FormViewTests
 	{
 		class TicketForm : ViewModelBase

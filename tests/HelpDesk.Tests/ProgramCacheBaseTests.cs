@@ -2,23 +2,27 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Common.Caching;
+using Common.DependencyServices;
+using Common.Droid.DependencyServices;
+using Xamarin.Forms;
 using Xunit;
 
 namespace HelpDesk.Tests
 {
+	[Collection("Xamarin.Forms")]
 	public class ProgramCacheBaseTests
 	{
+		/// <summary>A cache of names whose server answers at once with ServerNames.</summary>
 		class NameCache : ProgramCacheBase
 		{
+			public List<string> ServerNames = new List<string>();
 			public List<string> Names = new List<string>();
 
 			public NameCache(ExtendedSQLiteConnection database) : base(database) { }
 
-			protected override void LoadRemoteData() { }
-
-			public void Received(List<string> names)
+			protected override void LoadRemoteData()
 			{
-				Names = names;
+				Names = ServerNames;
 				FinishedUpdating();
 			}
 
@@ -32,14 +36,16 @@ namespace HelpDesk.Tests
 		}
 
 		[Fact]
-		public void DataSavedWhenAnUpdateFinishesIsReadBackByAFreshCache()
+		public void AnUpdateIsSavedAndReadBackByAFreshCacheWhichKeepsItUntilItExpires()
 		{
+			Forms.Init(new Android.App.Activity(), null);
+			DependencyService.Register<IAppUtils, AppUtils_Android>();
 			var database = new ExtendedSQLiteConnection(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db3"));
 			var before = DateTime.Now.AddSeconds(-1);
-			new NameCache(database).Received(new List<string> { "Building A", "Building B" });
+			new NameCache(database) { ServerNames = { "Building A", "Building B" } }.Update();
 
-			var fresh = new NameCache(database);
-			fresh.Poke(canUpdate: false);
+			var fresh = new NameCache(database) { ServerNames = { "Building C" } };
+			fresh.Poke();
 
 			Assert.True(fresh.DataLoaded);
 			Assert.Equal(new[] { "Building A", "Building B" }, fresh.Names);
