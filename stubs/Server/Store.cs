@@ -24,7 +24,7 @@ namespace HelpDesk.Server
 	}
 
 	/// <summary>
-	/// The customers read from the seed file, the tickets sent since, and the client errors logged.
+	/// The customers read from the seed file and the tickets sent since; client errors go to the console.
 	/// Each command reads its arguments from the Command element and returns the Value of the response.
 	/// </summary>
 	public class Store
@@ -35,8 +35,6 @@ namespace HelpDesk.Server
 		readonly List<Customer> customers;
 		readonly object gate = new object();
 		int lastTicketId;
-
-		public readonly List<string> ClientErrors = new List<string>();
 
 		public Store(Seed seed)
 		{
@@ -126,10 +124,7 @@ namespace HelpDesk.Server
 				case "SubmitServiceRequest":
 					return Submit(c, ToTicket(Arg<HelpDeskServiceRequest>(command, "request")));
 				case "LogClientError":
-					var error = $"{DateTime.Now:u} {c.Name}: {Arg<string>(command, "error")}";
-					Console.WriteLine("client error " + error);
-					lock (gate)
-						ClientErrors.Add(error);
+					Console.WriteLine($"{DateTime.Now:u} client error at {c.Name}: {Arg<string>(command, "error")}");
 					return true;
 				default:
 					throw new CommandException("UnknownCommand", $"Unknown command '{name}'");
