@@ -14,7 +14,7 @@ namespace HelpDesk.Tests
 	public class RpcClientTests
 	{
 		/// <summary>Points SERVICE_BASE_URL at a one-shot loopback listener that answers with reply and hands over the posted command.</summary>
-		static Task<XElement> Serve(string reply)
+		internal static Task<XElement> Serve(string reply)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
