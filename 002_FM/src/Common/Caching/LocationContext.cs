@@ -5,7 +5,7 @@ namespace FM.Common.Caching
         FM,
         HelpDesk,
         Mobile,
-        Opsearch,
         MaintenancePlanning,
+        Opsearch = HelpDesk,
     }
 }
