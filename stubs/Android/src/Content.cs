@@ -46,9 +46,11 @@ namespace Android.Content
 	public abstract class Context : Java.Lang.Object
 	{
 		public const string ActivityService = "activity";
+		public const string AlarmService = "alarm";
 		public const string ClipboardService = "clipboard";
 		public const string ConnectivityService = "connectivity";
 		public const string InputMethodService = "input_method";
+		public const string NotificationService = "notification";
 		public const string WindowService = "window";
 
 		static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
@@ -80,6 +82,8 @@ namespace Android.Content
 					switch (name)
 					{
 						case ActivityService: service = new ActivityManager(); break;
+						case AlarmService: service = new AlarmManager(); break;
+						case NotificationService: service = new NotificationManager(); break;
 						case ClipboardService: service = new ClipboardManager(); break;
 						case ConnectivityService: service = new Android.Net.ConnectivityManager(); break;
 						case InputMethodService: service = new InputMethodManager(); break;

@@ -11,6 +11,7 @@ namespace Android.OS
 		Lollipop = 21,
 		M = 23,
 		N = 24,
+		O = 26,
 		P = 28,
 	}
 

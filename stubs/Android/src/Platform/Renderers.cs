@@ -1,4 +1,4 @@
-// Stand-in for the renderer side of Xamarin.Forms.Platform.Android: the Platform that hosts the pages (modal navigation, appearing, the back key, renderer lookup), the renderer and effect base classes, the stock renderers that the Android code derives from, and the extension methods it calls. Renderers keep their element and native view and draw nothing.
+// Stand-in for the renderer side of Xamarin.Forms.Platform.Android: the Platform that hosts the pages (modal navigation, appearing, alerts and action sheets as dialogs, the back key, renderer lookup), the renderer and effect base classes, the stock renderers that the Android code derives from, and the extension methods it calls. Renderers keep their element and native view and draw nothing.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -58,14 +58,17 @@ namespace Xamarin.Forms.Platform.Android
 
 	/// <summary>
 	/// Hosts the application's pages: it is the application's modal navigation, sends
-	/// Appearing and Disappearing as pages come into view and leave it (the top page and, down
-	/// through navigation, tabbed and flyout pages, each one's current page), and answers the
-	/// back key.
+	/// Appearing and Disappearing as pages come into view (with their renderers) and leave it (the top page and, down
+	/// through navigation, tabbed and flyout pages, each one's current page), shows the pages'
+	/// alerts and action sheets as dialogs, and answers the back key.
 	/// </summary>
 	public class Platform : BindableObject, INavigation, IDisposable
 	{
-		public static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), default(IVisualElementRenderer));
+		/// <summary>An element with a renderer is platform-enabled: its page's alerts and action sheets go out.</summary>
+		public static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), default(IVisualElementRenderer),
+			propertyChanged: (bindable, oldValue, newValue) => ((VisualElement)bindable).IsPlatformEnabled = newValue != null);
 
+		readonly Context context;
 		readonly Application application;
 		readonly List<Page> modals = new List<Page>();
 		List<Page> shown = new List<Page>();
@@ -73,10 +76,41 @@ namespace Xamarin.Forms.Platform.Android
 
 		internal Platform(Context context, Application application)
 		{
+			this.context = context;
 			this.application = application;
 			application.NavigationProxy.Inner = this;
 			application.PropertyChanged += ApplicationPropertyChanged;
+			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (sender, arguments) => ShowAlert(context, arguments));
+			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (sender, arguments) => ShowActionSheet(context, arguments));
 			SetPage(application.MainPage);
+		}
+
+		/// <summary>A page's alert, as an alert dialog: accept answers true, cancel false.</summary>
+		static void ShowAlert(Context context, AlertArguments arguments)
+		{
+			var dialog = new global::Android.App.AlertDialog(context) { Title = arguments.Title, Message = arguments.Message, Cancelable = false };
+			if (arguments.Accept != null)
+				dialog.SetButton(DialogButtonType.Positive, arguments.Accept, (s, e) => arguments.SetResult(true));
+			if (arguments.Cancel != null)
+				dialog.SetButton(DialogButtonType.Negative, arguments.Cancel, (s, e) => arguments.SetResult(false));
+			dialog.Show();
+		}
+
+		/// <summary>A page's action sheet, as a dialog listing its buttons, with the destruction and cancel buttons below; each answers its own text.</summary>
+		static void ShowActionSheet(Context context, ActionSheetArguments arguments)
+		{
+			var dialog = new global::Android.App.AlertDialog(context) { Title = arguments.Title, Cancelable = false };
+			var items = (arguments.Buttons ?? Enumerable.Empty<string>()).ToArray();
+			dialog.SetItems(items, -1, (s, e) =>
+			{
+				dialog.Dismiss();
+				arguments.SetResult(items[e.Which]);
+			});
+			if (arguments.Destruction != null)
+				dialog.SetButton(DialogButtonType.Positive, arguments.Destruction, (s, e) => arguments.SetResult(arguments.Destruction));
+			if (arguments.Cancel != null)
+				dialog.SetButton(DialogButtonType.Negative, arguments.Cancel, (s, e) => arguments.SetResult(arguments.Cancel));
+			dialog.Show();
 		}
 
 		Page Top => modals.LastOrDefault() ?? page;
@@ -98,7 +132,7 @@ namespace Xamarin.Forms.Platform.Android
 
 		static Page Shown(Page container) => container is FlyoutPage flyout ? flyout.Detail : (container as IPageContainer<Page>)?.CurrentPage;
 
-		/// <summary>Pages that left the view disappear, the deepest first; pages that came into view appear.</summary>
+		/// <summary>Pages that left the view disappear, the deepest first; pages that came into view get their renderer and appear.</summary>
 		void UpdateShown()
 		{
 			var chain = new List<Page>();
@@ -109,7 +143,11 @@ namespace Xamarin.Forms.Platform.Android
 			foreach (var p in Enumerable.Reverse(shown).Where(p => !chain.Contains(p)).ToList())
 				((IPageController)p).SendDisappearing();
 			foreach (var p in chain.Where(p => !shown.Contains(p)).ToList())
+			{
+				if (GetRenderer(p) == null)
+					SetRenderer(p, CreateRendererWithContext(p, context));
 				((IPageController)p).SendAppearing();
+			}
 			foreach (var p in chain)
 				p.PropertyChanged += ShownPropertyChanged;
 			shown = chain;
@@ -184,6 +222,8 @@ namespace Xamarin.Forms.Platform.Android
 		public void Dispose()
 		{
 			application.PropertyChanged -= ApplicationPropertyChanged;
+			MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+			MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
 			foreach (var p in shown)
 				p.PropertyChanged -= ShownPropertyChanged;
 			if (application.NavigationProxy.Inner == this)
