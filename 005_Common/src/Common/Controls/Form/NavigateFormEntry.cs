@@ -60,7 +60,7 @@ namespace Common.Controls.Form
             return cell;
         }  
 
-        private static DateTime lastHandledClick = DateTime.Now;
+        private static DateTime lastHandledClick = DateTime.MinValue;
 
         public void DispatchClicked()
         {
