@@ -53,11 +53,11 @@ namespace DeviceStandIn
 
 		public AndroidDevice()
 		{
-			Toast.Shown += t => { lock (toasts) toasts.Add(t); };
+			Toast.Shown += t => { lock (toasts) toasts.Add("toast: " + t); };
 			Instrumentation.ActivityStarting += (context, intent, request) => { lock (toasts) toasts.Add($"intent: {intent.Action} {intent.Data} {intent.Type}".TrimEnd()); };
 		}
 
-		/// <summary>The device's data folder (the app's files and, as Android's personal folder, its databases) and its working folder.</summary>
+		/// <summary>The device's data folder (the app's preferences and cache, and in Documents, the personal folder, its databases and files) and its working folder.</summary>
 		public static void UseFolders(string dataFolder, string workFolder)
 		{
 			if (workFolder != null)
@@ -67,8 +67,8 @@ namespace DeviceStandIn
 			}
 			var data = Path.GetFullPath(dataFolder ?? "data");
 			Android.OS.Environment.DataDirectory = new Java.IO.File(data);
-			Directory.CreateDirectory(Path.Combine(data, "files"));
-			System.Environment.SetEnvironmentVariable("HOME", Path.Combine(data, "files"));
+			Directory.CreateDirectory(Path.Combine(data, "Documents"));
+			System.Environment.SetEnvironmentVariable("HOME", data);
 		}
 
 		/// <summary>Creates the app's launcher activity and takes it through OnCreate, OnStart and OnResume.</summary>
@@ -82,10 +82,13 @@ namespace DeviceStandIn
 			return Activity;
 		}
 
+		/// <summary>The app leaves the screen: OnPause and OnStop, and OnDestroy when it has finished.</summary>
 		public void Quit()
 		{
 			Instrumentation.CallActivityOnPause(Activity);
 			Instrumentation.CallActivityOnStop(Activity);
+			if (Activity.IsFinishing)
+				Instrumentation.CallActivityOnDestroy(Activity);
 		}
 
 		public static void SetOnline(bool online)
@@ -213,13 +216,18 @@ namespace DeviceStandIn
 				Line(0, $"alarm at {alarm.At:yyyy-MM-dd HH:mm}: {alarm.Operation.Intent.GetStringExtra("title")}");
 			foreach (var notification in NotificationManager.Posted)
 				Line(0, $"notification: {notification.Title}: {notification.Text}");
+			return text.ToString();
+		}
+
+		/// <summary>The toasts shown and the intents started since the last call.</summary>
+		public string Messages()
+		{
 			lock (toasts)
 			{
-				foreach (var toast in toasts)
-					Line(0, toast.StartsWith("intent:") ? toast : "toast: " + toast);
+				var messages = string.Concat(toasts.Select(t => t + System.Environment.NewLine));
 				toasts.Clear();
+				return messages;
 			}
-			return text.ToString();
 		}
 
 		static Page Shown(Page page) => page is FlyoutPage flyout ? flyout.Detail : (page as IPageContainer<Page>)?.CurrentPage;
@@ -501,7 +509,6 @@ namespace DeviceStandIn
 			UseFolders(data, work);
 			var device = new AndroidDevice();
 			var exit = 0;
-			Instrumentation.ActivityFinished += activity => { if (activity == device.Activity) Console.WriteLine("(the app closed)"); };
 			var commands = new Thread(() =>
 			{
 				try
@@ -509,31 +516,29 @@ namespace DeviceStandIn
 					while (!Looper.MainLooper.IsLooping)
 						Thread.Sleep(10);
 					OnMain(device.Launch);
-					Console.Write(device.Settle(TimeSpan.FromSeconds(5)));
+					Console.Write(device.Settle(TimeSpan.FromSeconds(5)) + device.Messages());
 					string line;
-					while ((line = Console.ReadLine()) != null && !line.Trim().Equals("quit", StringComparison.OrdinalIgnoreCase))
+					while ((line = Console.ReadLine()) != null)
 					{
 						Console.WriteLine("> " + line);
+						if (line.Trim().Equals("quit", StringComparison.OrdinalIgnoreCase))
+							break;
 						var answer = OnMain(() => device.Run(line));
 						if (answer != null)
 							Console.WriteLine(answer);
-						var seconds = line.Trim().StartsWith("wait", StringComparison.OrdinalIgnoreCase) && double.TryParse(line.Trim().Substring(4), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s) ? s : 2;
 						if (line.Trim().StartsWith("wait", StringComparison.OrdinalIgnoreCase))
-							Thread.Sleep(TimeSpan.FromSeconds(seconds));
-						Console.Write(device.Settle(TimeSpan.FromSeconds(5)));
+							Thread.Sleep(TimeSpan.FromSeconds(double.TryParse(line.Trim().Substring(4), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s) ? s : 2));
+						Console.Write(device.Settle(TimeSpan.FromSeconds(5)) + device.Messages());
 						if (device.Activity.IsFinishing)
 							break;
 					}
-					if (!device.Activity.IsFinishing)
-					{
-						Console.WriteLine("> quit");
-						OnMain(() => { device.Quit(); return 0; });
-						Console.Write(OnMain(device.Screen));
-					}
+					OnMain(() => { device.Quit(); return 0; });
+					Console.WriteLine("(the app stopped)");
+					Console.Write(OnMain(device.Screen) + device.Messages());
 				}
 				catch (Exception e)
 				{
-					Console.WriteLine("(the app stopped: " + (e is TargetInvocationException ? e.InnerException : e) + ")");
+					Console.WriteLine("(the app crashed: " + (e is TargetInvocationException ? e.InnerException : e) + ")");
 					exit = 1;
 				}
 				Looper.MainLooper.Quit();
@@ -545,7 +550,7 @@ namespace DeviceStandIn
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine("(the app stopped: " + e + ")");
+				Console.WriteLine("(the app crashed: " + e + ")");
 				return 1;
 			}
 			return exit;

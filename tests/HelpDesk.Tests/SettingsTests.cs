@@ -8,6 +8,7 @@ using Xunit;
 
 namespace HelpDesk.Tests
 {
+	[Collection("Xamarin.Forms")]
 	public class SettingsTests
 	{
 		class MemoryAppSettings : IAppSettings
