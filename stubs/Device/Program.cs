@@ -34,7 +34,7 @@ namespace DeviceStandIn
 	public class AndroidDevice
 	{
 		const string Help = @"commands (an element is named by its [number] or its text):
-  tap ELEMENT            tap a button, row, toolbar item, switch, tab or dialog button
+  tap ELEMENT            tap a button, row, toolbar item, switch, tab or dialog button (also: pick, answer)
   type ELEMENT = TEXT    type into a field (a picker takes an item's text, a date picker a date)
   done ELEMENT           press the keyboard's done key in a field
   back                   the back key (a dialog showing is cancelled)
@@ -46,15 +46,15 @@ namespace DeviceStandIn
   screen | help | quit";
 
 		readonly List<(string Name, Action<string> Type, Action Tap)> targets = new List<(string, Action<string>, Action)>();
-		readonly List<string> toasts = new List<string>();
+		readonly List<string> messages = new List<string>();
 		StringBuilder text;
 
 		public Activity Activity { get; private set; }
 
 		public AndroidDevice()
 		{
-			Toast.Shown += t => { lock (toasts) toasts.Add("toast: " + t); };
-			Instrumentation.ActivityStarting += (context, intent, request) => { lock (toasts) toasts.Add($"intent: {intent.Action} {intent.Data} {intent.Type}".TrimEnd()); };
+			Toast.Shown += t => { lock (messages) messages.Add("toast: " + t); };
+			Instrumentation.ActivityStarting += (context, intent, request) => { lock (messages) messages.Add($"intent: {intent.Action} {intent.Data} {intent.Type}".TrimEnd()); };
 		}
 
 		/// <summary>The device's data folder (the app's preferences and cache, and in Documents, the personal folder, its databases and files) and its working folder.</summary>
@@ -180,14 +180,12 @@ namespace DeviceStandIn
 
 		(string Name, Action<string> Type, Action Tap) Find(string name, Func<(string Name, Action<string> Type, Action Tap), bool> can)
 		{
-			var usable = targets.Where(can).ToList();
-			if (name.StartsWith("[") && name.EndsWith("]"))
-				name = name.Substring(1, name.Length - 2);
+			name = name.Trim('[', ']');
 			if (int.TryParse(name, out var number) && number >= 1 && number <= targets.Count && can(targets[number - 1]))
 				return targets[number - 1];
-			return usable.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)).Name != null
-				? usable.First(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase))
-				: usable.FirstOrDefault(t => t.Name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0);
+			var usable = targets.Where(can).ToList();
+			var exact = usable.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+			return exact.Name != null ? exact : usable.FirstOrDefault(t => t.Name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0);
 		}
 
 		/// <summary>The screen as text; each element that can be used gets a number.</summary>
@@ -222,11 +220,11 @@ namespace DeviceStandIn
 		/// <summary>The toasts shown and the intents started since the last call.</summary>
 		public string Messages()
 		{
-			lock (toasts)
+			lock (messages)
 			{
-				var messages = string.Concat(toasts.Select(t => t + System.Environment.NewLine));
-				toasts.Clear();
-				return messages;
+				var said = string.Concat(messages.Select(m => m + System.Environment.NewLine));
+				messages.Clear();
+				return said;
 			}
 		}
 
@@ -427,7 +425,7 @@ namespace DeviceStandIn
 					Line(depth, Target(edit.Hint ?? (edit.Parent as Android.Support.Design.Widget.TextInputLayout)?.Hint ?? "text", t => { if (t != null) edit.Text = t; }, null) + ": " + edit.Text);
 					return;
 				case CompoundButton compound:
-					Line(depth, Target(compound.Text ?? "switch", null, () => compound.PerformClick()) + (compound.Checked ? ": on" : ": off"));
+					Line(depth, Target(string.IsNullOrEmpty(compound.Text) ? "switch" : compound.Text, null, () => compound.PerformClick()) + (compound.Checked ? ": on" : ": off"));
 					return;
 			}
 			if (view.Clickable && !insideTarget)
