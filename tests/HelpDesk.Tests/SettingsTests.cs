@@ -8,7 +8,6 @@ using Xunit;
 
 namespace HelpDesk.Tests
 {
-	[Collection("Xamarin.Forms")]
 	public class SettingsTests
 	{
 		class MemoryAppSettings : IAppSettings
