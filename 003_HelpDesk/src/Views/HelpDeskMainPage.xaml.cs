@@ -136,7 +136,7 @@ namespace HelpDesk.Views
             base.OnAppearing();
 
             // Refresh own reportings
-            if (!App.IsReportingsValid())
+            if (App.IsReportingsValid())
             {
                 Outbox<ReportingAction>.Instance.Fire(true);
                 Outbox.Fire(true);
