@@ -40,6 +40,7 @@ namespace DeviceStandIn
   back                   the back key (a dialog showing is cancelled)
   camera FILE            the camera sees this image file from now on
   scan FILE              the QR scanner on screen sees this image file
+  library FILE           the photo picker that the app opened picks this image file
   offline | online       the network goes away or comes back
   position LAT LON       the device's position (position none: no fix)
   wait [SECONDS]         let background work run (default 2 s), then show the screen
@@ -48,13 +49,19 @@ namespace DeviceStandIn
 		readonly List<(string Name, Action<string> Type, Action Tap)> targets = new List<(string, Action<string>, Action)>();
 		readonly List<string> messages = new List<string>();
 		StringBuilder text;
+		int? picker;
 
 		public Activity Activity { get; private set; }
 
 		public AndroidDevice()
 		{
 			Toast.Shown += t => { lock (messages) messages.Add("toast: " + t); };
-			Instrumentation.ActivityStarting += (context, intent, request) => { lock (messages) messages.Add($"intent: {intent.Action} {intent.Data} {intent.Type}".TrimEnd()); };
+			Instrumentation.ActivityStarting += (context, intent, request) =>
+			{
+				lock (messages) messages.Add($"intent: {intent.Action} {intent.Data} {intent.Type}".TrimEnd());
+				if (intent.Action == Android.Content.Intent.ActionGetContent)
+					picker = request;
+			};
 		}
 
 		/// <summary>The device's data folder (the app's preferences and cache, and in Documents, the personal folder, its databases and files) and its working folder.</summary>
@@ -163,6 +170,15 @@ namespace DeviceStandIn
 					if (scanner == null)
 						return "no QR scanner on screen";
 					return scanner.ScanImage(Path.GetFullPath(rest)) ? null : "no QR code seen";
+				case "library":
+					if (picker == null)
+						return "no photo picker open";
+					if (!File.Exists(rest))
+						return "no such file: " + rest;
+					var picked = new Android.Content.Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(rest))));
+					Instrumentation.CallActivityOnResult(Activity, picker.Value, Result.Ok, picked);
+					picker = null;
+					return null;
 				case "offline":
 				case "online":
 					SetOnline(verb == "online");
@@ -382,6 +398,11 @@ namespace DeviceStandIn
 				{
 					var cell = groups[g][i];
 					int group = g, index = i;
+					if (NativeCell(cell) is AView native)
+					{
+						WalkNative(native, depth + 1, false);
+						continue;
+					}
 					Line(depth + 1, Target(CellText(cell), null, () =>
 					{
 						if (list.IsGroupingEnabled)
@@ -393,8 +414,19 @@ namespace DeviceStandIn
 			}
 			if (list.IsRefreshing)
 				Line(depth, "(busy)");
+			else if (list.IsPullToRefreshEnabled)
+				Line(depth, Target("pull to refresh", null, ((IListViewController)list).SendRefreshing));
 			if (list.FooterElement != null)
 				Walk(list.FooterElement, depth, false);
+		}
+
+		/// <summary>The platform row of a cell whose renderer comes from the app's libraries, as its list would show it.</summary>
+		static AView NativeCell(Cell cell)
+		{
+			var type = Registrar.Registered.GetHandlerTypeForObject(cell);
+			if (type == null || type.Assembly == typeof(Platform).Assembly || !typeof(CellRenderer).IsAssignableFrom(type))
+				return null;
+			return ((CellRenderer)Activator.CreateInstance(type, true)).GetCell(cell, null, new Android.Widget.ListView(Forms.Context), Forms.Context);
 		}
 
 		static string CellText(Cell cell)
@@ -428,6 +460,11 @@ namespace DeviceStandIn
 					Line(depth, Target(string.IsNullOrEmpty(compound.Text) ? "switch" : compound.Text, null, () => compound.PerformClick()) + (compound.Checked ? ": on" : ": off"));
 					return;
 			}
+			if (!view.Clickable && !insideTarget && view.GetType().GetMethod(nameof(AView.OnTouchEvent)).DeclaringType.Assembly != typeof(AView).Assembly)
+			{
+				Line(depth, Target(view.GetType().Name, null, () => Touch(view)));
+				insideTarget = true;
+			}
 			if (view.Clickable && !insideTarget)
 			{
 				Line(depth, Target(NativeTexts(view), null, () => view.PerformClick()));
@@ -438,6 +475,13 @@ namespace DeviceStandIn
 			if (view is ViewGroup group)
 				for (int i = 0; i < group.ChildCount; i++)
 					WalkNative(group.GetChildAt(i), depth, insideTarget);
+		}
+
+		/// <summary>A finger goes down on the middle of a view that handles touches itself, and up again.</summary>
+		static void Touch(AView view)
+		{
+			foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+				view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, view.Width / 2f, view.Height / 2f, 0));
 		}
 
 		static string NativeTexts(AView view)

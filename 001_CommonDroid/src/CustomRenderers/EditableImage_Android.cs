@@ -171,6 +171,36 @@ namespace Common.Droid.CustomRenderers
             return true;
         }
 
+        /// <summary>
+        /// A touch while the text editor is open places its text; otherwise a drawing mode draws a
+        /// new shape from where the touch goes down to where it goes up.
+        /// </summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            var point = new Point(e.GetX(), e.GetY());
+            switch (e.Action)
+            {
+                case MotionEventActions.Down:
+                    if (IsTextEditorVisible)
+                        textEditor.ClearFocus();
+                    else if (CurrentEditMode != EditMode.Text && CurrentEditMode != EditMode.Selection)
+                    {
+                        CurrentShapeView = MakeNewShape();
+                        AddShapeView(CurrentShapeView);
+                        CurrentShapeView.TouchStart(point);
+                    }
+                    return true;
+                case MotionEventActions.Move:
+                    CurrentShapeView?.TouchMove(point);
+                    return true;
+                case MotionEventActions.Up:
+                    CurrentShapeView?.TouchUp(point);
+                    CurrentShapeView = null;
+                    return true;
+            }
+            return base.OnTouchEvent(e);
+        }
+
         private void BringCurrentShapeViewToFront()
         {
             CurrentShapeView.BringToFront();

@@ -115,10 +115,10 @@ namespace FM.Common.Helpers
             instance.LayerFieldValueMasterID = null;
         }
 
-        /// <summary>The field's values as a tree under a root node; each node's ID is the value's MasterID.</summary>
+        /// <summary>The field's values as a tree under an open root node, so the top values show; each node's ID is the value's MasterID.</summary>
         public static TreeNode GetHierarchicalTree(LayerFieldMobile layerField)
         {
-            var root = new TreeNode { Title = layerField.Name };
+            var root = new TreeNode { Title = layerField.Name, IsExpanded = true };
             AddNodes(root, layerField.LayerFieldValues);
             return root;
         }
