@@ -20,7 +20,10 @@ namespace HelpDesk.Tests
 	[Collection("Xamarin.Forms")]
 	public class StartTests
 	{
-		static Page Start(string email, string customer, bool upgradedService, bool unsentTicket = false)
+		/// <summary>The device that launched the app last.</summary>
+		internal static AndroidDevice Device;
+
+		internal static Page Start(string email, string customer, bool upgradedService, bool unsentTicket = false)
 		{
 			AndroidDevice.UseFolders(Path.Combine(Path.GetTempPath(), "helpdesk-start-" + Guid.NewGuid()), null);
 			AndroidDevice.SetOnline(false);
@@ -35,7 +38,7 @@ namespace HelpDesk.Tests
 			if (unsentTicket)
 				outbox.AddAction(new ReportingAction(new HelpDeskServiceRequest()));
 
-			new AndroidDevice().Launch();
+			(Device = new AndroidDevice()).Launch();
 			var page = Application.Current.MainPage;
 			outbox.DeleteAction(a => true);
 			AndroidDevice.SetOnline(true);

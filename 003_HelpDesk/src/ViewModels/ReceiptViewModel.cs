@@ -119,6 +119,9 @@ namespace HelpDesk.ViewModels
 
         private void NoInternetDetected(object sender, EventArgs e)
         {
+            if (!Outbox<TicketAction>.Instance.ContainsAction(reportingAction.ObjectGuid))
+                return;
+
             UnableToSend?.Invoke(this, EventArgs.Empty);
             Status = L.T("Error");
         }

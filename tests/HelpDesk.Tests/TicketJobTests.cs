@@ -1,0 +1,280 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Common.Caching.Synchronization;
+using DeviceStandIn;
+using FM.PreventiveMaintenance.Caching;
+using FM.Service;
+using HelpDesk.Server;
+using StbImageWriteSharp;
+using Xunit;
+
+namespace HelpDesk.Tests
+{
+	/// <summary>The reporter's jobs, typed on the device into the app that MainActivity started, against the replacement server.</summary>
+	[Collection("Xamarin.Forms")]
+	public class TicketJobTests : IClassFixture<ServerFixture>
+	{
+		readonly ServerFixture server;
+		AndroidDevice device;
+
+		public TicketJobTests(ServerFixture server)
+		{
+			this.server = server;
+		}
+
+		/// <summary>Starts the app on a fresh device and signs in to acme through the login page.</summary>
+		void SignIn(string serviceUrl = null)
+		{
+			Environment.SetEnvironmentVariable("SERVICE_BASE_URL", serviceUrl ?? server.Url);
+			StartTests.Start(null, null, true);
+			Outbox<TicketAction>.Instance.DeleteAction(a => true);
+			foreach (var dialog in Dialog.Showing)
+				dialog.Dismiss();
+			device = StartTests.Device;
+			Do("type Customer = acme", "type Email = reporter@example.com", "tap Continue");
+			Until("Contact");
+		}
+
+		void Do(params string[] commands)
+		{
+			foreach (var command in commands)
+				Assert.Null(device.Run(command));
+		}
+
+		/// <summary>The screen once it shows the text and nothing busy (ten seconds at most).</summary>
+		string Until(string text)
+		{
+			for (var wait = 0; wait < 100 && (!device.Screen().Contains(text) || device.Screen().Contains("(busy)")); wait++)
+				Thread.Sleep(100);
+			var screen = device.Screen();
+			Assert.Contains(text, screen);
+			return screen;
+		}
+
+		static string Image(Action<Stream> write, string extension)
+		{
+			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+			using (var stream = File.Create(file))
+				write(stream);
+			return file;
+		}
+
+		static string Qr(string code)
+		{
+			var pixels = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 200, Height = 200 } }.Write(code);
+			return Image(s => new ImageWriter().WritePng(pixels.Pixels, pixels.Width, pixels.Height, ColorComponents.RedGreenBlueAlpha, s), ".png");
+		}
+
+		static string Photo() => Image(s => new ImageWriter().WriteJpg(new byte[64 * 48 * 3], 64, 48, ColorComponents.RedGreenBlue, s, 90), ".jpg");
+
+		TicketMobile Stored(string description) => server.Store.Tickets("acme").Select(t => t.Ticket).Single(t => t.Description == description);
+
+		[Fact]
+		public void AScannedRoomOffersTheTopicsOfItsRoomType()
+		{
+			SignIn();
+			Do("tap QR", "scan " + Qr("v2||acme||9||103||1||Toilet||Toilet"));
+			var topics = Until("Toilet out of order");
+			Assert.Contains("Cleaning", topics);
+			Assert.DoesNotContain("Indoor climate", topics);
+		}
+
+		[Fact]
+		public void ThePlaceIsPickedOnTheMapOrFromTheListNearestFirst()
+		{
+			SignIn();
+			Do("tap Ticket");
+			Until("View as list");
+			Thread.Sleep(700);
+			Do("position 55.70 12.60", "position 55.6761 12.5683");
+			Until("Report in building");
+			Do("tap View as list", "tap Lot");
+			var lots = Until("Parking lot");
+			Assert.True(lots.IndexOf("Courtyard") < lots.IndexOf("Parking lot"));
+			Assert.Contains("0.1 km", lots);
+			Do("tap Courtyard");
+			Assert.DoesNotContain("Parking", Until("Snow clearing"));
+		}
+
+		[Fact]
+		public void ARoomIsRequiredForATopicThatNeedsOneAndTheTicketIsStoredOnceWithIt()
+		{
+			SignIn();
+			Do("tap Ticket");
+			Thread.Sleep(700);
+			Do("position 55.70 12.60", "position 55.6761 12.5683");
+			Until("Report in building");
+			Do("tap Report in building", "tap Toilet out of order", "type Description = The toilet is blocked", "tap Send");
+			Assert.Contains("Missing fields / The following fields are required:", Until("Room"));
+			Do("tap OK", "tap Room");
+			Until("0.03 Toilet");
+			Do("tap 0.03 Toilet", "tap Send");
+			Until("The ticket has been sent");
+			Assert.Equal(103, Stored("The toilet is blocked").RelatedRoomMasterID);
+		}
+
+		[Fact]
+		public void PhotosFromTheCameraAndTheLibraryGoWithTheTicketAnnotated()
+		{
+			SignIn();
+			Do("tap QR", "scan " + Qr("v2||acme||23||501||1||40||Dishwasher||DW-01"), "tap Defect on equipment", "type Description = It leaks water",
+				"camera " + Photo(), "tap Take photo", "tap TakePhotoButton.png");
+			Until("Done");
+			Do("tap Done");
+			Do("tap 5", "tap Photo library", "library " + Photo(), "tap AnnotationText.png", "type text = Leak here", "tap EditableImage", "tap Save all", "tap Send");
+			Until("The ticket has been sent");
+			var photos = Stored("It leaks water").Photos;
+			Assert.Equal(2, photos.Count);
+			Assert.All(photos, p => Assert.NotEmpty(p.Data));
+		}
+
+		[Fact]
+		public void TheTicketPropertiesAreSentWithTheTicket()
+		{
+			SignIn();
+			Do("tap QR", "scan " + Qr("v2||acme||9||101||1||Office||Reception"), "tap Cleaning", "type Description = Stains on the carpet", "tap Urgency", "tap High");
+			Thread.Sleep(300); // a form row takes one tap a quarter of a second
+			Do("tap Category");
+			Until("Installations");
+			Do("tap 3", "tap Doors and windows", "type Reference = R-17", "type People affected = 3", "tap switch", "tap Send");
+			Until("The ticket has been sent");
+			var values = Stored("Stains on the carpet").LayerData.ToDictionary(d => d.LayerFieldMasterID);
+			Assert.Equal(7013, values[701].LayerFieldValueMasterID);
+			Assert.Equal(7022, values[702].LayerFieldValueMasterID);
+			Assert.Equal("R-17", values[703].Value);
+			Assert.Equal("3", values[705].Value);
+			Assert.Equal("false", values[707].Value);
+		}
+
+		[Fact]
+		public void OfflineTheTicketIsSavedForLaterAndARemindsOfItWhileTheAppSleeps()
+		{
+			SignIn();
+			Do("tap QR", "scan " + Qr("v2||acme||9||101||1||Office||Reception"), "tap Cleaning", "type Description = Bin is full", "offline", "tap Send");
+			Until("The ticket could not be sent.");
+			Do("tap Save for later");
+			Until("The ticket has been saved for later.");
+			Instrumentation.CallActivityOnPause(device.Activity);
+			Instrumentation.CallActivityOnStop(device.Activity);
+			Assert.Contains("alarm at", Until("1 unsent ticket"));
+			Instrumentation.CallActivityOnRestart(device.Activity);
+			Instrumentation.CallActivityOnStart(device.Activity);
+			Instrumentation.CallActivityOnResume(device.Activity);
+			Assert.Empty(AlarmManager.Scheduled);
+		}
+
+		[Fact]
+		public void ATicketSavedForLaterLeavesWhenTheAppStartsAgainOnline()
+		{
+			SignIn();
+			Do("offline", "tap QR", "scan " + Qr("v2||acme||9||101||1||Office||Reception"), "tap Cleaning", "type Description = Tap is dripping", "tap Send", "tap Save for later");
+			device.Quit();
+			AndroidDevice.SetOnline(true);
+			(device = new AndroidDevice()).Launch();
+			for (var wait = 0; wait < 100 && !server.Store.Tickets("acme").Any(t => t.Ticket.Description == "Tap is dripping"); wait++)
+				Thread.Sleep(100);
+			Assert.Equal(101, Stored("Tap is dripping").RelatedRoomMasterID);
+		}
+
+		[Fact]
+		public void TheOutboxPageListsTheUnsentTicketsAndSendsThemWhenPulled()
+		{
+			SignIn();
+			Do("offline", "tap QR", "scan " + Qr("v2||acme||9||101||1||Office||Reception"), "tap Cleaning", "type Description = Lamp is broken", "tap Send", "tap Save for later", "tap Home", "tap Outbox");
+			Until("Lamp is broken");
+			Do("online", "tap pull to refresh");
+			Until("No unsent tickets");
+			Assert.Equal(101, Stored("Lamp is broken").RelatedRoomMasterID);
+		}
+
+		/// <summary>Passes the app's requests on to the server; the reply to the first ticket sent is lost on the way back.</summary>
+		static string LosingProxy(string serverUrl)
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+			probe.Stop();
+			var listener = new HttpListener();
+			listener.Prefixes.Add(url);
+			listener.Start();
+			var http = new HttpClient();
+			var lost = false;
+			Task.Run(async () =>
+			{
+				while (listener.IsListening)
+				{
+					var context = await listener.GetContextAsync();
+					var body = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
+					var reply = await http.PostAsync(serverUrl.TrimEnd('/') + context.Request.RawUrl, new StringContent(body));
+					if (!lost && body.Contains("\"SubmitTicketMobile\""))
+					{
+						lost = true;
+						context.Response.Abort();
+						continue;
+					}
+					var bytes = await reply.Content.ReadAsByteArrayAsync();
+					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					context.Response.Close();
+				}
+			});
+			return url.TrimEnd('/');
+		}
+
+		[Fact]
+		public void ATicketWhoseReplyIsLostIsSentAgainAndStoredOnce()
+		{
+			SignIn(LosingProxy(server.Url));
+			Do("tap QR", "scan " + Qr("v2||acme||9||101||1||Office||Reception"), "tap Cleaning", "type Description = Door is stuck", "tap Send");
+			Until("The ticket could not be sent.");
+			Do("tap Try again");
+			Until("The ticket has been sent");
+			Assert.Equal(101, Stored("Door is stuck").RelatedRoomMasterID);
+			Assert.Equal(0, Outbox<TicketAction>.Instance.GetAllActionsCount());
+		}
+
+		[Fact]
+		public void TheInfoOfAScannedObjectShowsItsServiceLevelMasterDataAndNotices()
+		{
+			SignIn();
+			Do("tap Info", "scan " + Qr("v2||acme||9||101||1||Office||Reception"));
+			Until("Notice board");
+			Do("tap Main data");
+			Until("Open weekdays 8:00–16:00");
+			Do("back", "tap Notice board");
+			Until("New chairs arrive in week 44.");
+			Do("back", "tap Service level", "tap Fault reports", "tap https");
+			Assert.Contains("intent: android.intent.action.VIEW https://video.acme.example/fault-reports", device.Messages());
+		}
+
+		[Fact]
+		public void TheHistoryOfAScannedObjectListsItsTickets()
+		{
+			SignIn();
+			Do("tap Info", "scan " + Qr("v2||acme||9||103||1||Toilet||Toilet"));
+			Until("0.03 Toilet");
+			Do("tap History");
+			var history = Until("Last 5 tickets");
+			Assert.Contains("The toilet keeps running", history);
+			Assert.DoesNotContain("Too warm in the afternoon", history);
+		}
+
+		[Fact]
+		public void TheServiceCenterIsCalledMailedAndShownOnTheMap()
+		{
+			SignIn();
+			Do("tap Contact", "tap Service center", "tap Call", "tap Send email", "tap Show on map", "back", "tap Urgent", "tap Call");
+			var started = device.Messages();
+			Assert.Contains("tel:33123456", started);
+			Assert.Contains("mailto:service@acme.example", started);
+			Assert.Contains("geo:0,0?q=Vesterbrogade", started);
+			Assert.Contains("tel:33999999", started);
+		}
+	}
+}
