@@ -238,6 +238,7 @@ namespace HelpDesk
         {
             base.OnResume();
             VersionCheck.Instance.Start();
+            CrossConnectivity.Current.ConnectivityChanged += ConnectivityChanged;
             UpdateOutbox();
             DependencyService.Get<ILocalNotificationService>().CancelPendingNotifications();
             GetLocation();

@@ -1,7 +1,8 @@
 /*
  * The help-desk app's settings: the reporter's contact data, the customer it signed in to and the
  * customer's configuration from the server. Like UserData, one private instance persists the
- * static properties through SettingsBase and the IAppSettings dependency service.
+ * static properties through SettingsBase and the IAppSettings dependency service. The e-mail and
+ * customer are UserData's, which the outbox and the error report read.
  */
 using System;
 using System.IO;
@@ -20,10 +21,10 @@ namespace FM.Database
 		public static bool IsHelpDesk { get; set; }
 		public static bool UpgradedService { get; set; }
 		public static string ClientBaseUrl { get; set; }
-		public static string CustomerID { get; set; }
+		public static string CustomerID { get => UserData.CustomerID; set => UserData.CustomerID = value; }
 		public static string HelpDeskID { get; set; }
 		public static int RegionMasterId { get; set; }
-		public static string UserEmail { get; set; }
+		public static string UserEmail { get => UserData.Email; set => UserData.Email = value; }
 		public static string UserName { get; set; }
 		public static string UserPhoneNo { get; set; }
 

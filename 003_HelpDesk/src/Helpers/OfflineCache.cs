@@ -45,12 +45,12 @@ namespace HelpDesk.Helpers
         {
             try
             {
-                LotCache.Instance.Update();
+                LotCache.Instance.Poke();
                 BuildingCache.Instance.RegionId = FM.Database.Settings.RegionMasterId;
-                BuildingCache.Instance.Update();
-                LayerFieldCache.Instance.Update();
-                TopicCache.Instance.Update();
-                RoomReportCache.Instance.Update();
+                BuildingCache.Instance.Poke();
+                LayerFieldCache.Instance.Poke();
+                TopicCache.Instance.Poke();
+                RoomReportCache.Instance.Poke();
             }
             finally
             {
@@ -64,23 +64,23 @@ namespace HelpDesk.Helpers
 
         public void UpdateOfflineData()
         {
-            TopicCache.Instance.CacheChanged += CacheChanged;
+            TopicCache.Instance.StatusChanged += CacheChanged;
             TopicCache.Instance.Update(loadFromCache: false);
 
-            LotCache.Instance.CacheChanged += CacheChanged;
+            LotCache.Instance.StatusChanged += CacheChanged;
             LotCache.Instance.Update(loadFromCache: false);
 
-            BuildingCache.Instance.CacheChanged += CacheChanged;
+            BuildingCache.Instance.StatusChanged += CacheChanged;
             BuildingCache.Instance.RegionId = FM.Database.Settings.RegionMasterId;
             BuildingCache.Instance.Update(loadFromCache: false);
 
-            LayerFieldCache.Instance.CacheChanged += CacheChanged;
+            LayerFieldCache.Instance.StatusChanged += CacheChanged;
             LayerFieldCache.Instance.Update(loadFromCache: false);
 
-            TopicCache.Instance.CacheChanged += CacheChanged;
+            TopicCache.Instance.StatusChanged += CacheChanged;
             TopicCache.Instance.Update(loadFromCache: false);
 
-            RoomReportCache.Instance.CacheChanged += CacheChanged;
+            RoomReportCache.Instance.StatusChanged += CacheChanged;
             RoomReportCache.Instance.Update(loadFromCache: false);
         }
 
@@ -89,11 +89,11 @@ namespace HelpDesk.Helpers
             if (TopicCache.Instance.Updating || LayerFieldCache.Instance.Updating || LotCache.Instance.Updating || BuildingCache.Instance.Updating)
                 return;
 
-            TopicCache.Instance.CacheChanged -= CacheChanged;
-            LotCache.Instance.CacheChanged -= CacheChanged;
-            BuildingCache.Instance.CacheChanged -= CacheChanged;
-            LayerFieldCache.Instance.CacheChanged -= CacheChanged;
-            RoomReportCache.Instance.CacheChanged -= CacheChanged;
+            TopicCache.Instance.StatusChanged -= CacheChanged;
+            LotCache.Instance.StatusChanged -= CacheChanged;
+            BuildingCache.Instance.StatusChanged -= CacheChanged;
+            LayerFieldCache.Instance.StatusChanged -= CacheChanged;
+            RoomReportCache.Instance.StatusChanged -= CacheChanged;
 
             HasBeenInitialized = true;
             CacheInitialized?.Invoke(this, null);

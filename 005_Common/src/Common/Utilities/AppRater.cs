@@ -24,6 +24,7 @@ namespace Common.Utilities
         private const int MinimumAppLaunchCount = 30;
         private const int MaxDismissCount = 2;
         protected AppRater(T data) { Data = data;
+            Data.Load();
         }
 
         public override void AppLaunched()
