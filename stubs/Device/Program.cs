@@ -41,6 +41,7 @@ namespace DeviceStandIn
   camera FILE            the camera sees this image file from now on
   scan FILE              the QR scanner on screen sees this image file
   offline | online       the network goes away or comes back
+  home | open            the app goes to the background (OnPause, OnStop) or comes back (OnRestart, OnStart, OnResume)
   position LAT LON       the device's position (position none: no fix)
   wait [SECONDS]         let background work run (default 2 s), then show the screen
   screen | help | quit";
@@ -160,6 +161,14 @@ namespace DeviceStandIn
 					if (scanner == null)
 						return "no QR scanner on screen";
 					return scanner.ScanImage(Path.GetFullPath(rest)) ? null : "no QR code seen";
+				case "home":
+					Quit();
+					return null;
+				case "open":
+					Instrumentation.CallActivityOnRestart(Activity);
+					Instrumentation.CallActivityOnStart(Activity);
+					Instrumentation.CallActivityOnResume(Activity);
+					return null;
 				case "offline":
 				case "online":
 					SetOnline(verb == "online");
@@ -495,10 +504,11 @@ namespace DeviceStandIn
 			}
 			if (args.Contains("--help"))
 			{
-				Console.WriteLine("Device [--data FOLDER] [--workdir FOLDER]   (data defaults to ./data; commands: type help)");
+				Console.WriteLine("Device [--data FOLDER] [--workdir FOLDER] [--offline]   (data defaults to ./data; --offline: the app starts without network; commands: type help)");
 				return 0;
 			}
 			UseFolders(data, work);
+			SetOnline(!args.Contains("--offline"));
 			var device = new AndroidDevice();
 			var exit = 0;
 			Instrumentation.ActivityFinished += activity => { if (activity == device.Activity) Console.WriteLine("(the app closed)"); };
