@@ -196,7 +196,7 @@ namespace DeviceStandIn
 				: usable.FirstOrDefault(t => t.Name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0);
 		}
 
-		/// <summary>The screen as text; each element that can be used gets a number.</summary>
+		/// <summary>The screen as text; each element that can be used gets a number. Toasts and intents stay on it until the device has printed it.</summary>
 		public string Screen()
 		{
 			targets.Clear();
@@ -226,7 +226,6 @@ namespace DeviceStandIn
 			{
 				foreach (var toast in toasts)
 					Line(0, toast.StartsWith("intent:") ? toast : "toast: " + toast);
-				toasts.Clear();
 			}
 			return text.ToString();
 		}
@@ -520,6 +519,7 @@ namespace DeviceStandIn
 						Thread.Sleep(10);
 					OnMain(device.Launch);
 					Console.Write(device.Settle(TimeSpan.FromSeconds(5)));
+					lock (device.toasts) device.toasts.Clear();
 					string line;
 					while ((line = Console.ReadLine()) != null && !line.Trim().Equals("quit", StringComparison.OrdinalIgnoreCase))
 					{
@@ -531,6 +531,7 @@ namespace DeviceStandIn
 						if (line.Trim().StartsWith("wait", StringComparison.OrdinalIgnoreCase))
 							Thread.Sleep(TimeSpan.FromSeconds(seconds));
 						Console.Write(device.Settle(TimeSpan.FromSeconds(5)));
+						lock (device.toasts) device.toasts.Clear();
 						if (device.Activity.IsFinishing)
 							break;
 					}

@@ -20,7 +20,8 @@ namespace HelpDesk.Server
 	/// <summary>
 	/// Answers by path, whatever host a URL of the app named: the account service, each customer's
 	/// MobilePM service (under /service or not), the version file and map tiles. The data comes from
-	/// seed.xml beside the program. Options: --port N (5080 when left out).
+	/// seed.xml beside the program. Options: --port N (5080 when left out), --versions FILE (the version
+	/// file; helpdeskversions.xml beside the program when left out).
 	/// </summary>
 	public static class Program
 	{
@@ -44,7 +45,8 @@ namespace HelpDesk.Server
 				Rpc(request, (name, command) => store.RunServiceCommand(customer, name, command)));
 			app.MapPost("/{customer}/Preventivemaintenance/MobilePMService.aspx", (string customer, HttpRequest request) =>
 				Rpc(request, (name, command) => store.RunServiceCommand(customer, name, command)));
-			app.MapGet("/helpdeskversions.xml", () => Results.File(Path.Combine(AppContext.BaseDirectory, "helpdeskversions.xml"), "text/xml"));
+			var versions = Path.GetFullPath(builder.Configuration.GetValue("versions", Path.Combine(AppContext.BaseDirectory, "helpdeskversions.xml")));
+			app.MapGet("/helpdeskversions.xml", () => Results.File(versions, "text/xml"));
 			app.MapGet("/{z:int}/{x:int}/{y:int}.png", () => Results.File(Tile, "image/png"));
 			return app;
 		}
