@@ -75,14 +75,14 @@ namespace HelpDesk
         private void LoginFailed(object sender, string e)
         {
             Settings.UserEmail = null;
-            Init();
+            Device.BeginInvokeOnMainThread(Init);
         }
 
         private void ServiceUpgraded(object sender, EventArgs eventArgs)
         {
             Settings.UpgradedService = true;
             Settings.SaveSettings();
-            Init();
+            Device.BeginInvokeOnMainThread(Init);
         }
 
         private void Init()
