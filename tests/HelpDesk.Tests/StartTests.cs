@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Common.Caching.Synchronization;
@@ -16,26 +17,50 @@ using Xunit;
 
 namespace HelpDesk.Tests
 {
-	/// <summary>The start as Android runs it: the device launches the launcher activity, offline, on a data folder of its own.</summary>
+	/// <summary>The start as Android runs it: the device launches the launcher activity, offline unless told, on a data folder of its own.</summary>
 	[Collection("Xamarin.Forms")]
 	public class StartTests
 	{
-		static Page Start(string email, string customer, bool upgradedService, bool unsentTicket = false)
+		static Android.App.Activity running;
+
+		/// <summary>Ends the run of the app on the device as Android ends it; its dialogs go with it.</summary>
+		static void EndRun()
 		{
+			if (running == null)
+				return;
+			Android.App.Instrumentation.CallActivityOnPause(running);
+			Android.App.Instrumentation.CallActivityOnStop(running);
+			Android.App.Instrumentation.CallActivityOnDestroy(running);
+			foreach (var dialog in Android.App.Dialog.Showing.ToList())
+				dialog.Dismiss();
+			running = null;
+		}
+
+		/// <summary>A new run of the app on the data of the last.</summary>
+		internal static Page Relaunch()
+		{
+			EndRun();
+			running = new AndroidDevice().Launch();
+			return Application.Current.MainPage;
+		}
+
+		internal static Page Start(string email, string customer, bool upgradedService, bool unsentTicket = false, bool online = false)
+		{
+			EndRun();
 			AndroidDevice.UseFolders(Path.Combine(Path.GetTempPath(), "helpdesk-start-" + Guid.NewGuid()), null);
-			AndroidDevice.SetOnline(false);
+			AndroidDevice.SetOnline(online);
 			Forms.Init(new Android.App.Activity(), null);
 			Settings.UserEmail = email;
 			Settings.CustomerID = customer;
 			Settings.UpgradedService = upgradedService;
 			Settings.SaveSettings();
-			UserData.Email = UserData.CustomerID = null;
+			UserData.Email = null;
 			var outbox = Outbox<ReportingAction>.Instance;
 			outbox.DeleteAction(a => true);
 			if (unsentTicket)
 				outbox.AddAction(new ReportingAction(new HelpDeskServiceRequest()));
 
-			new AndroidDevice().Launch();
+			running = new AndroidDevice().Launch();
 			var page = Application.Current.MainPage;
 			outbox.DeleteAction(a => true);
 			AndroidDevice.SetOnline(true);
