@@ -26,12 +26,6 @@ using Application = Xamarin.Forms.Application;
 
 namespace HelpDesk.Tests
 {
-	/// <summary>The app shares its state through statics, so the tests that start it run one at a time and apart from all others.</summary>
-	[CollectionDefinition("Xamarin.Forms", DisableParallelization = true)]
-	public class XamarinFormsCollection
-	{
-	}
-
 	/// <summary>Sign-in, account and background jobs, from the start on the device against the replacement server.</summary>
 	[Collection("Xamarin.Forms")]
 	public class AccountAndBackgroundTests : IClassFixture<ServerFixture>
