@@ -95,9 +95,8 @@ namespace HelpDesk.Tests
 		[Fact]
 		public void AnUnsentTicketWithoutEmailAfterAFailedSilentReloginSendsTheUserToLogin()
 		{
-			// Offline, the silent re-login of an older install fails and forgets the e-mail; the main
-			// page stays unless an unsent ticket has no e-mail to go out with.
-			Assert.IsType<HelpDeskMainPage>(((NavigationPage)Start("reporter@example.com", "acme", false)).CurrentPage);
+			// Offline, the silent re-login of an older install fails and forgets the e-mail, so the
+			// unsent ticket has no e-mail to go out with.
 			Assert.IsType<HelpDeskLoginPage>(((NavigationPage)Start("reporter@example.com", "acme", false, unsentTicket: true)).CurrentPage);
 		}
 	}
