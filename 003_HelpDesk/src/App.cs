@@ -75,14 +75,14 @@ namespace HelpDesk
         private void LoginFailed(object sender, string e)
         {
             Settings.UserEmail = null;
-            Init();
+            Device.BeginInvokeOnMainThread(Init);
         }
 
         private void ServiceUpgraded(object sender, EventArgs eventArgs)
         {
             Settings.UpgradedService = true;
             Settings.SaveSettings();
-            Init();
+            Device.BeginInvokeOnMainThread(Init);
         }
 
         private void Init()
@@ -238,6 +238,7 @@ namespace HelpDesk
         {
             base.OnResume();
             VersionCheck.Instance.Start();
+            CrossConnectivity.Current.ConnectivityChanged += ConnectivityChanged;
             UpdateOutbox();
             DependencyService.Get<ILocalNotificationService>().CancelPendingNotifications();
             GetLocation();

@@ -42,6 +42,7 @@ namespace DeviceStandIn
   scan FILE              the QR scanner on screen sees this image file
   library FILE           the photo picker that the app opened picks this image file
   offline | online       the network goes away or comes back
+  home | open            the app goes to the background (OnPause, OnStop) or comes back (OnRestart, OnStart, OnResume)
   position LAT LON       the device's position (position none: no fix)
   wait [SECONDS]         let background work run (default 2 s), then show the screen
   screen | help | quit";
@@ -178,6 +179,14 @@ namespace DeviceStandIn
 					var picked = new Android.Content.Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(rest))));
 					Instrumentation.CallActivityOnResult(Activity, picker.Value, Result.Ok, picked);
 					picker = null;
+					return null;
+				case "home":
+					Quit();
+					return null;
+				case "open":
+					Instrumentation.CallActivityOnRestart(Activity);
+					Instrumentation.CallActivityOnStart(Activity);
+					Instrumentation.CallActivityOnResume(Activity);
 					return null;
 				case "offline":
 				case "online":
@@ -545,10 +554,11 @@ namespace DeviceStandIn
 			}
 			if (args.Contains("--help"))
 			{
-				Console.WriteLine("Device [--data FOLDER] [--workdir FOLDER]   (data defaults to ./data; commands: type help)");
+				Console.WriteLine("Device [--data FOLDER] [--workdir FOLDER] [--offline]   (data defaults to ./data; --offline: the app starts without network; commands: type help)");
 				return 0;
 			}
 			UseFolders(data, work);
+			SetOnline(!args.Contains("--offline"));
 			var device = new AndroidDevice();
 			var exit = 0;
 			var commands = new Thread(() =>

@@ -11,7 +11,6 @@ using Common.Caching.Synchronization;
 using DeviceStandIn;
 using FM.PreventiveMaintenance.Caching;
 using FM.Service;
-using HelpDesk.Server;
 using StbImageWriteSharp;
 using Xunit;
 
@@ -35,8 +34,6 @@ namespace HelpDesk.Tests
 			Environment.SetEnvironmentVariable("SERVICE_BASE_URL", serviceUrl ?? server.Url);
 			StartTests.Start(null, null, true);
 			Outbox<TicketAction>.Instance.DeleteAction(a => true);
-			foreach (var dialog in Dialog.Showing)
-				dialog.Dismiss();
 			device = StartTests.Device;
 			Do("type Customer = acme", "type Email = reporter@example.com", "tap Continue");
 			Until("Contact");
@@ -58,21 +55,15 @@ namespace HelpDesk.Tests
 			return screen;
 		}
 
-		static string Image(Action<Stream> write, string extension)
+		static string Qr(string code) => AccountAndBackgroundTests.QrImage(code);
+
+		static string Photo()
 		{
-			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".jpg");
 			using (var stream = File.Create(file))
-				write(stream);
+				new ImageWriter().WriteJpg(new byte[64 * 48 * 3], 64, 48, ColorComponents.RedGreenBlue, stream, 90);
 			return file;
 		}
-
-		static string Qr(string code)
-		{
-			var pixels = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 200, Height = 200 } }.Write(code);
-			return Image(s => new ImageWriter().WritePng(pixels.Pixels, pixels.Width, pixels.Height, ColorComponents.RedGreenBlueAlpha, s), ".png");
-		}
-
-		static string Photo() => Image(s => new ImageWriter().WriteJpg(new byte[64 * 48 * 3], 64, 48, ColorComponents.RedGreenBlue, s, 90), ".jpg");
 
 		TicketMobile Stored(string description) => server.Store.Tickets("acme").Select(t => t.Ticket).Single(t => t.Description == description);
 
@@ -161,12 +152,9 @@ namespace HelpDesk.Tests
 			Until("The ticket could not be sent.");
 			Do("tap Save for later");
 			Until("The ticket has been saved for later.");
-			Instrumentation.CallActivityOnPause(device.Activity);
-			Instrumentation.CallActivityOnStop(device.Activity);
+			Do("home");
 			Assert.Contains("alarm at", Until("1 unsent ticket"));
-			Instrumentation.CallActivityOnRestart(device.Activity);
-			Instrumentation.CallActivityOnStart(device.Activity);
-			Instrumentation.CallActivityOnResume(device.Activity);
+			Do("open");
 			Assert.Empty(AlarmManager.Scheduled);
 		}
 
@@ -175,9 +163,8 @@ namespace HelpDesk.Tests
 		{
 			SignIn();
 			Do("offline", "tap QR", "scan " + Qr("v2||acme||9||101||1||Office||Reception"), "tap Cleaning", "type Description = Tap is dripping", "tap Send", "tap Save for later");
-			device.Quit();
 			AndroidDevice.SetOnline(true);
-			(device = new AndroidDevice()).Launch();
+			StartTests.Relaunch();
 			for (var wait = 0; wait < 100 && !server.Store.Tickets("acme").Any(t => t.Ticket.Description == "Tap is dripping"); wait++)
 				Thread.Sleep(100);
 			Assert.Equal(101, Stored("Tap is dripping").RelatedRoomMasterID);
