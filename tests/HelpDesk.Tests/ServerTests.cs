@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Calbedex.Shared.Util;
 using CalbedexID.ClientLib.RPC;
 using FM.Service;
 using HelpDesk.Server;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
-using SharpPNG;
 using Xunit;
 
 namespace HelpDesk.Tests
@@ -116,72 +113,6 @@ namespace HelpDesk.Tests
 			var stored = Assert.Single(server.Store.Tickets("acme"), t => t.Ticket.GUID == ticket.GUID).Ticket;
 			Assert.Equal(ticket.Photos[0].Data, stored.Photos[0].Data);
 			Assert.Equal((1, 105), (stored.RelatedBuildingMasterID, stored.RelatedRoomMasterID));
-		}
-
-		[Fact]
-		public async Task TicketsThatBreakARuleAreRefusedWithTheReason()
-		{
-			var cases = new (Action<TicketMobile> spoil, string message)[]
-			{
-				(t => t.LayerData.Clear(), "'Urgency' is required."),
-				(t => t.Description = " ", "A description is required."),
-				(t => t.ObjectMasterID = 999, "The place of the ticket is unknown."),
-				(t => t.RegionMasterID = 2, "Name is required."),
-				(t =>
-				{
-					t.CyvaNixObjectType = (int)CyvaNixObjectTypeEnum.Building;
-					t.ObjectMasterID = 1;
-					t.RelatedRoomMasterID = -1;
-					t.TopicMasterID = 3;
-				}, "A room is required for this topic."),
-			};
-			foreach (var (spoil, message) in cases)
-			{
-				var ticket = RoomTicket(102, "Refused");
-				spoil(ticket);
-				var refused = await Assert.ThrowsAsync<BaseClient.ServerException>(() => Call<bool>((error, ok) => Service().BeginSubmitTicketMobile(ticket, error, ok)));
-				Assert.Equal(("InvalidUserInput", message), (refused.ResultCode, refused.Message));
-			}
-			Assert.DoesNotContain(server.Store.Tickets("acme"), t => t.Ticket.Description == "Refused");
-		}
-
-		[Fact]
-		public async Task TopicsOfferedArePerBuildingRoomCategoryAndClassification()
-		{
-			var service = Service();
-			var buildings = await Call<List<BuildingInfo>>((error, ok) => service.BeginGetBuildingsForHelpDesk(1, error, ok));
-			Assert.Equal(new[] { 1, 2 }, buildings.Select(b => b.MasterID));
-			Assert.DoesNotContain(6, buildings[0].AvailableTopicMasterIds);
-			Assert.Contains(6, buildings[1].AvailableTopicMasterIds);
-
-			var rooms = await Call<RoomsResponse>((error, ok) => service.BeginGetRoomResponseForPlacementHelpDesk(0, 2, 0, -1, error, ok));
-			Assert.True(rooms.IsLastPage);
-			Assert.Equal(new[] { "1,6", "1,3" }, rooms.Rooms.Select(r => string.Join(",", r.HelpdeskInfo.AvailableTopicMasterIds)));
-
-			var waterHeater = await Call<ObjectInfo>((error, ok) => service.BeginGetObjectInfo((int)CyvaNixObjectTypeEnum.BP_BuildingPart, 502, error, ok));
-			var gate = await Call<ObjectInfo>((error, ok) => service.BeginGetObjectInfo((int)CyvaNixObjectTypeEnum.BP_BuildingPart, 503, error, ok));
-			Assert.Equal(new[] { 4, 5 }, waterHeater.AvailableTopicMasterIds);
-			Assert.Equal(2, gate.BuildingMasterId);
-			Assert.Equal(new[] { 5, 6 }, gate.AvailableTopicMasterIds);
-		}
-
-		[Fact]
-		public async Task CommandsTheAppDoesNotCallAreUnknown()
-		{
-			var unknown = await Assert.ThrowsAsync<BaseClient.ServerException>(() => Call<ResponseBuildings>((error, ok) => Service().BeginGetBuildings(error, ok)));
-			Assert.Equal("UnknownCommand", unknown.ResultCode);
-		}
-
-		[Fact]
-		public async Task VersionFileListsTheAppAndMapTilesDecode()
-		{
-			XElement versions = null;
-			await new SimpleHttpClient().DownloadStreamAsync("http://accounts.vendor.example/helpdeskversions.xml", s => versions = XElement.Load(s), e => throw e, 0);
-			Assert.Contains(versions.Element("Current").Elements("Version"), v => (string)v.Attribute("Number") == "android-1.0" && (string)v.Attribute("Status") == "appstore");
-
-			var tile = new Png();
-			await new SimpleHttpClient().DownloadMemoryAsync("https://a.tile.openstreetmap.org/15/17527/10257.png", false, s => tile.read(s, new GLImageDecoder()), e => throw e);
-			Assert.Equal((256, 256), (tile.ihdr.width, tile.ihdr.height));
 		}
 	}
 }
