@@ -79,11 +79,7 @@ namespace Android.Support.V7.Widget
 		/// <summary>A tap on the navigation (back) button.</summary>
 		public void PerformNavigationClick() => navigationListener?.OnClick(this);
 
-		protected override void OnLayout(bool changed, int l, int t, int r, int b)
-		{
-			for (int i = 0; i < ChildCount; i++)
-				GetChildAt(i).Layout(0, 0, r - l, b - t);
-		}
+		protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildrenOverAll(l, t, r, b);
 	}
 
 	public class CardView : FrameLayout

@@ -465,6 +465,13 @@ namespace Android.Views
 		internal virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new MarginLayoutParams(attrs);
 
 		protected abstract override void OnLayout(bool changed, int l, int t, int r, int b);
+
+		/// <summary>Lays every child over the whole of this view.</summary>
+		protected void LayoutChildrenOverAll(int l, int t, int r, int b)
+		{
+			for (int i = 0; i < ChildCount; i++)
+				GetChildAt(i).Layout(0, 0, r - l, b - t);
+		}
 		public virtual void OnViewAdded(View child) { }
 		public virtual void OnViewRemoved(View child) { }
 		public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
@@ -699,11 +706,7 @@ namespace Android.Views
 		class DecorViewLayout : ViewGroup, IBinder
 		{
 			public DecorViewLayout(Context context) : base(context) { }
-			protected override void OnLayout(bool changed, int l, int t, int r, int b)
-			{
-				for (int i = 0; i < ChildCount; i++)
-					GetChildAt(i).Layout(0, 0, r - l, b - t);
-			}
+			protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildrenOverAll(l, t, r, b);
 		}
 	}
 

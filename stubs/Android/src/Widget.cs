@@ -79,11 +79,7 @@ namespace Android.Widget
 		public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
 		public RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-		protected override void OnLayout(bool changed, int l, int t, int r, int b)
-		{
-			for (int i = 0; i < ChildCount; i++)
-				GetChildAt(i).Layout(0, 0, r - l, b - t);
-		}
+		protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildrenOverAll(l, t, r, b);
 
 		public new class LayoutParams : MarginLayoutParams
 		{
@@ -99,11 +95,7 @@ namespace Android.Widget
 		public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
 		public FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-		protected override void OnLayout(bool changed, int l, int t, int r, int b)
-		{
-			for (int i = 0; i < ChildCount; i++)
-				GetChildAt(i).Layout(0, 0, r - l, b - t);
-		}
+		protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildrenOverAll(l, t, r, b);
 
 		public new class LayoutParams : MarginLayoutParams
 		{

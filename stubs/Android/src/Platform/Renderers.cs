@@ -305,11 +305,7 @@ namespace Xamarin.Forms.Platform.Android
 			Layout((int)(bounds.X * density), (int)(bounds.Y * density), (int)(bounds.Right * density), (int)(bounds.Bottom * density));
 		}
 
-		protected override void OnLayout(bool changed, int l, int t, int r, int b)
-		{
-			for (int i = 0; i < ChildCount; i++)
-				GetChildAt(i).Layout(0, 0, r - l, b - t);
-		}
+		protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildrenOverAll(l, t, r, b);
 
 		protected override void Dispose(bool disposing)
 		{
