@@ -23,6 +23,8 @@ namespace HelpDesk.Helpers
         private ExtendedSQLiteConnection database;
         public ObservableCollection<MapEntry> BuildingMapEntries = new ObservableCollection<MapEntry>();
         public event EventHandler CacheInitialized;
+        // 1 once every update of UpdateOfflineData has started, until CacheInitialized is raised for them.
+        int updatesStarted;
 
         private OfflineCache()
         {
@@ -64,6 +66,7 @@ namespace HelpDesk.Helpers
 
         public void UpdateOfflineData()
         {
+            updatesStarted = 0;
             TopicCache.Instance.StatusChanged += CacheChanged;
             TopicCache.Instance.Update(loadFromCache: false);
 
@@ -82,11 +85,16 @@ namespace HelpDesk.Helpers
 
             RoomReportCache.Instance.StatusChanged += CacheChanged;
             RoomReportCache.Instance.Update(loadFromCache: false);
+
+            updatesStarted = 1;
+            CacheChanged(this, EventArgs.Empty);
         }
 
         private void CacheChanged(object sender, EventArgs e)
         {
             if (TopicCache.Instance.Updating || LayerFieldCache.Instance.Updating || LotCache.Instance.Updating || BuildingCache.Instance.Updating)
+                return;
+            if (System.Threading.Interlocked.Exchange(ref updatesStarted, 0) == 0)
                 return;
 
             TopicCache.Instance.StatusChanged -= CacheChanged;
