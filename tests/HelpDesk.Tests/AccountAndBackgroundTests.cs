@@ -73,11 +73,7 @@ namespace HelpDesk.Tests
 			return screen;
 		}
 
-		void Run(params string[] commands)
-		{
-			foreach (var command in commands)
-				Assert.Null(device.Run(command));
-		}
+		void Run(params string[] commands) => StartTests.Run(device, commands);
 
 		void Refused(string customer, string email, string message)
 		{

@@ -70,6 +70,21 @@ namespace HelpDesk.Tests
 			return page;
 		}
 
+		/// <summary>Runs the commands on the device one after the other; a command whose target is not on screen yet is tried again for ten seconds at most.</summary>
+		internal static void Run(AndroidDevice device, params string[] commands)
+		{
+			foreach (var command in commands)
+			{
+				var refusal = device.Run(command);
+				for (var wait = 0; wait < 100 && refusal != null && refusal.StartsWith("no"); wait++)
+				{
+					System.Threading.Thread.Sleep(100);
+					refusal = device.Run(command);
+				}
+				Assert.True(refusal == null, refusal + " on the screen:\n" + device.Screen());
+			}
+		}
+
 		/// <summary>As on Android, the app's assemblies are loaded before Xamarin.Forms starts and registers their exports, whichever test starts it.</summary>
 		[ModuleInitializer]
 		internal static void LoadApp() => Load(Assembly.Load("HelpDesk.Droid"), new HashSet<string>());

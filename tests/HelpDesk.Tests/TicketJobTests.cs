@@ -39,11 +39,7 @@ namespace HelpDesk.Tests
 			Until("Contact");
 		}
 
-		void Do(params string[] commands)
-		{
-			foreach (var command in commands)
-				Assert.Null(device.Run(command));
-		}
+		void Do(params string[] commands) => StartTests.Run(device, commands);
 
 		/// <summary>The screen once it shows the text and nothing busy (ten seconds at most).</summary>
 		string Until(string text)
@@ -53,6 +49,17 @@ namespace HelpDesk.Tests
 			var screen = device.Screen();
 			Assert.Contains(text, screen);
 			return screen;
+		}
+
+		/// <summary>Moves the device to the head office until the map, once it follows the position, selects it.</summary>
+		void MoveToTheHeadOffice()
+		{
+			for (var wait = 0; wait < 50 && !device.Screen().Contains("Report in building"); wait++)
+			{
+				Do("position 55.70 12.60", "position 55.6761 12.5683");
+				Thread.Sleep(200);
+			}
+			Until("Report in building");
 		}
 
 		static string Qr(string code) => AccountAndBackgroundTests.QrImage(code);
@@ -83,9 +90,7 @@ namespace HelpDesk.Tests
 			SignIn();
 			Do("tap Ticket");
 			Until("View as list");
-			Thread.Sleep(700);
-			Do("position 55.70 12.60", "position 55.6761 12.5683");
-			Until("Report in building");
+			MoveToTheHeadOffice();
 			Do("tap View as list", "tap Lot");
 			var lots = Until("Parking lot");
 			Assert.True(lots.IndexOf("Courtyard") < lots.IndexOf("Parking lot"));
@@ -99,9 +104,7 @@ namespace HelpDesk.Tests
 		{
 			SignIn();
 			Do("tap Ticket");
-			Thread.Sleep(700);
-			Do("position 55.70 12.60", "position 55.6761 12.5683");
-			Until("Report in building");
+			MoveToTheHeadOffice();
 			Do("tap Report in building", "tap Toilet out of order", "type Description = The toilet is blocked", "tap Send");
 			Assert.Contains("Missing fields / The following fields are required:", Until("Room"));
 			Do("tap OK", "tap Room");
