@@ -49,13 +49,13 @@ namespace HelpDesk.Tests
 			return StartTests.Start("reporter@acme.example", "acme", upgradedService, online: online);
 		}
 
-		static void Until(Func<bool> condition, int seconds = 10)
+		static void Until(Func<bool> condition, int seconds = 10, Func<string> failure = null)
 		{
 			var watch = Stopwatch.StartNew();
 			bool met;
 			while (!(met = condition()) && watch.Elapsed < TimeSpan.FromSeconds(seconds))
 				Thread.Sleep(50);
-			Assert.True(met);
+			Assert.True(met, failure?.Invoke());
 		}
 
 		static Page Top => ((NavigationPage)Application.Current.MainPage).CurrentPage;
@@ -66,10 +66,10 @@ namespace HelpDesk.Tests
 			string screen = "";
 			Until(() =>
 			{
-				try { screen = device.Screen(); }
+				try { screen = StartTests.Screen(device); }
 				catch (Exception) { screen = ""; }
 				return screen.Contains(text);
-			});
+			}, failure: () => text + " is not on the screen:\n" + screen);
 			return screen;
 		}
 
@@ -86,11 +86,15 @@ namespace HelpDesk.Tests
 		static void HomeAndBack()
 		{
 			var activity = (Activity)Forms.Context;
-			Instrumentation.CallActivityOnPause(activity);
-			Instrumentation.CallActivityOnStop(activity);
-			Instrumentation.CallActivityOnRestart(activity);
-			Instrumentation.CallActivityOnStart(activity);
-			Instrumentation.CallActivityOnResume(activity);
+			AndroidDevice.OnMain(() =>
+			{
+				Instrumentation.CallActivityOnPause(activity);
+				Instrumentation.CallActivityOnStop(activity);
+				Instrumentation.CallActivityOnRestart(activity);
+				Instrumentation.CallActivityOnStart(activity);
+				Instrumentation.CallActivityOnResume(activity);
+				return activity;
+			});
 		}
 
 		/// <summary>The database of the offline cache, which outlives a run of the app.</summary>
@@ -185,7 +189,7 @@ namespace HelpDesk.Tests
 			Shows("Info");
 			Run("tap User", "type Customer = acme/north", "type Name = Rita", "type Phone number = 12345678", "tap Continue");
 			Until(() => Top is HelpDeskMainPage && Settings.CustomerID == "acme/north");
-			Assert.DoesNotContain("Info", device.Screen());
+			Assert.DoesNotContain("Info", StartTests.Screen(device));
 		}
 
 		[Fact]
@@ -203,8 +207,9 @@ namespace HelpDesk.Tests
 		[Fact]
 		public void AnOfflineStartReadsTheCacheStoredOnline()
 		{
-			// Each run of the app starts with empty caches on the database that the last run left.
+			// The database starts empty, and each run of the app starts with empty caches on the database that the last run left.
 			var database = CacheDatabase();
+			OfflineCache.Instance.Clear();
 			Action newRun = () =>
 			{
 				BuildingCache.Instance = new BuildingCache(database);

@@ -31,19 +31,22 @@ namespace HelpDesk.Tests
 		{
 			if (running == null)
 				return;
-			Android.App.Instrumentation.CallActivityOnPause(running);
-			Android.App.Instrumentation.CallActivityOnStop(running);
-			Android.App.Instrumentation.CallActivityOnDestroy(running);
-			foreach (var dialog in Android.App.Dialog.Showing.ToList())
-				dialog.Dismiss();
-			running = null;
+			AndroidDevice.OnMain(() =>
+			{
+				Android.App.Instrumentation.CallActivityOnPause(running);
+				Android.App.Instrumentation.CallActivityOnStop(running);
+				Android.App.Instrumentation.CallActivityOnDestroy(running);
+				foreach (var dialog in Android.App.Dialog.Showing.ToList())
+					dialog.Dismiss();
+				return running = null;
+			});
 		}
 
 		/// <summary>A new run of the app on the data of the last.</summary>
 		internal static Page Relaunch()
 		{
 			EndRun();
-			running = (Device = new AndroidDevice()).Launch();
+			running = AndroidDevice.OnMain((Device = new AndroidDevice()).Launch);
 			return Application.Current.MainPage;
 		}
 
@@ -63,7 +66,7 @@ namespace HelpDesk.Tests
 			if (unsentTicket)
 				outbox.AddAction(new ReportingAction(new HelpDeskServiceRequest()));
 
-			running = (Device = new AndroidDevice()).Launch();
+			running = AndroidDevice.OnMain((Device = new AndroidDevice()).Launch);
 			var page = Application.Current.MainPage;
 			outbox.DeleteAction(a => true);
 			AndroidDevice.SetOnline(true);
@@ -75,19 +78,29 @@ namespace HelpDesk.Tests
 		{
 			foreach (var command in commands)
 			{
-				var refusal = device.Run(command);
+				var refusal = AndroidDevice.OnMain(() => device.Run(command));
 				for (var wait = 0; wait < 100 && refusal != null && refusal.StartsWith("no"); wait++)
 				{
 					System.Threading.Thread.Sleep(100);
-					refusal = device.Run(command);
+					refusal = AndroidDevice.OnMain(() => device.Run(command));
 				}
-				Assert.True(refusal == null, refusal + " on the screen:\n" + device.Screen());
+				Assert.True(refusal == null, refusal + " on the screen:\n" + Screen(device));
 			}
 		}
 
-		/// <summary>As on Android, the app's assemblies are loaded before Xamarin.Forms starts and registers their exports, whichever test starts it.</summary>
+		/// <summary>What the device shows, read on the main thread.</summary>
+		internal static string Screen(AndroidDevice device) => AndroidDevice.OnMain(device.Screen);
+
+		/// <summary>As on Android, the app's assemblies are loaded before Xamarin.Forms starts and registers their exports, whichever test starts it,
+		/// and a main thread runs what the app posts to it, one thing at a time; the tests hand the device's work to it.</summary>
 		[ModuleInitializer]
-		internal static void LoadApp() => Load(Assembly.Load("HelpDesk.Droid"), new HashSet<string>());
+		internal static void LoadApp()
+		{
+			Load(Assembly.Load("HelpDesk.Droid"), new HashSet<string>());
+			new System.Threading.Thread(Android.OS.Looper.Loop) { IsBackground = true }.Start();
+			while (!Android.OS.Looper.MainLooper.IsLooping)
+				System.Threading.Thread.Sleep(10);
+		}
 
 		static void Load(Assembly assembly, HashSet<string> seen)
 		{

@@ -44,9 +44,9 @@ namespace HelpDesk.Tests
 		/// <summary>The screen once it shows the text and nothing busy (ten seconds at most).</summary>
 		string Until(string text)
 		{
-			for (var wait = 0; wait < 100 && (!device.Screen().Contains(text) || device.Screen().Contains("(busy)")); wait++)
+			for (var wait = 0; wait < 100 && (!StartTests.Screen(device).Contains(text) || StartTests.Screen(device).Contains("(busy)")); wait++)
 				Thread.Sleep(100);
-			var screen = device.Screen();
+			var screen = StartTests.Screen(device);
 			Assert.Contains(text, screen);
 			return screen;
 		}
@@ -54,7 +54,7 @@ namespace HelpDesk.Tests
 		/// <summary>Moves the device to the head office until the map, once it follows the position, selects it.</summary>
 		void MoveToTheHeadOffice()
 		{
-			for (var wait = 0; wait < 50 && !device.Screen().Contains("Report in building"); wait++)
+			for (var wait = 0; wait < 50 && !StartTests.Screen(device).Contains("Report in building"); wait++)
 			{
 				Do("position 55.70 12.60", "position 55.6761 12.5683");
 				Thread.Sleep(200);
