@@ -93,7 +93,7 @@ namespace HelpDesk.Tests
 				Instrumentation.CallActivityOnRestart(activity);
 				Instrumentation.CallActivityOnStart(activity);
 				Instrumentation.CallActivityOnResume(activity);
-				return activity;
+				return 0;
 			});
 		}
 

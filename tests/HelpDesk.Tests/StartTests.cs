@@ -38,8 +38,9 @@ namespace HelpDesk.Tests
 				Android.App.Instrumentation.CallActivityOnDestroy(running);
 				foreach (var dialog in Android.App.Dialog.Showing.ToList())
 					dialog.Dismiss();
-				return running = null;
+				return 0;
 			});
+			running = null;
 		}
 
 		/// <summary>A new run of the app on the data of the last.</summary>
