@@ -138,6 +138,12 @@ namespace HelpDesk.Tests
 			Assert.Equal("acme", UserData.CustomerID);
 			Assert.Equal("Acme Service Center", Settings.ServiceCenterName);
 			Assert.Equal(2, BuildingCache.Instance.GetBuildingDictionary().Count);
+
+			// The next start, offline, opens the main page signed in.
+			AndroidDevice.SetOnline(false);
+			Assert.IsType<HelpDeskMainPage>(((NavigationPage)StartTests.Relaunch()).CurrentPage);
+			Assert.Equal("me@acme.example", Settings.UserEmail);
+			AndroidDevice.SetOnline(true);
 		}
 
 		[Fact]

@@ -59,6 +59,7 @@ namespace HelpDesk.Tests
 			Forms.Init(new Android.App.Activity(), null);
 			Settings.UserEmail = email;
 			Settings.CustomerID = customer;
+			Settings.UserName = Settings.UserPhoneNo = null;
 			Settings.UpgradedService = upgradedService;
 			Settings.SaveSettings();
 			UserData.Email = null;

@@ -4,13 +4,17 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
+using Common.Caching;
 using Common.Caching.Synchronization;
 using DeviceStandIn;
 using FM.PreventiveMaintenance.Caching;
+using FM.Rooms.Caching;
 using FM.Service;
+using HelpDesk.Helpers;
 using StbImageWriteSharp;
 using Xunit;
 
@@ -115,6 +119,33 @@ namespace HelpDesk.Tests
 		}
 
 		[Fact]
+		public void TheRoomsSeenOnlineArePickedOfflineAndTheTicketGoesOutWithItsRoomLater()
+		{
+			SignIn();
+			Do("tap Ticket");
+			MoveToTheHeadOffice();
+			Do("tap Report in building", "tap Toilet out of order");
+			Thread.Sleep(300); // a form row takes one tap a quarter of a second
+			Do("tap Room");
+			Until("0.01 Reception");
+
+			// The next run starts offline with an empty room cache on the database that this run left.
+			AndroidDevice.SetOnline(false);
+			var database = typeof(OfflineCache).GetField("database", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OfflineCache.Instance);
+			RoomReportCache.Instance = new RoomReportCache((ExtendedSQLiteConnection)database);
+			StartTests.Relaunch();
+			device = StartTests.Device;
+			Do("tap Ticket", "tap Head Office", "tap Toilet out of order");
+			Thread.Sleep(300);
+			Do("tap Room", "tap 0.03 Toilet", "type Description = The mirror is broken", "tap Send", "tap Save for later");
+			Until("The ticket has been saved for later.");
+			Do("online");
+			for (var wait = 0; wait < 100 && !server.Store.Tickets("acme").Any(t => t.Ticket.Description == "The mirror is broken"); wait++)
+				Thread.Sleep(100);
+			Assert.Equal(103, Stored("The mirror is broken").RelatedRoomMasterID);
+		}
+
+		[Fact]
 		public void PhotosFromTheCameraAndTheLibraryGoWithTheTicketAnnotated()
 		{
 			SignIn();
@@ -122,7 +153,7 @@ namespace HelpDesk.Tests
 				"camera " + Photo(), "tap Take photo", "tap TakePhotoButton.png");
 			Until("Done");
 			Do("tap Done");
-			Do("tap 5", "tap Photo library", "library " + Photo(), "tap AnnotationText.png", "type text = Leak here", "tap EditableImage", "tap Save all", "tap Send");
+			Do("tap 7", "tap Photo library", "library " + Photo(), "tap AnnotationText.png", "type text = Leak here", "tap EditableImage", "tap Save all", "tap Send");
 			Until("The ticket has been sent");
 			var photos = Stored("It leaks water").Photos;
 			Assert.Equal(2, photos.Count);
@@ -137,14 +168,23 @@ namespace HelpDesk.Tests
 			Thread.Sleep(300); // a form row takes one tap a quarter of a second
 			Do("tap Category");
 			Until("Installations");
-			Do("tap 3", "tap Doors and windows", "type Reference = R-17", "type People affected = 3", "tap switch", "tap Send");
+			Do("tap 3", "tap Doors and windows", "type Reference = R-17", "type People affected = 3", "tap switch", "tap 16", "tap Send");
 			Until("The ticket has been sent");
+			Assert.True(Stored("Stains on the carpet").IsComplaint);
 			var values = Stored("Stains on the carpet").LayerData.ToDictionary(d => d.LayerFieldMasterID);
 			Assert.Equal(7013, values[701].LayerFieldValueMasterID);
 			Assert.Equal(7022, values[702].LayerFieldValueMasterID);
 			Assert.Equal("R-17", values[703].Value);
 			Assert.Equal("3", values[705].Value);
 			Assert.Equal("false", values[707].Value);
+
+			// Without the right to complain, the form has no complaint switch.
+			Do("tap Home", "tap User", "type Customer = acme/north", "type Name = Rita", "type Phone number = 12345678", "tap Continue");
+			Until("Contact");
+			for (var wait = 0; wait < 100 && StartTests.Screen(device).Contains("QR"); wait++)
+				Thread.Sleep(100);
+			Do("tap Report", "scan " + Qr("v2||acme/north||23||503||2||42||Gate||GATE-01"), "tap Defect on equipment");
+			Assert.DoesNotContain("Complaint", Until("Description"));
 		}
 
 		[Fact]

@@ -249,6 +249,7 @@ namespace HelpDesk.ViewModels
             Settings.UserName = Name?.Trim() ?? "";
             Settings.HelpDeskID = HelpDeskId.ToLower().Trim();
             Settings.CustomerID = CustomerName.ToLower().Trim();
+            Settings.UpgradedService = true;
             Settings.SaveSettings();
 
             Settings.UpdateFromCustomerData(fetchedData);

@@ -249,6 +249,14 @@ namespace FM.Common.Views
                         IsRequired = ViewModel.Topic?.RoomRequired ?? false
                     });
                 }
+
+                if (ViewModel.IncludeComplaint)
+                {
+                    generalSection.Children.Add(new BoolFormEntry(ViewModel, nameof(EditTicketViewModel.IsComplaint), nameof(EditTicketViewModel.TopicSelected))
+                    {
+                        Label = L.T("Complaint")
+                    });
+                }
             }
 
             generalSection.Children.Add(new PhotoFormEntry(this, ViewModel, nameof(ViewModel.Photos), nameof(ViewModel.TopicSelected)));

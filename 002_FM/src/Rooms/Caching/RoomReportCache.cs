@@ -65,6 +65,7 @@ namespace FM.Rooms.Caching
         public RoomReportCache(ExtendedSQLiteConnection database) : base(database)
         {
             Database.CreateTable<RoomReportEntry>();
+            Database.CreateTable<RoomEntry>();
         }
 
         public void UpdatePlacement(int buildingMasterID, int floorMasterId)
@@ -154,10 +155,14 @@ namespace FM.Rooms.Caching
         protected override void SaveToCache()
         {
             SaveReport(MasterID, Report, Room);
+            if (CurrentRooms.Count > 0)
+                PersistRooms(CurrentRooms);
         }
 
         protected override bool LoadFromCache()
         {
+            List<RoomEntry> rooms = LoadRooms(BuildingMasterId, FloorMasterId);
+            AddRooms(rooms.Select(x => x.Data));
             RoomReportEntry entry = GetEntry();
 
             if (entry != null)
@@ -167,7 +172,7 @@ namespace FM.Rooms.Caching
                 return true;
             }
 
-            return false;
+            return rooms.Count > 0;
         }
 
         public override void Clear()
@@ -175,6 +180,7 @@ namespace FM.Rooms.Caching
             lock (Database)
             {
                 Database.DeleteAll<RoomReportEntry>();
+                Database.DeleteAll<RoomEntry>();
             }
         }
 
@@ -246,6 +252,14 @@ namespace FM.Rooms.Caching
                     }
                 };
                 Database.Insert(entry);
+            }
+        }
+
+        List<RoomEntry> LoadRooms(int buildingMasterId, int floorMasterId)
+        {
+            lock (Database)
+            {
+                return Database.Table<RoomEntry>().Where(x => x.BuildingMasterId == buildingMasterId && (floorMasterId <= 0 || x.FloorMasterId == floorMasterId)).ToList();
             }
         }
 
