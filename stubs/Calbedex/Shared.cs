@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -53,7 +54,17 @@ namespace Calbedex.Shared.Util
 			public DownloadFailureAllowRetryException(string message) : base(message) { }
 		}
 
-		internal static readonly HttpClient Http = new HttpClient();
+		internal static readonly HttpClient Http = new HttpClient(new DeviceNetwork { InnerHandler = new HttpClientHandler() });
+
+		/// <summary>Whether the device has a network, as the device sets it; without one, every download and RPC call fails as for a host out of reach.</summary>
+		public static bool NetworkConnected { get; set; } = true;
+
+		class DeviceNetwork : DelegatingHandler
+		{
+			protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+				=> NetworkConnected ? base.SendAsync(request, cancellationToken)
+					: throw new HttpRequestException("Network is unreachable", new SocketException((int)SocketError.NetworkUnreachable));
+		}
 
 		CancellationTokenSource cancel = new CancellationTokenSource();
 

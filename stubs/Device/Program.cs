@@ -101,6 +101,7 @@ namespace DeviceStandIn
 
 		public static void SetOnline(bool online)
 		{
+			Calbedex.Shared.Util.SimpleHttpClient.NetworkConnected = online;
 			Android.Net.ConnectivityManager.Connected = online;
 			((DeviceConnectivity)CrossConnectivity.Current).IsConnected = online;
 		}

@@ -60,6 +60,7 @@ namespace HelpDesk.Tests
 			Settings.UserEmail = email;
 			Settings.CustomerID = customer;
 			Settings.UpgradedService = upgradedService;
+			Settings.UserName = Settings.UserPhoneNo = null;
 			Settings.SaveSettings();
 			UserData.Email = null;
 			var outbox = Outbox<ReportingAction>.Instance;

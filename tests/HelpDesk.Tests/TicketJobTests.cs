@@ -18,7 +18,7 @@ namespace HelpDesk.Tests
 {
 	/// <summary>The reporter's jobs, typed on the device into the app that MainActivity started, against the replacement server.</summary>
 	[Collection("Xamarin.Forms")]
-	public class TicketJobTests : IClassFixture<ServerFixture>
+	public class TicketJobTests : IClassFixture<ServerFixture>, IDisposable
 	{
 		readonly ServerFixture server;
 		AndroidDevice device;
@@ -40,6 +40,9 @@ namespace HelpDesk.Tests
 		}
 
 		void Do(params string[] commands) => StartTests.Run(device, commands);
+
+		/// <summary>A job that ends offline leaves the network on for what runs next.</summary>
+		public void Dispose() => AndroidDevice.SetOnline(true);
 
 		/// <summary>The screen once it shows the text and nothing busy (ten seconds at most).</summary>
 		string Until(string text)
@@ -253,6 +256,13 @@ namespace HelpDesk.Tests
 			var history = Until("Last 5 tickets");
 			Assert.Contains("The toilet keeps running", history);
 			Assert.DoesNotContain("Too warm in the afternoon", history);
+
+			// Where the desk shows no Info, History asks the server itself: offline that fails as an unreachable server does.
+			Do("back", "back", "tap User", "type Customer = acme/north", "type Name = Rita", "type Phone number = 12345678", "tap Continue",
+				"tap Report", "scan " + Qr("v2||acme/north||23||503||2||42||Gate||GATE-01"), "offline", "tap History");
+			Until("dialog: Error / Network is unreachable");
+			Do("tap OK", "online", "tap History");
+			Assert.DoesNotContain("dialog", Until("Last 5 tickets"));
 		}
 
 		[Fact]
