@@ -38,6 +38,7 @@ namespace DeviceStandIn
   type ELEMENT = TEXT    type into a field (a picker takes an item's text, a date picker a date)
   done ELEMENT           press the keyboard's done key in a field
   back                   the back key (a dialog showing is cancelled)
+                         while a dialog shows, only its elements and back act on the screen
   camera FILE            the camera sees this image file from now on
   scan FILE              the QR scanner on screen sees this image file
   library FILE           the photo picker that the app opened picks this image file
@@ -51,6 +52,7 @@ namespace DeviceStandIn
 		readonly List<string> messages = new List<string>();
 		StringBuilder text;
 		int? picker;
+		(Dialog Dialog, int FirstTarget)? dialogShown;
 
 		public Activity Activity { get; private set; }
 
@@ -124,6 +126,13 @@ namespace DeviceStandIn
 			var verb = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
 			var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
 			Screen();
+			if (dialogShown is var (shown, _) && new[] { "tap", "pick", "answer", "type", "done", "scan" }.Contains(verb))
+			{
+				var field = verb == "type" || verb == "done";
+				var alert = shown as AlertDialog;
+				if (verb == "scan" || Find(field ? rest.Split('=')[0].Trim() : rest, t => field ? t.Type != null : t.Tap != null).Name == null)
+					return $"dialog \"{(string.IsNullOrEmpty(alert?.Title) ? alert?.Message ?? shown.GetType().Name : alert.Title)}\" is showing: only its elements and back act";
+			}
 			switch (verb)
 			{
 				case "":
@@ -207,9 +216,10 @@ namespace DeviceStandIn
 		(string Name, Action<string> Type, Action Tap) Find(string name, Func<(string Name, Action<string> Type, Action Tap), bool> can)
 		{
 			name = name.Trim('[', ']');
-			if (int.TryParse(name, out var number) && number >= 1 && number <= targets.Count && can(targets[number - 1]))
+			var first = dialogShown?.FirstTarget ?? 0;
+			if (int.TryParse(name, out var number) && number > first && number <= targets.Count && can(targets[number - 1]))
 				return targets[number - 1];
-			var usable = targets.Where(can).ToList();
+			var usable = targets.Skip(first).Where(can).ToList();
 			var exact = usable.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
 			return exact.Name != null ? exact : usable.FirstOrDefault(t => t.Name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0);
 		}
@@ -218,6 +228,7 @@ namespace DeviceStandIn
 		public string Screen()
 		{
 			targets.Clear();
+			dialogShown = null;
 			text = new StringBuilder();
 			var page = CurrentPage;
 			if (page == null)
@@ -265,8 +276,10 @@ namespace DeviceStandIn
 			return $"[{targets.Count}] {name}";
 		}
 
+		/// <summary>A dialog and its elements; those of the last one shown are the only ones that can be used.</summary>
 		void ShowDialog(Dialog dialog)
 		{
+			dialogShown = (dialog, targets.Count);
 			var alert = dialog as AlertDialog;
 			Line(0, $"dialog: {alert?.Title}" + (string.IsNullOrEmpty(alert?.Message) ? "" : " / " + alert.Message));
 			var list = alert?.ListView;
