@@ -61,7 +61,6 @@ namespace HelpDesk.Tests
 			Settings.CustomerID = customer;
 			Settings.UserName = Settings.UserPhoneNo = null;
 			Settings.UpgradedService = upgradedService;
-			Settings.UserName = Settings.UserPhoneNo = null;
 			Settings.SaveSettings();
 			UserData.Email = null;
 			var outbox = Outbox<ReportingAction>.Instance;

@@ -69,6 +69,15 @@ namespace HelpDesk.Tests
 			Until("Report in building");
 		}
 
+		/// <summary>From the main page, changes the user to acme's north desk (no QR button, no Info, no right to complain) and waits until the page has taken its settings.</summary>
+		void ChangeToTheNorthDesk()
+		{
+			Do("tap User", "type Customer = acme/north", "type Name = Rita", "type Phone number = 12345678", "tap Continue");
+			Until("Contact");
+			for (var wait = 0; wait < 100 && StartTests.Screen(device).Contains("QR"); wait++)
+				Thread.Sleep(100);
+		}
+
 		static string Qr(string code) => AccountAndBackgroundTests.QrImage(code);
 
 		static string Photo()
@@ -182,10 +191,8 @@ namespace HelpDesk.Tests
 			Assert.Equal("false", values[707].Value);
 
 			// Without the right to complain, the form has no complaint switch.
-			Do("tap Home", "tap User", "type Customer = acme/north", "type Name = Rita", "type Phone number = 12345678", "tap Continue");
-			Until("Contact");
-			for (var wait = 0; wait < 100 && StartTests.Screen(device).Contains("QR"); wait++)
-				Thread.Sleep(100);
+			Do("tap Home");
+			ChangeToTheNorthDesk();
 			Do("tap Report", "scan " + Qr("v2||acme/north||23||503||2||42||Gate||GATE-01"), "tap Defect on equipment");
 			Assert.DoesNotContain("Complaint", Until("Description"));
 		}
@@ -298,8 +305,9 @@ namespace HelpDesk.Tests
 			Assert.DoesNotContain("Too warm in the afternoon", history);
 
 			// Where the desk shows no Info, History asks the server itself: offline that fails as an unreachable server does.
-			Do("back", "back", "tap User", "type Customer = acme/north", "type Name = Rita", "type Phone number = 12345678", "tap Continue",
-				"tap Report", "scan " + Qr("v2||acme/north||23||503||2||42||Gate||GATE-01"), "offline", "tap History");
+			Do("back", "back");
+			ChangeToTheNorthDesk();
+			Do("tap Report", "scan " + Qr("v2||acme/north||23||503||2||42||Gate||GATE-01"), "offline", "tap History");
 			Until("dialog: Error / Network is unreachable");
 			Do("tap OK", "online", "tap History");
 			Assert.DoesNotContain("dialog", Until("Last 5 tickets"));
