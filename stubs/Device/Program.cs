@@ -282,11 +282,11 @@ namespace DeviceStandIn
 				Line(1, string.Join("  ", buttons.Select(b => Target(b.Text, null, () => b.PerformClick()))));
 		}
 
-		/// <summary>The renderer of an element whose renderer comes from the app's libraries, created as the platform would when the element comes into view.</summary>
+		/// <summary>The renderer of an element whose renderer comes from the app's libraries, or of an OpenGL view, created as the platform would when the element comes into view.</summary>
 		static IVisualElementRenderer EnsureRenderer(VisualElement element)
 		{
 			var type = Registrar.Registered.GetHandlerTypeForObject(element);
-			if (type == null || type.Assembly == typeof(Platform).Assembly || !typeof(IVisualElementRenderer).IsAssignableFrom(type))
+			if (type == null || type.Assembly == typeof(Platform).Assembly && type != typeof(OpenGLViewRenderer) || !typeof(IVisualElementRenderer).IsAssignableFrom(type))
 				return null;
 			var renderer = Platform.GetRenderer(element);
 			if (renderer == null)

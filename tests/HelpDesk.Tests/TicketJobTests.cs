@@ -100,6 +100,28 @@ namespace HelpDesk.Tests
 		}
 
 		[Fact]
+		public void ATicketFromAMapTapInTheParkingLotCarriesTheTappedPosition()
+		{
+			SignIn();
+			Do("tap Ticket", "position 55.6756 12.5698");
+			// My location brings the map to the device; the tap (the map is "?") picks the place in its middle.
+			for (var wait = 0; wait < 20 && !StartTests.Screen(device).Contains("Lot: Parking lot"); wait++)
+			{
+				Do("tap Location.png");
+				Thread.Sleep(700);
+				Do("tap ?");
+			}
+			Do("tap Report on location");
+			Assert.Contains("Parking", Until("Snow clearing"));
+			Do("tap Parking", "type Description = A car blocks the gate", "tap Send");
+			Until("The ticket has been sent");
+			var ticket = Stored("A car blocks the gate");
+			Assert.Equal(601, ticket.LotMasterID);
+			Assert.Equal(55.6756, ticket.Latitude.Value, 4);
+			Assert.Equal(12.5698, ticket.Longitude.Value, 4);
+		}
+
+		[Fact]
 		public void ARoomIsRequiredForATopicThatNeedsOneAndTheTicketIsStoredOnceWithIt()
 		{
 			SignIn();

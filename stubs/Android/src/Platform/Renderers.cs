@@ -25,6 +25,7 @@ using AViewGroup = Android.Views.ViewGroup;
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.WebView), typeof(Xamarin.Forms.Platform.Android.WebViewRenderer))]
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.ActivityIndicator), typeof(Xamarin.Forms.Platform.Android.ActivityIndicatorRenderer))]
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Cell), typeof(Xamarin.Forms.Platform.Android.CellRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.OpenGLView), typeof(Xamarin.Forms.Platform.Android.OpenGLViewRenderer))]
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -515,6 +516,70 @@ namespace Xamarin.Forms.Platform.Android
 			base.OnElementChanged(e);
 			if (e.NewElement != null && Control == null)
 				SetNativeControl(new global::Android.Widget.ProgressBar(Context));
+		}
+	}
+
+	/// <summary>
+	/// Shows an OpenGLView in a GLSurfaceView. Display() asks for a frame, and while HasRenderLoop
+	/// is on frames follow one another (16 ms apart); each frame calls the view's OnDisplay, on
+	/// the main looper, with the view's bounds in pixels as the surface's size. What it draws goes
+	/// to the GL stand-in, which draws nothing.
+	/// </summary>
+	public class OpenGLViewRenderer : ViewRenderer<OpenGLView, global::Android.Opengl.GLSurfaceView>
+	{
+		bool framePosted;
+
+		[Obsolete]
+		public OpenGLViewRenderer() { }
+		public OpenGLViewRenderer(Context context) : base(context) { }
+
+		protected override void OnElementChanged(ElementChangedEventArgs<OpenGLView> e)
+		{
+			base.OnElementChanged(e);
+			if (e.OldElement != null)
+				((IOpenGlViewController)e.OldElement).DisplayRequested -= DisplayRequested;
+			if (e.NewElement == null)
+				return;
+			if (Control == null)
+				SetNativeControl(new global::Android.Opengl.GLSurfaceView(Context));
+			((IOpenGlViewController)e.NewElement).DisplayRequested += DisplayRequested;
+			if (e.NewElement.HasRenderLoop)
+				RequestRender();
+		}
+
+		protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			base.OnElementPropertyChanged(sender, e);
+			if (e.PropertyName == OpenGLView.HasRenderLoopProperty.PropertyName && Element.HasRenderLoop)
+				RequestRender();
+		}
+
+		void DisplayRequested(object sender, EventArgs e) => RequestRender();
+
+		void RequestRender()
+		{
+			if (framePosted)
+				return;
+			framePosted = true;
+			new global::Android.OS.Handler(global::Android.OS.Looper.MainLooper).PostDelayed(Frame, 16);
+		}
+
+		void Frame()
+		{
+			framePosted = false;
+			var element = Element;
+			if (element == null)
+				return;
+			element.OnDisplay?.Invoke(new Rectangle(0, 0, Context.ToPixels(element.Width), Context.ToPixels(element.Height)));
+			if (Element == element && element.HasRenderLoop)
+				RequestRender();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && Element != null)
+				((IOpenGlViewController)Element).DisplayRequested -= DisplayRequested;
+			base.Dispose(disposing);
 		}
 	}
 
