@@ -43,6 +43,7 @@ using Xamarin.Forms;
 [assembly: ExportRenderer(typeof(SegmentedControl), typeof(SegmentedControlRenderer))]
 [assembly: ExportRenderer(typeof(PopupFrame), typeof(PopupFrameRenderer))]
 [assembly: ExportRenderer(typeof(PdfWebView), typeof(PdfWebViewRenderer))]
+[assembly: ExportRenderer(typeof(PullToRefreshLayout), typeof(PullToRefreshLayoutRenderer))]
 
 [assembly: ResolutionGroupName("Calbedex")]
 [assembly: ExportEffect(typeof(TextShadowEffect), "TextShadowEffect")]

@@ -389,6 +389,13 @@ namespace DeviceStandIn
 			}
 			foreach (var child in ((IElementController)element).LogicalChildren)
 				Walk(child, depth, insideTarget);
+			if ((renderer?.View as ViewGroup)?.GetChildAt(0) is Android.Support.V4.Widget.SwipeRefreshLayout swipe)
+			{
+				if (swipe.Refreshing)
+					Line(depth, "(busy)");
+				else if (swipe.Enabled)
+					Line(depth, Target("pull to refresh", null, swipe.Pull));
+			}
 		}
 
 		static string Masked(Entry entry) => entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text;

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using Common.Controls.Form;
 using Common.Controls.Form.Entries;
 using Common.ViewModels;
+using Common.Views;
+using DeviceStandIn;
+using Xamarin.Forms;
 using Xunit;
 
 namespace HelpDesk.Tests
@@ -16,6 +19,18 @@ namespace HelpDesk.Tests
 
 			bool topicSelected;
 			public bool TopicSelected { get => topicSelected; set { topicSelected = value; OnPropertyChanged(); } }
+		}
+
+		/// <summary>A table page that can be pulled to refresh.</summary>
+		class PulledPage : TablePage
+		{
+			public PulledPage(ViewModelBase model)
+			{
+				BindingContext = model;
+				EnablePullToRefresh = true;
+			}
+
+			protected override List<FormSection> GetListItems() => new List<FormSection>();
 		}
 
 		public FormViewTests()
@@ -48,6 +63,21 @@ namespace HelpDesk.Tests
 			Assert.Equal(new[] { general, newProperties }, form.Items);
 			Assert.Same(description, general.Children[0]);
 			Assert.Empty(properties.Children);
+		}
+
+		[Fact]
+		public void PullingATablePageRunsItsRefreshCommandAndShowsItBusyUntilTheRefreshEnds()
+		{
+			StartTests.Start("reporter@example.com", "acme", true);
+			var model = new ViewModelBase();
+			var pulls = 0;
+			model.PullToRefreshCommand = new Command(() => { pulls++; model.IsPullingToRefresh = true; });
+			AndroidDevice.OnMain(() => Application.Current.MainPage.Navigation.PushModalAsync(new PulledPage(model)));
+			StartTests.Run(StartTests.Device, "tap pull to refresh");
+			Assert.Equal(1, pulls);
+			Assert.Contains("(busy)", StartTests.Screen(StartTests.Device));
+			AndroidDevice.OnMain(() => model.IsPullingToRefresh = false);
+			Assert.Contains("pull to refresh", StartTests.Screen(StartTests.Device));
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Android support libraries (V4 content, V7 app and widgets, design widgets) as the Android code calls them.
+// Stand-in for the Android support libraries (V4 content and swipe-refresh widget, V7 app and widgets, design widgets) as the Android code calls them.
 using System;
 using Android.Content;
 using Android.Content.PM;
@@ -23,6 +23,33 @@ namespace Android.Support.V4.Content
 			var path = file.AbsolutePath;
 			return Android.Net.Uri.ForFile("content://" + authority + "/root" + new Uri(path).AbsolutePath, path);
 		}
+	}
+}
+
+namespace Android.Support.V4.Widget
+{
+	/// <summary>
+	/// The pull-down-to-refresh container. Pull() is the device's finger pulling the content down:
+	/// when enabled and not refreshing, the spinner shows and Refresh is raised, as at the end of
+	/// Android's gesture.
+	/// </summary>
+	public class SwipeRefreshLayout : ViewGroup
+	{
+		public SwipeRefreshLayout(Context context) : base(context) { }
+		public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+		public bool Refreshing { get; set; }
+		public event EventHandler Refresh;
+
+		public void Pull()
+		{
+			if (!Enabled || Refreshing)
+				return;
+			Refreshing = true;
+			Refresh?.Invoke(this, EventArgs.Empty);
+		}
+
+		protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildrenOverAll(l, t, r, b);
 	}
 }
 

@@ -139,6 +139,7 @@ namespace Android.Views
 		public ViewGroup.LayoutParams LayoutParameters { get; set; }
 		public float Alpha { get; set; } = 1f;
 		public bool Clickable { get; set; }
+		public bool Enabled { get; set; } = true;
 		public bool Focusable { get; set; }
 		public bool FocusableInTouchMode { get; set; }
 		public bool IsFocused { get; private set; }
