@@ -13,7 +13,7 @@ namespace HelpDesk.Tests
 	[Collection("SERVICE_BASE_URL")]
 	public class RpcClientTests
 	{
-		/// <summary>Points SERVICE_BASE_URL at a one-shot loopback listener that answers with reply and hands over the posted command.</summary>
+		/// <summary>Points SERVICE_BASE_URL at a loopback listener that answers the first posted command with reply and hands it over.</summary>
 		internal static Task<XElement> Serve(string reply)
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -27,6 +27,12 @@ namespace HelpDesk.Tests
 			return Task.Run(async () =>
 			{
 				var context = await listener.GetContextAsync();
+				// What else the app fetches meanwhile, such as a map tile, is not the command.
+				for (; context.Request.HttpMethod != "POST"; context = await listener.GetContextAsync())
+				{
+					context.Response.StatusCode = 404;
+					context.Response.Close();
+				}
 				var command = XElement.Load(context.Request.InputStream);
 				var bytes = Encoding.UTF8.GetBytes(reply);
 				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
