@@ -98,11 +98,14 @@ namespace HelpDesk.Tests
 		}
 
 		/// <summary>The database of the offline cache, which outlives a run of the app.</summary>
+		internal static ExtendedSQLiteConnection OfflineDatabase => (ExtendedSQLiteConnection)typeof(OfflineCache).GetField("database", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OfflineCache.Instance);
+
+		/// <summary>The offline cache's database, on a fresh device.</summary>
 		static ExtendedSQLiteConnection CacheDatabase()
 		{
 			AndroidDevice.UseFolders(Path.Combine(Path.GetTempPath(), "helpdesk-cache-" + Guid.NewGuid()), null);
 			Forms.Init(new Activity(), null);
-			return (ExtendedSQLiteConnection)typeof(OfflineCache).GetField("database", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OfflineCache.Instance);
+			return OfflineDatabase;
 		}
 
 		internal static string QrImage(string text)

@@ -4,17 +4,14 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
-using Common.Caching;
 using Common.Caching.Synchronization;
 using DeviceStandIn;
 using FM.PreventiveMaintenance.Caching;
 using FM.Rooms.Caching;
 using FM.Service;
-using HelpDesk.Helpers;
 using StbImageWriteSharp;
 using Xunit;
 
@@ -88,7 +85,13 @@ namespace HelpDesk.Tests
 			return file;
 		}
 
-		TicketMobile Stored(string description) => server.Store.Tickets("acme").Select(t => t.Ticket).Single(t => t.Description == description);
+		/// <summary>The ticket the server stored with the description, once it has arrived (ten seconds at most).</summary>
+		TicketMobile Stored(string description)
+		{
+			for (var wait = 0; wait < 100 && !server.Store.Tickets("acme").Any(t => t.Ticket.Description == description); wait++)
+				Thread.Sleep(100);
+			return server.Store.Tickets("acme").Select(t => t.Ticket).Single(t => t.Description == description);
+		}
 
 		[Fact]
 		public void AScannedRoomOffersTheTopicsOfItsRoomType()
@@ -165,8 +168,7 @@ namespace HelpDesk.Tests
 
 			// The next run starts offline with an empty room cache on the database that this run left.
 			AndroidDevice.SetOnline(false);
-			var database = typeof(OfflineCache).GetField("database", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OfflineCache.Instance);
-			RoomReportCache.Instance = new RoomReportCache((ExtendedSQLiteConnection)database);
+			RoomReportCache.Instance = new RoomReportCache(AccountAndBackgroundTests.OfflineDatabase);
 			StartTests.Relaunch();
 			device = StartTests.Device;
 			Do("tap Ticket", "tap Head Office", "tap Toilet out of order");
@@ -174,8 +176,6 @@ namespace HelpDesk.Tests
 			Do("tap Room", "tap 0.03 Toilet", "type Description = The mirror is broken", "tap Send", "tap Save for later");
 			Until("The ticket has been saved for later.");
 			Do("online");
-			for (var wait = 0; wait < 100 && !server.Store.Tickets("acme").Any(t => t.Ticket.Description == "The mirror is broken"); wait++)
-				Thread.Sleep(100);
 			Assert.Equal(103, Stored("The mirror is broken").RelatedRoomMasterID);
 		}
 
@@ -240,8 +240,6 @@ namespace HelpDesk.Tests
 			Do("offline", "tap QR", "scan " + Qr("v2||acme||9||101||1||Office||Reception"), "tap Cleaning", "type Description = Tap is dripping", "tap Send", "tap Save for later");
 			AndroidDevice.SetOnline(true);
 			StartTests.Relaunch();
-			for (var wait = 0; wait < 100 && !server.Store.Tickets("acme").Any(t => t.Ticket.Description == "Tap is dripping"); wait++)
-				Thread.Sleep(100);
 			Assert.Equal(101, Stored("Tap is dripping").RelatedRoomMasterID);
 		}
 
