@@ -173,6 +173,7 @@ namespace Common.Droid.ARCore
         public void Stop()
         {
             isReady = false;
+            session?.Close();
             session?.Dispose();
             session = null;
         }
@@ -256,7 +257,10 @@ namespace Common.Droid.ARCore
                 }
                 catch
                 {
-                    return camtexture;
+                    connectedTextureId = INVALID_TEXTURE_ID;
+                    camtexture.Dispose();
+                    camtexture = null;
+                    return null;
                 }
             }
 
@@ -365,9 +369,12 @@ namespace Common.Droid.ARCore
             Plane currentFloorHorizontal = candidates.FirstOrDefault();
             if (currentFloorHorizontal == null || currentFloorHorizontal.TrackingState != TrackingState.Tracking)
             {
-                lock (arFloor.BoundaryTriangles)
+                if (arFloor != null)
                 {
-                    arFloor.BoundaryTriangles.Clear();
+                    lock (arFloor.BoundaryTriangles)
+                    {
+                        arFloor.BoundaryTriangles.Clear();
+                    }
                 }
                 return false;
             }

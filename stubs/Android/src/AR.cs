@@ -45,6 +45,7 @@ namespace Google.AR.Core
 		public void Configure(Config config) { }
 		public void Resume() { }
 		public void Pause() { }
+		public void Close() { }
 		public Frame Update() => throw new Java.Lang.IllegalStateException("no session");
 		public void SetCameraTextureName(int textureId) { }
 		public ICollection<Trackable> GetAllTrackables(Java.Lang.Class filterType) => new List<Trackable>();
