@@ -194,7 +194,12 @@ namespace Common.Droid.Controls
             var rectF = new RectF(num, num2, num + left, num2 + left);
 
             Matrix matrix = new Matrix();
-            matrix.MapRect(rectF);
+            matrix.PostRotate(GetCameraAngle());
+            matrix.PostScale(Width / 2000f, Height / 2000f);
+            matrix.PostTranslate(Width / 2f, Height / 2f);
+            Matrix inverse = new Matrix();
+            matrix.Invert(inverse);
+            inverse.MapRect(rectF);
 
             return new Rect((int)Math.Round(rectF.Left), (int)Math.Round(rectF.Top), (int)Math.Round(rectF.Right), (int)Math.Round(rectF.Bottom));
         }
@@ -355,9 +360,11 @@ namespace Common.Droid.Controls
         private Android.Hardware.Camera.Size GetOptimalPictureSize(int reqWidth, int reqHeight)
         {
             var optiamlPreviewSize = GetOptimalPreviewSize(reqWidth, reqHeight);
-            var previewSizeRatio = optiamlPreviewSize.Height / optiamlPreviewSize.Width;
+            var previewSizeRatio = (float)optiamlPreviewSize.Height / optiamlPreviewSize.Width;
 
-            var rightRatioPictures = SupportedPictureSizes.Where(x => x.Height / x.Width == previewSizeRatio).ToList();
+            // The pictures closest to the preview's ratio, the same ratio where there is one.
+            var closestRatioDiff = SupportedPictureSizes.Select(x => Math.Abs((float)x.Height / x.Width - previewSizeRatio)).DefaultIfEmpty().Min();
+            var rightRatioPictures = SupportedPictureSizes.Where(x => Math.Abs((float)x.Height / x.Width - previewSizeRatio) == closestRatioDiff).ToList();
 
             // Takes the narrowest matching picture at least QuadraticPhotoSideLength wide; if none
             // is that wide the widest match is used, and with no matches the result is null.
@@ -403,6 +410,7 @@ namespace Common.Droid.Controls
                 {
                     var bitmap = BitmapFactory.DecodeByteArray(data, 0, data.Length);
                     var resultPhoto = GetSquaredBitmap(bitmap);
+                    bitmap.Recycle();
                     var imgFile = PhotoUtils.CreatePhotoFile(resultPhoto, PhotoFile.ImageTypeFormat.Png);
                     // EXIF comes from the original JPEG bytes, so it describes the uncropped,
                     // unrotated capture rather than the PNG built above.

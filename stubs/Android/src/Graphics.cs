@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Android.Util;
 using StbImageSharp;
@@ -424,18 +425,82 @@ namespace Android.Graphics
 		}
 	}
 
-	/// <summary>Keeps the rotation that is set on it; maps rectangles unchanged.</summary>
+	/// <summary>
+	/// An affine matrix (x' = m0 x + m1 y + m2, y' = m3 x + m4 y + m5) that maps rectangles; it
+	/// also keeps the rotation set on it, which is what a bitmap drawn through it uses.
+	/// </summary>
 	public class Matrix : Java.Lang.Object
 	{
+		float[] m = { 1, 0, 0, 0, 1, 0 };
+
 		internal float Degrees { get; private set; }
 
 		public bool PreRotate(float degrees)
 		{
 			Degrees += degrees;
+			m = Multiply(m, Rotation(degrees));
 			return true;
 		}
 
-		public bool MapRect(RectF rect) => Degrees % 360 == 0;
+		public bool PostRotate(float degrees)
+		{
+			Degrees += degrees;
+			m = Multiply(Rotation(degrees), m);
+			return true;
+		}
+
+		public bool PostScale(float sx, float sy)
+		{
+			m = Multiply(new[] { sx, 0, 0, 0, sy, 0 }, m);
+			return true;
+		}
+
+		public bool PostTranslate(float dx, float dy)
+		{
+			m = Multiply(new[] { 1, 0, dx, 0, 1, dy }, m);
+			return true;
+		}
+
+		public bool Invert(Matrix inverse)
+		{
+			var det = m[0] * m[4] - m[1] * m[3];
+			if (det == 0)
+				return false;
+			inverse.m = new[]
+			{
+				m[4] / det, -m[1] / det, (m[1] * m[5] - m[4] * m[2]) / det,
+				-m[3] / det, m[0] / det, (m[3] * m[2] - m[0] * m[5]) / det,
+			};
+			inverse.Degrees = -Degrees;
+			return true;
+		}
+
+		/// <summary>Sets the rectangle to the bounds of its mapped corners; true when it maps to a rectangle.</summary>
+		public bool MapRect(RectF rect)
+		{
+			var xs = new[] { rect.Left, rect.Right, rect.Left, rect.Right };
+			var ys = new[] { rect.Top, rect.Top, rect.Bottom, rect.Bottom };
+			var mx = xs.Select((x, i) => m[0] * x + m[1] * ys[i] + m[2]).ToArray();
+			var my = xs.Select((x, i) => m[3] * x + m[4] * ys[i] + m[5]).ToArray();
+			rect.Left = mx.Min();
+			rect.Right = mx.Max();
+			rect.Top = my.Min();
+			rect.Bottom = my.Max();
+			return Math.Abs(m[1] * m[3]) < 1e-6f || Math.Abs(m[0] * m[4]) < 1e-6f;
+		}
+
+		static float[] Rotation(float degrees)
+		{
+			var c = (float)Math.Cos(degrees * Math.PI / 180);
+			var s = (float)Math.Sin(degrees * Math.PI / 180);
+			return new[] { c, -s, 0, s, c, 0 };
+		}
+
+		static float[] Multiply(float[] a, float[] b) => new[]
+		{
+			a[0] * b[0] + a[1] * b[3], a[0] * b[1] + a[1] * b[4], a[0] * b[2] + a[1] * b[5] + a[2],
+			a[3] * b[0] + a[4] * b[3], a[3] * b[1] + a[4] * b[4], a[3] * b[2] + a[4] * b[5] + a[5],
+		};
 	}
 
 	public class Point : Java.Lang.Object
