@@ -54,7 +54,7 @@ namespace Common.Droid.Controls.FormEntries
             var realWidth = MeasureSpecFactory.MakeMeasureSpec((int)context.ToPixels(width), MeasureSpecMode.Exactly);
             var realHeight = MeasureSpecFactory.MakeMeasureSpec((int)context.ToPixels(request.Request.Height), MeasureSpecMode.Exactly);
 
-            _child.ViewGroup.Measure(widthMeasureSpec, heightMeasureSpec);
+            _child.ViewGroup.Measure(realWidth, realHeight);
 
             SetMeasuredDimension(realWidth, realHeight);
         }
