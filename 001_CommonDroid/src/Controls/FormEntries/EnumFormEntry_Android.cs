@@ -59,7 +59,7 @@ namespace Common.Droid.Controls.FormEntries
             var builder = new AlertDialog.Builder(this.Context);
             var dialog = builder
                 .SetTitle(Entry.Label)
-                .SetSingleChoiceItems(Entry.Items.Select(x => x.DisplayValue).ToArray(), this.Entry.SelectedItem.Index, DialogItemSelected)
+                .SetSingleChoiceItems(Entry.Items.Select(x => x.DisplayValue).ToArray(), this.Entry.SelectedItem?.Index ?? -1, DialogItemSelected)
                 .SetNegativeButton("Cancel", (o, ee) => { })
                 .Show();
         }
