@@ -90,8 +90,8 @@ namespace Common.Droid.Controls.FormEntries
         {
             for (int i = 0; i < TableViewContainer.ChildCount; i++)
             {
-                var child = (FormSection_Android) TableViewContainer.GetChildAt(i);
-                child.UpdateMargin(FormView.HasMargin);
+                var child = TableViewContainer.GetChildAt(i) as FormSection_Android;
+                child?.UpdateMargin(FormView.HasMargin);
             }
         }
 
@@ -111,6 +111,7 @@ namespace Common.Droid.Controls.FormEntries
             if (FormView != null)
             {
                 FormView.ItemsUpdated -= FormView_ItemsUpdated;
+                FormView.PropertyChanged -= FormView_PropertyChanged;
                 this.FormView = null;
             }
         }
