@@ -102,6 +102,7 @@ namespace Common.Droid.Controls.FormEntries
             UpdateIcon();
 
             Entry.ValueChanged += Entry_ValueChanged;
+            Entry.IsRequiredChanged += Entry_IsRequiredChanged;
 
             // The row becomes clickable only when the entry has a Clicked handler; otherwise taps
             // on it do nothing.
@@ -125,11 +126,11 @@ namespace Common.Droid.Controls.FormEntries
                     UpdateDetailText();
                     UpdateAccessory();
                 });
+        }
 
-            Entry.IsRequiredChanged += (object o, bool boolean) =>
-            {
-                Device.BeginInvokeOnMainThread(() => UpdateDetailText());
-            };
+        private void Entry_IsRequiredChanged(object o, bool boolean)
+        {
+            Device.BeginInvokeOnMainThread(() => UpdateDetailText());
         }
 
         private void UpdateIcon()
@@ -241,12 +242,13 @@ namespace Common.Droid.Controls.FormEntries
         }
 
         /// <summary>
-        /// Only the ValueChanged subscription is undone here; the row's Click handler stays
+        /// Only the ValueChanged and IsRequiredChanged subscriptions are undone here; the row's Click handler stays
         /// attached.
         /// </summary>
         public void DisposeFormEntryView()
         {
             Entry.ValueChanged -= Entry_ValueChanged;
+            Entry.IsRequiredChanged -= Entry_IsRequiredChanged;
         }
     }
 }
