@@ -101,10 +101,10 @@ namespace Common.Droid.Controls.FormEntries
         void SetKeyboard()
         {
 			if (Entry.Keyboard == Xamarin.Forms.Keyboard.Email) {
-				etTextWrapper.EditText.InputType = InputTypes.TextVariationEmailAddress;
+				etTextWrapper.EditText.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
 			} else if (Entry.Keyboard == Xamarin.Forms.Keyboard.Url)
 			{
-				etTextWrapper.EditText.InputType = InputTypes.TextVariationUri;
+				etTextWrapper.EditText.InputType = InputTypes.ClassText | InputTypes.TextVariationUri;
 			}
 			else if (Entry.Keyboard == Xamarin.Forms.Keyboard.Telephone)
 			{
