@@ -74,6 +74,12 @@ namespace Common.Droid.Controls
             {
                 resizeBitmap.Compress(compressionType, PhotoFileConfiguration.JpegCompression_Android, stream);
             }
+
+            if (resizeBitmap != srcBitmap)
+            {
+                resizeBitmap.Recycle();
+                resizeBitmap.Dispose();
+            }
         }
 
         public static Size GetScaledSize(int srcWidth, int srcHeight, int maxSideLength)
@@ -102,6 +108,12 @@ namespace Common.Droid.Controls
             if (orientationInt == 0)
             {
                 orientationInt = GetOrientation(photoUri);
+            }
+            else
+            {
+                Android.Graphics.Matrix degreesMatrix = new Android.Graphics.Matrix();
+                degreesMatrix.PreRotate(orientationInt);
+                return degreesMatrix;
             }
 
             return GetMatrix(orientationInt);
