@@ -12,6 +12,10 @@ namespace Common.Droid.CustomRenderers
         protected override void OnElementChanged(ElementChangedEventArgs<ActivityIndicator> e)
         {
             base.OnElementChanged(e);
+            if (e.NewElement == null)
+            {
+                return;
+            }
             Color color = e.NewElement.Color;
             if (color == Color.Default)
             {
