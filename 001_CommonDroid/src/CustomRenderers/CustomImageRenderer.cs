@@ -58,6 +58,8 @@ namespace Common.Droid.CustomRenderers
                     PorterDuff.Mode.SrcIn);
                 Control.SetColorFilter(filter);
             }
+            else
+                Control.ClearColorFilter();
         }
 
         private void SetRotate()
@@ -84,6 +86,8 @@ namespace Common.Droid.CustomRenderers
             {
                 Control.StartAnimation(AnimationUtils.LoadAnimation(Context, Resource.Layout.image_alphapulse));
             }
+            else if (Element.GetRotate())
+                SetRotate();
             else
                 Control.ClearAnimation();
         }

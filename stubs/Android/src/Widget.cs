@@ -377,6 +377,7 @@ namespace Android.Widget
 		public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
 		public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
 		public void SetColorFilter(Color color) => ColorFilter = new PorterDuffColorFilter(color, PorterDuff.Mode.SrcAtop);
+		public void ClearColorFilter() => ColorFilter = null;
 		public void SetScaleType(ScaleType scaleType) => ImageScaleType = scaleType;
 		public void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
 
