@@ -12,14 +12,7 @@ namespace Common.Droid.CustomRenderers
         {
             base.OnElementChanged(e);
 
-            if (Element != null)
-            {
-                EditableImage_Android nativeControl = new EditableImage_Android(Context, Element);
-                SetNativeControl(nativeControl);
-                Control.SetEditMode(Element.CurrentEditingMode);
-            }
-
-            if (e.OldElement != null)
+            if (e.OldElement != null && Control != null)
             {
                 // Unsubscribe from event handler and cleanup any resources
                 e.OldElement.DeleteShape -= Control.OnDeleteShape;
@@ -29,6 +22,13 @@ namespace Common.Droid.CustomRenderers
                 e.OldElement.SaveSignatureCropped -= Control.OnSaveSignatureCropped;
                 Control.PhotosSaved -= e.OldElement.OnPhotosSaved;
                 Control.PhotoEdited -= e.OldElement.OnPhotoEdited;
+            }
+
+            if (Element != null)
+            {
+                EditableImage_Android nativeControl = new EditableImage_Android(Context, Element);
+                SetNativeControl(nativeControl);
+                Control.SetEditMode(Element.CurrentEditingMode);
             }
 
             if (e.NewElement != null)
