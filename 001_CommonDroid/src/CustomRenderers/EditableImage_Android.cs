@@ -74,6 +74,7 @@ namespace Common.Droid.CustomRenderers
                     textEditor.SetSelection(textEditor.Text.Length);
                     var imm = Context.GetSystemService(Context.InputMethodService) as InputMethodManager;
                     imm?.ShowSoftInput(textEditor, ShowFlags.Implicit);
+                    textEditor.FocusChange -= TextEditorOnFocusChange;
                     textEditor.FocusChange += TextEditorOnFocusChange;
                 }
                 else
@@ -151,7 +152,7 @@ namespace Common.Droid.CustomRenderers
         {
             var bounds = ComputeBounds();
 
-            canvas.ClipRect(bounds, Region.Op.Replace);
+            canvas.ClipRect(bounds);
 
             base.OnDraw(canvas);
         }
@@ -558,13 +559,15 @@ namespace Common.Droid.CustomRenderers
 
         private void SavePhotoWithShapesCropped(PhotoFile photo)
         {
+            Bitmap loadedBitmap = null, bitmap = null, newBitmap = null;
+            var originalPoints = new Dictionary<FreeFormShape, List<Point>>();
             try
             {
                 var dpValue = 22;
                 var dpSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, dpValue, this.Resources.DisplayMetrics);
 
-                var loadedBitmap = BitmapFactory.DecodeFile(photo.OriginalImagePath);
-                var bitmap = loadedBitmap.Copy(Bitmap.Config.Argb8888, true);
+                loadedBitmap = BitmapFactory.DecodeFile(photo.OriginalImagePath);
+                bitmap = loadedBitmap.Copy(Bitmap.Config.Argb8888, true);
 
                 var bounds = ComputeBounds();
 
@@ -577,6 +580,11 @@ namespace Common.Droid.CustomRenderers
                 // get cropped bounds
                 Point padding = new Point(CommonUtils.PixelsFromDp(10), CommonUtils.PixelsFromDp(10));
                 var points = Photo.PhotoShapes.SelectMany(shape => shape is FreeFormShape ? ((FreeFormShape)shape).Points : new List<Point>()).ToList();
+                if (points.Count == 0)
+                {
+                    SavePhotoWithShapes(photo);
+                    return;
+                }
                 var minPoint = new Point(points.Min(p => p.X), points.Min(p => p.Y));
                 var maxPoint = new Point(points.Max(p => p.X), points.Max(p => p.Y));
 
@@ -596,6 +604,7 @@ namespace Common.Droid.CustomRenderers
                 {
                     if (shape is FreeFormShape freeFormShape)
                     {
+                        originalPoints[freeFormShape] = freeFormShape.Points.ToList();
                         for (int i = 0; i < freeFormShape.Points.Count; i++)
                         {
                             var realPoint = GetAbsolutePoint(bounds, freeFormShape.Points[i]);
@@ -606,7 +615,7 @@ namespace Common.Droid.CustomRenderers
                     }
                 }
 
-                var newBitmap = Bitmap.CreateBitmap(croppedRect.Width(), croppedRect.Height(), Bitmap.Config.Argb8888);
+                newBitmap = Bitmap.CreateBitmap(croppedRect.Width(), croppedRect.Height(), Bitmap.Config.Argb8888);
                 var newCanvas = new Canvas(newBitmap);
 
                 foreach (var shape in photo.PhotoShapes)
@@ -623,15 +632,25 @@ namespace Common.Droid.CustomRenderers
                 photo.EditedImageBytes = PhotoUtils.SaveResizedImage(newBitmap, photo.EditedImagePathTemp);
                 photo.IsEdited = true;
 
-                loadedBitmap.Dispose();
-                bitmap.Dispose();
-                newBitmap.Dispose();
-
                 GC.Collect();
             }
             catch (Exception e)
             {
                 CalbedexUtil.ReportError(e);
+            }
+            finally
+            {
+                foreach (var saved in originalPoints)
+                {
+                    for (int i = 0; i < saved.Value.Count; i++)
+                    {
+                        saved.Key.Points[i] = saved.Value[i];
+                    }
+                }
+
+                loadedBitmap?.Dispose();
+                bitmap?.Dispose();
+                newBitmap?.Dispose();
             }
         }
 

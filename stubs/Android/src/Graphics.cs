@@ -310,9 +310,9 @@ namespace Android.Graphics
 			};
 		}
 
-		public bool ClipRect(Rect rect, Region.Op op)
+		public bool ClipRect(Rect rect)
 		{
-			clip = new Rect(rect);
+			clip = new Rect(Math.Max(clip.Left, rect.Left), Math.Max(clip.Top, rect.Top), Math.Min(clip.Right, rect.Right), Math.Min(clip.Bottom, rect.Bottom));
 			return !clip.IsEmpty;
 		}
 
@@ -556,11 +556,6 @@ namespace Android.Graphics
 
 	public class Region : Java.Lang.Object
 	{
-		public sealed class Op : Java.Lang.Object
-		{
-			Op() { }
-			public static Op Replace { get; } = new Op();
-		}
 	}
 
 	public class PorterDuff : Java.Lang.Object
