@@ -143,7 +143,7 @@ namespace Common.Droid.CustomRenderers
             var navbarHeight = bottomBar.ItemContainer.MeasuredHeight + TopBorderHeight;
             // The bar sits at the bottom of the view. With t=0, b=1920 and an item height of 168,
             // it spans y=1752 to 1920.
-            bottomBar.Layout(0, b - (navbarHeight - TopBorderHeight) - t, width, b);
+            bottomBar.Layout(0, height - (navbarHeight - TopBorderHeight), width, height);
 
             // Converts pixels to Forms units for the page. At density 3, a width of 1080 px
             // becomes 360.
