@@ -34,8 +34,17 @@ namespace Common.Droid.CustomRenderers
         {
             base.OnElementChanged(e);
 
+            if (e.OldElement != null)
+                e.OldElement.GetNativeViewHeight = null;
+
             if (e.NewElement != null)
             {
+                var oldNativeView = NativeView;
+                if (oldNativeView != null)
+                {
+                    oldNativeView.OnDispose();
+                    DisposeFooterHeader();
+                }
                 // The containers are created before UpdateHeader and UpdateFooter so the new
                 // renderers can become their children, and before the native view, which takes
                 // them in its constructor.
@@ -54,18 +63,27 @@ namespace Common.Droid.CustomRenderers
 
 				NativeView = new FormView_Android(Context, templatedView, HeaderView, FooterView);
 				SetNativeControl(NativeView);
+				oldNativeView?.Dispose();
 			}
 
 
         }
 
         /// <summary>
-        /// Casts both constraints to int before measuring and returns only the height; for example,
-        /// a width constraint of 320.7 is measured as 320.
+        /// Converts both dp constraints to pixel measure specs before measuring and returns only
+        /// the height in dp; an infinite constraint is measured as unspecified.
         /// </summary>
         private double GetHeight(double widthConstraint, double heightConstraint)
         {
-            return GetDesiredSize((int)widthConstraint, (int)heightConstraint).Request.Height;
+            var height = GetDesiredSize(ToMeasureSpec(widthConstraint), ToMeasureSpec(heightConstraint)).Request.Height;
+            return Context.FromPixels(height);
+        }
+
+        private int ToMeasureSpec(double constraint)
+        {
+            if (double.IsInfinity(constraint))
+                return Android.Views.View.MeasureSpec.MakeMeasureSpec(0, Android.Views.MeasureSpecMode.Unspecified);
+            return Android.Views.View.MeasureSpec.MakeMeasureSpec((int)Context.ToPixels(constraint), Android.Views.MeasureSpecMode.AtMost);
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("ReSharper", "RedundantCheckBeforeAssignment")]
@@ -107,7 +125,7 @@ namespace Common.Droid.CustomRenderers
 			NativeView.Measure(Android.Views.View.MeasureSpec.MakeMeasureSpec(width, Android.Views.MeasureSpecMode.Exactly),
                 Android.Views.View.MeasureSpec.MakeMeasureSpec(height, Android.Views.MeasureSpecMode.AtMost));
 
-			NativeView.Layout(0, 0, width, b);
+			NativeView.Layout(0, 0, width, height);
 		}
 
 		protected override void Dispose(bool disposing)
