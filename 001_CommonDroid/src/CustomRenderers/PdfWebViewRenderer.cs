@@ -1,6 +1,6 @@
 /*
  * Turns on settings for showing documents in the Android WebView behind a Forms WebView: pages
- * loaded from file URLs may read content from any origin, and pinch zoom with on-screen zoom
+ * loaded from file URLs may not read content from other origins, and pinch zoom with on-screen zoom
  * buttons is enabled.
  */
 using Android.Content;
@@ -19,7 +19,7 @@ namespace Common.Droid.CustomRenderers
 
             if (Control != null)
             {
-                Control.Settings.AllowUniversalAccessFromFileURLs = true;
+                Control.Settings.AllowUniversalAccessFromFileURLs = false;
                 Control.Settings.BuiltInZoomControls = true;
                 Control.Settings.DisplayZoomControls = true;//Precaucion ZOOM Control
             }
