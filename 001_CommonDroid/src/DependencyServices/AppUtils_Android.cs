@@ -41,6 +41,7 @@ namespace Common.Droid.DependencyServices
     {
         private string deviceid;
         private Typeface textTypeface;
+        private string textTypefaceName;
 
         public string GetAppVersion()
         {
@@ -51,7 +52,7 @@ namespace Common.Droid.DependencyServices
 
         public Dictionary<string, string> GetCookiesForUrl(string url)
         {
-            string cookies = CookieManager.Instance.GetCookie(url);
+            string cookies = CookieManager.Instance.GetCookie(url) ?? string.Empty;
 
             string[] cookieParts = cookies.Split(new string[] { "; " }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -59,8 +60,8 @@ namespace Common.Droid.DependencyServices
 
             foreach (string part in cookieParts)
             {
-                string[] keyvalsplit = part.Split(new char[] { '=' });
-                returnCookies[keyvalsplit[0]] = keyvalsplit[1];
+                string[] keyvalsplit = part.Split(new char[] { '=' }, 2);
+                returnCookies[keyvalsplit[0]] = keyvalsplit.Length > 1 ? keyvalsplit[1] : string.Empty;
             }
             return returnCookies;
         }
@@ -257,7 +258,17 @@ namespace Common.Droid.DependencyServices
 
                 JavaIOFile file = new JavaIOFile(mediaFile);
                 file.SetReadable(true, false);
-                Android.Net.Uri uri = Android.Net.Uri.FromFile(file);
+                Android.Net.Uri uri;
+                if (Build.VERSION.SdkInt < BuildVersionCodes.N)
+                {
+                    uri = Android.Net.Uri.FromFile(file);
+                }
+                else
+                {
+                    string authority = AndroidApp.Context.ApplicationContext.PackageName + ".fileprovider";
+                    uri = FileProvider.GetUriForFile(AndroidApp.Context, authority, file);
+                    email.AddFlags(ActivityFlags.GrantReadUriPermission);
+                }
 
                 email.PutExtra(Intent.ExtraStream, uri);
                 email.SetType(GetMimeType(filePath));
@@ -350,8 +361,11 @@ namespace Common.Droid.DependencyServices
             if (fontName == null)
                 return Typeface.Default;
 
-            if (textTypeface == null)
+            if (textTypeface == null || textTypefaceName != fontName)
+            {
                 textTypeface = Typeface.Create(fontName, TypefaceStyle.Normal);
+                textTypefaceName = fontName;
+            }
             return textTypeface;
         }
 

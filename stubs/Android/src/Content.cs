@@ -24,6 +24,7 @@ namespace Android.Content
 		NoHistory = 0x40000000,
 		NewTask = 0x10000000,
 		ExcludeFromRecents = 0x00800000,
+		GrantReadUriPermission = 0x00000001,
 	}
 
 	public enum TrimMemory
