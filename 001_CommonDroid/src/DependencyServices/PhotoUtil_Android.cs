@@ -137,7 +137,10 @@ namespace Common.Droid.DependencyServices
             {
                 // Decode only size of image first for properly scaling
                 BitmapFactory.Options options = new BitmapFactory.Options {InJustDecodeBounds = true};
-                BitmapFactory.DecodeStream(AndroidApp.Context.ContentResolver.OpenInputStream(uri), null, options);
+                using (var boundsStream = AndroidApp.Context.ContentResolver.OpenInputStream(uri))
+                {
+                    BitmapFactory.DecodeStream(boundsStream, null, options);
+                }
 
                 // height and width values are set to maximum amount
                 int scale = 1;
@@ -151,12 +154,19 @@ namespace Common.Droid.DependencyServices
                 // Decode with scale value
                 options.InSampleSize = scale;
                 options.InJustDecodeBounds = false;
-                Bitmap bitmap = BitmapFactory.DecodeStream(AndroidApp.Context.ContentResolver.OpenInputStream(uri), null, options);
+                Bitmap bitmap;
+                using (var bitmapStream = AndroidApp.Context.ContentResolver.OpenInputStream(uri))
+                {
+                    bitmap = BitmapFactory.DecodeStream(bitmapStream, null, options);
+                }
 
                 bitmap = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, PhotoUtils.GetMatrix(uri), true);
 
                 PhotoFile photoFile = PhotoUtils.CreatePhotoFile(bitmap, PhotoFile.ImageTypeFormat.Unspecified);
-                photoFile.ExifInfo = ExifReader.ReadJpeg(AndroidApp.Context.ContentResolver.OpenInputStream(uri)).ToKeyValuePairs();
+                using (var exifStream = AndroidApp.Context.ContentResolver.OpenInputStream(uri))
+                {
+                    photoFile.ExifInfo = ExifReader.ReadJpeg(exifStream).ToKeyValuePairs();
+                }
                 return photoFile;
             }
             catch (Exception e)
