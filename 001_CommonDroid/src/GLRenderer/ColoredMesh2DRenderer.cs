@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Common.DependencyServices;
 using Calbedex.Shared.Geometry2D;
 using OpenTK.Graphics.ES20;
@@ -128,6 +129,8 @@ gl_FragColor =  color* vec4(1.0,1.0,1.0,.5+(texture2D(tex, tc).w-.5)
                 GLHelper.DeleteProgram(program);
                 GLHelper.DeleteProgram(programTex);
 				GLHelper.DeleteProgram(programSDF);
+				if (programExternalTex != 0)
+					GLHelper.DeleteProgram(programExternalTex);
             }
             catch (Exception)
             {
@@ -163,6 +166,7 @@ gl_FragColor =  color* vec4(1.0,1.0,1.0,.5+(texture2D(tex, tc).w-.5)
                     currentProgram = selectedProgram;
                     GL.UseProgram(selectedProgram);
                     colorHandle = GL.GetUniformLocation(selectedProgram, "color");
+                    currentColor = ~mesh.Color;
                     texsizeHandle = GL.GetUniformLocation(selectedProgram, "texsize");
 					transformHandle = GL.GetUniformLocation(currentProgram, "transform");
 					depthHandle = GL.GetUniformLocation(currentProgram, "depth");
@@ -212,6 +216,7 @@ gl_FragColor =  color* vec4(1.0,1.0,1.0,.5+(texture2D(tex, tc).w-.5)
 
                 int vertexcount = 0;
 				Float3x3? transform = null;
+				GCHandle pinVert = default(GCHandle), pinTex = default(GCHandle);
 
 			    if (meshgpu != null)
 			    {
@@ -229,11 +234,13 @@ gl_FragColor =  color* vec4(1.0,1.0,1.0,.5+(texture2D(tex, tc).w-.5)
 				else if (mesharray != null)
 				{
 					vertexcount = mesharray.TriangleVertices.Length;
-					fixed (Float2* pVertx = mesharray.TriangleVertices)
-						GL.VertexAttribPointer(0,2,VertexAttribPointerType.Float,false,0,new IntPtr(pVertx));
+					pinVert = GCHandle.Alloc(mesharray.TriangleVertices, GCHandleType.Pinned);
+					GL.VertexAttribPointer(0,2,VertexAttribPointerType.Float,false,0,pinVert.AddrOfPinnedObject());
 					if (mesharray.TextureCoords != null)
-						fixed (Float2* pTexx = mesharray.TextureCoords)
-							GL.VertexAttribPointer(1, 2, VertexAttribPointerType.Float, false, 0, new IntPtr(pTexx));
+					{
+						pinTex = GCHandle.Alloc(mesharray.TextureCoords, GCHandleType.Pinned);
+						GL.VertexAttribPointer(1, 2, VertexAttribPointerType.Float, false, 0, pinTex.AddrOfPinnedObject());
+					}
 				}
 
 				if (transform != null)
@@ -265,6 +272,10 @@ gl_FragColor =  color* vec4(1.0,1.0,1.0,.5+(texture2D(tex, tc).w-.5)
 	            }
 
 				GL.DrawArrays(mode, 0, vertexcount);
+				if (pinVert.IsAllocated)
+					pinVert.Free();
+				if (pinTex.IsAllocated)
+					pinTex.Free();
 				GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
             }
 
@@ -276,9 +287,9 @@ gl_FragColor =  color* vec4(1.0,1.0,1.0,.5+(texture2D(tex, tc).w-.5)
 
 			if (ToBeDeleted[RendererID].Count > 0)
 			{
-				var toDelete = ToBeDeleted[RendererID].ToArray();
-				GL.DeleteBuffers(ToBeDeleted[RendererID].Count, ToBeDeleted[RendererID].ToArray());
-				ToBeDeleted[RendererID].Clear();
+				var toDelete = new int[ToBeDeleted[RendererID].Count];
+				int popped = ToBeDeleted[RendererID].TryPopRange(toDelete);
+				GL.DeleteBuffers(popped, toDelete);
 			}
 
         }
