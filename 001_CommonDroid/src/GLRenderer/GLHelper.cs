@@ -34,11 +34,23 @@ namespace Common.Droid.GLRenderer
 			    prefixshader = "";
 
 		    int vertex = CreateShader(ShaderType.VertexShader, vertexsrc, isfilenames, prefixshader);
-		    int geometry = geosrc != null ? CreateShader((ShaderType)GEOMETRY_SHADER_EXT, geosrc, isfilenames, prefixshader) : 0;
-		    int pixel = pixelsrc != null ? CreateShader(ShaderType.FragmentShader, pixelsrc, isfilenames, prefixshader) : 0;
+		    int geometry = 0, pixel = 0;
+		    try
+		    {
+			    geometry = geosrc != null ? CreateShader((ShaderType)GEOMETRY_SHADER_EXT, geosrc, isfilenames, prefixshader) : 0;
+			    pixel = pixelsrc != null ? CreateShader(ShaderType.FragmentShader, pixelsrc, isfilenames, prefixshader) : 0;
+		    }
+		    catch
+		    {
+			    DeleteShaders(vertex, geometry, pixel);
+			    throw;
+		    }
 		    int program = GL.CreateProgram();
 		    if (program == 0)
+		    {
+			    DeleteShaders(vertex, geometry, pixel);
 			    throw new InvalidOperationException("Unable to create program");
+		    }
 
 		    GL.AttachShader(program, vertex);
 		    if (geometry > 0)
@@ -60,23 +72,34 @@ namespace Common.Droid.GLRenderer
 		    beforelink?.Invoke(program);
 
 		    GL.LinkProgram(program);
+		    DeleteShaders(vertex, geometry, pixel);
 		    int linkStatus = 0;
 		    GL.GetProgram(program, ProgramParameter.LinkStatus, out linkStatus);
 		    if (linkStatus == 0)
 		    {
 			    int length = 0;
 			    GL.GetProgram(program, ProgramParameter.InfoLogLength, out length);
+			    StringBuilder log = new StringBuilder();
 			    if (length > 0)
 			    {
-				    StringBuilder log = new StringBuilder(length);
+				    log = new StringBuilder(length);
 				    GL.GetProgramInfoLog(program, length, out length, log);
 
 			    }
 			    GL.DeleteProgram(program);
-			    throw new InvalidOperationException("Unable to link program");
+			    throw new InvalidOperationException("Unable to link program:\n" + log);
 		    }
 
 		    return program;
+	    }
+
+	    private static void DeleteShaders(int vertex, int geometry, int pixel)
+	    {
+		    GL.DeleteShader(vertex);
+		    if (geometry > 0)
+			    GL.DeleteShader(geometry);
+		    if (pixel > 0)
+			    GL.DeleteShader(pixel);
 	    }
 
 		public static Stream GetEmbeddedResourceStream(Assembly assembly, string resourceFileName)
@@ -116,14 +139,14 @@ namespace Common.Droid.GLRenderer
 
 
 
-            int handle = GL.CreateShader(type);
-            if (handle == 0)
-                throw new InvalidOperationException("Unable to create shader");
 	        if (isfilename)
 	        {
 		        var resourceFileName = source;
 		        source = GetEmbeddedResourceString(typeof(GLHelper).Assembly, resourceFileName);
 	        }
+            int handle = GL.CreateShader(type);
+            if (handle == 0)
+                throw new InvalidOperationException("Unable to create shader");
 	        int status = 0;
             GL.ShaderSource(handle, 2, new [] {prefixshader, source}, null);
             GL.CompileShader(handle);
