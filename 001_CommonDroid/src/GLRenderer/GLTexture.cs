@@ -242,7 +242,7 @@ namespace Common.Droid.GLRenderer
 							format = (PixelFormat)pngdec.Format;
 							buffer = pngdec.Buffer;
                         }
-                        catch (Exception) { }
+                        catch (Exception) { d.Seek(0, System.IO.SeekOrigin.Begin); }
                     }
 
                     if (buffer == null)
@@ -316,6 +316,8 @@ namespace Common.Droid.GLRenderer
             using(System.IO.MemoryStream ms=new System.IO.MemoryStream())
             {
                 Bitmap.Compress(Bitmap.CompressFormat.Jpeg, 88, ms);
+                Bitmap.Recycle();
+                Bitmap.Dispose();
                 var output = ms.ToArray();
                 return output;
             }
