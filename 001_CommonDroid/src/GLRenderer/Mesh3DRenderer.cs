@@ -118,7 +118,7 @@ namespace Common.Droid.GLRenderer
             BeginMode renderMode = BeginMode.Triangles;
             Mesh3D.PrimitiveTopology top = (Mesh3D.PrimitiveTopology)(-1);
             float lw = -1;
-            uint clrname = 0;
+            uint? clrname = null;
             GL.UseProgram(program);
             int itycolor = GL.GetUniformLocation(program, "color");
             int iTrans = GL.GetUniformLocation(program, "WorldViewProjection");
@@ -172,11 +172,11 @@ namespace Common.Droid.GLRenderer
                 }
 
                 fixed (Float3* vPtr = m3d.Vertices)
+                fixed (Float2* tPtr = m3d.TextureCoords)
                 {
                     // Positions are passed as a client-side array of three floats per vertex, with
                     // no buffer object.
                     GL.VertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, 0, new IntPtr(vPtr));
-                }
                 if (renderTextures && m3d.TextureCoords != null)
                 {
                     // Binds only when the texture changes between meshes. The first Bind of a
@@ -191,14 +191,12 @@ namespace Common.Droid.GLRenderer
                             gltexture.SetWrapMode(TextureWrapMode.Repeat);
                     }
 
-                    fixed (Float2* vPtr = m3d.TextureCoords)
-                    {
-                        GL.VertexAttribPointer(1, 2, VertexAttribPointerType.Float, false, 0, new IntPtr(vPtr));
-                    }
+                    GL.VertexAttribPointer(1, 2, VertexAttribPointerType.Float, false, 0, new IntPtr(tPtr));
                 }
 
                 // Draws every vertex of the mesh without indices.
                 GL.DrawArrays(renderMode, 0, m3d.Vertices.Length);
+                }
             }
         }
     }
