@@ -196,8 +196,9 @@ namespace Common.Droid.GLRenderer
             int positions = GL.GetUniformLocation(curprogram, "positions");
             int uvs = GL.GetUniformLocation(curprogram, "uvs");
             float[] vertdata = { 0, 1, 0, 0, 1, 1, 0, 0, 1, 0, 1, 1 };
-            fixed (float* i = vertdata)
-			    GL.VertexAttribPointer(0, 2, VertexAttribPointerType.Float, false, 0, new IntPtr(i));
+            fixed (float* p = vertdata)
+			{
+			    GL.VertexAttribPointer(0, 2, VertexAttribPointerType.Float, false, 0, new IntPtr(p));
 			for (int i = 0; i < quads.Length; i++)
 			{
 				var quad = quads[i];
@@ -216,6 +217,7 @@ namespace Common.Droid.GLRenderer
                 GL.DrawArrays (BeginMode.Triangles, 0, 6);
                 if (pointsampled && Texture != null)
 					Texture.SetFilteringOnlyOnBound(TextureMinFilter.Linear);
+			}
 			}
 		}
 
