@@ -280,7 +280,7 @@ namespace Common.Droid.GLRenderer
 		public uint ReadBackbuffer(int x, int y)
 		{
 			uint bgra = 0;
-			GL.ReadPixels(x, height - y, 1, 1, PixelFormat.Rgba, PixelType.UnsignedByte, ref bgra);
+			GL.ReadPixels(x, height - 1 - y, 1, 1, PixelFormat.Rgba, PixelType.UnsignedByte, ref bgra);
 			return ((bgra & 0xFF) << 16) + (bgra & 0xFF00) + ((bgra & 0xFF0000) >> 16);
 		}
 
