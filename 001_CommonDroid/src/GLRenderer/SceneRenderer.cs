@@ -70,6 +70,28 @@ namespace Common.Droid.GLRenderer
         public void Dispose()
         {
             GLHelper.DeleteProgram(renderProgram);
+            GLHelper.DeleteProgram(renderProgramAO);
+            GLHelper.DeleteProgram(pickProgram);
+            GLHelper.DeleteProgram(renderProgramClip);
+            GLHelper.DeleteProgram(renderProgramAOClip);
+            GLHelper.DeleteProgram(pickProgramClip);
+            GLHelper.DeleteProgram(measureProgram);
+            GLHelper.DeleteProgram(measureProgramClip);
+
+            GL.DeleteRenderbuffers(renderBuffers.Count, renderBuffers.ToArray());
+            GL.DeleteFramebuffers(frameBuffers.Count, frameBuffers.ToArray());
+            renderBuffers.Clear();
+            frameBuffers.Clear();
+            GL.DeleteRenderbuffers(2, pickBufferHandles);
+            GL.DeleteFramebuffers(2, pickFboHandles);
+
+            GL.DeleteTexture(maskHandle);
+            if (sdfTextureHandle > 0)
+                GL.DeleteTexture(sdfTextureHandle);
+            if (pickDepthTexture != null)
+                pickDepthTexture.Dispose();
+            if (RenderBuffer != null)
+                RenderBuffer.Dispose();
         }
 
 
@@ -446,7 +468,7 @@ namespace Common.Droid.GLRenderer
                     Load(node.VertexIDBuffer, BufferTarget.ArrayBuffer, buffers[1]);
                     Load(node.IndexBuffer, BufferTarget.ElementArrayBuffer, buffers[2]);
                 }
-                catch (OutOfMemoryException)
+                catch
                 {
                     Dispose();  // important to delete allocated buffers
                     throw;
@@ -733,7 +755,10 @@ namespace Common.Droid.GLRenderer
 
             bool reachedTimeout = false;
             if (nodes == null)
+            {
+                SharedCleanup();
                 return -1;
+            }
 
             while (firstObject < nodes.Count)
             {
@@ -944,9 +969,9 @@ namespace Common.Droid.GLRenderer
             GL.BindTexture(TextureTarget.Texture2D, 0);
 
 
-            SharedCleanup();
             GL.DeleteRenderbuffers(2, new int[] { (int)depthHandle, (int)colorHandle });
             GL.DeleteFramebuffers(1, new uint[] { gBuffer });
+            SharedCleanup();
 
         }
 
