@@ -198,7 +198,11 @@ namespace Common.Droid.GLRenderer
 
             Action<OutputBuffer> copyBuffer = (OutputBuffer b) =>
             {
-                if (b.BufferSize>0)
+                if (b.BufferSize>0 && bufferOffset + b.BufferSize > bytesPerTriangle * tribuffersize)
+                {
+                    bufferfull = true;
+                }
+                else if (b.BufferSize>0)
                 {
                     ES30.GL.BufferSubData(ES30.BufferTarget.ArrayBuffer, new IntPtr(bufferOffset), new IntPtr(b.BufferSize), b.Buffer);
                     bufferOffset += b.BufferSize;
@@ -221,7 +225,7 @@ namespace Common.Droid.GLRenderer
                     }
                     copyBuffer(tempbuffer);
                     tempbuffer.MRE.Reset();
-                    if (bufferOffset > bytesPerTriangle*tribuffersize && tribuffersize < 2000000)
+                    if (bufferfull && tribuffersize < 2000000)
                     {
                         bufferfull = true;
                         tempbuffer.MRE.Set();
@@ -239,8 +243,9 @@ namespace Common.Droid.GLRenderer
             {
                 b.MRE.WaitOne();
                 copyBuffer(b);
+                b.MRE.Dispose();
             }
-            if (bufferfull)
+            if (bufferfull && tribuffersize < 2000000)
             {
                 return FillBuffer(transparent, buffer, cutplanes, tribuffersize * 2);
             }
@@ -388,7 +393,7 @@ namespace Common.Droid.GLRenderer
                 GL.DrawArrays(BeginMode.Triangles, 0, (mode == 1 ? numTransparentTriangles : numTriangles) * 3);
             }
 
-            GL.DisableVertexAttribArray(3);
+            GL.DisableVertexAttribArray(2);
             GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
 
             var rv = ReadPickBuffer(invfrmat, out hitpos, out hitnormal);
