@@ -75,22 +75,23 @@ namespace SharpPNG
         }
 
         /// <summary>
-        /// Unpacks each source byte into 8 / bpp output bytes, lowest bits first, shifting each
-        /// value left by shiftup; for bpp 2 the mask is 0xff &gt;&gt; 6 = 3, so byte 0xE4 yields 0,
-        /// 1, 2, 3, and depths other than 1, 2 and 4 throw.
+        /// Unpacks each source byte into 8 / bpp output bytes, highest bits first, stopping after
+        /// one row of width samples and shifting each value left by shiftup; for bpp 2 the mask is
+        /// 0xff &gt;&gt; 6 = 3, so byte 0xE4 yields 3, 2, 1, 0, and depths other than 1, 2 and 4 throw.
         /// </summary>
         void Expand(byte[] src, int srcoffset, byte[] dst, ref int dstoffset, int bpp, int shiftup = 0)
         {
             if (bpp == 1 || bpp == 2 || bpp == 4)
             {
                 int mask = 0xff >> 8 - bpp;
+                int end = dstoffset + png.ihdr.width;
                 for (int i = srcoffset; i < src.Length; i++)
                 {
                     int bit = src[i];
-                    for (int cur = 8; cur > 0; cur -= bpp)
+                    for (int cur = 8; cur > 0 && dstoffset < end; cur -= bpp)
                     {
-                        dst[dstoffset++] = (byte)((bit & mask) << shiftup);
-                        bit >>= bpp;
+                        dst[dstoffset++] = (byte)(((bit >> (8 - bpp)) & mask) << shiftup);
+                        bit <<= bpp;
                     }
                 }
             }
