@@ -57,15 +57,24 @@ namespace Common.Droid.Utilities
                     failed?.Invoke(e);
                 }, callback: (res) =>
                 {
-                    imageView.SetImageFromBytes(res.GetBytes());
-                    completed?.Invoke();
+                    var imageBytes = res.GetBytes();
+                    SetImageAndNotify(imageView, () => BitmapFactory.DecodeByteArrayAsync(imageBytes, 0, imageBytes.Length), completed);
                 });
             }
             else
             {
-                imageView.SetImageFromFilePath(localPath);
-                completed?.Invoke();
+                SetImageAndNotify(imageView, () => BitmapFactory.DecodeFileAsync(localPath), completed);
             }
+		}
+
+		private static async void SetImageAndNotify(ImageView imageView, Func<System.Threading.Tasks.Task<Bitmap>> decode, Action completed)
+		{
+			var bitmap = await decode();
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				imageView.SetImageBitmap(bitmap);
+				completed?.Invoke();
+			});
 		}
 
 		/// <summary>
