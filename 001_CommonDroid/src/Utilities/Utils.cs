@@ -60,9 +60,8 @@ namespace Common.Droid.Utilities
                 return null;
             var fullPath = DependencyServiceFactory.FileSystem.CacheFolderPath + "/" + fileName;
             
-            var inputStream = Application.Context.ContentResolver.OpenInputStream(uri);
-
-            DependencyServiceFactory.FileSystem.WriteStream(fullPath, inputStream);
+            using (var inputStream = Application.Context.ContentResolver.OpenInputStream(uri))
+                DependencyServiceFactory.FileSystem.WriteStream(fullPath, inputStream);
 
             return fullPath;
         }
@@ -71,6 +70,8 @@ namespace Common.Droid.Utilities
         {
             var contentResolver = Application.Context.ContentResolver;
             var cursor = contentResolver.Query(uri, new string[] {OpenableColumns.DisplayName}, null, null, null);
+            try
+            {
             
             
             if (cursor != null && cursor.MoveToFirst())
@@ -80,6 +81,11 @@ namespace Common.Droid.Utilities
                 return displayName;
             }
             return null;
+            }
+            finally
+            {
+                cursor?.Close();
+            }
         }
     }
 }
