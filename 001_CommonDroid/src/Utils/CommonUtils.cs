@@ -45,7 +45,7 @@ namespace Common.Droid.Utils
 
 		public static int GetResourceIdFromImageSource(this FileImageSource source)
 		{
-            return GetResourceIdFromImageString(source?.File);
+            return source?.File == null ? 0 : GetResourceIdFromImageString(source.File);
 		}
 
         public static int GetResourceIdFromImageString(string fileName)
@@ -75,7 +75,7 @@ namespace Common.Droid.Utils
 
 		public static Xamarin.Forms.Color ToUIColor(Xamarin.Forms.Color input)
 		{
-			return new Xamarin.Forms.Color((int)(255.0 * input.R), (int)(255.0 * input.G), (int)(255.0 * input.B), (int)(255.0 * input.A));
+			return Xamarin.Forms.Color.FromRgba((int)(255.0 * input.R), (int)(255.0 * input.G), (int)(255.0 * input.B), (int)(255.0 * input.A));
 		}
 
 		public static float GetDpSize()
