@@ -21,6 +21,8 @@ namespace FM.Asset.Caching
                 relatedAssetMasterId = value;
                 WorkOrdersHistory = null;
                 WorkOrdersUpcoming = null;
+                RecurringWorkOrders = null;
+                ServiceAgreements = null;
                 Reset();
             }
         }
