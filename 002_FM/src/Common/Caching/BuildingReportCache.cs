@@ -65,7 +65,7 @@ namespace FM.Common.Caching
         {
             lock (Database)
             {
-                var entry = GetEntry();
+                var entry = Database.Table<BuildingReportEntry>().FirstOrDefault(x => x.MasterID == masterID);
                 if (entry != null)
                 {
                     entry.Data.Report = report;
