@@ -52,7 +52,7 @@ namespace FM.Common.Caching
 
         void Initialize(List<MobileEstate> Estates)
         {
-            Clear();
+            EstateDict = new Dictionary<int, MobileEstate>();
             AllEstates = Estates;
 
             foreach (var estate in Estates)
