@@ -239,6 +239,7 @@ namespace FM.Common.Caching
             AssetListCache.Clear();
             ProductListCache.Clear();
             AssetRelatedObjectsCache.Clear();
+            SignPositionCache.Clear();
             ContactPersonCache.Clear();
         }
 
