@@ -14,7 +14,7 @@ namespace FM.Common.Helpers
             if (selectedPosition.Value.X.ToString(System.Globalization.CultureInfo.InvariantCulture).Length >= 9)
                     if (selectedPosition.Value.Y.ToString(System.Globalization.CultureInfo.InvariantCulture).Length >= 9)
                         return selectedPosition.Value.X.ToString(System.Globalization.CultureInfo.InvariantCulture).Substring(0, 8) + ", " + selectedPosition.Value.Y.ToString(System.Globalization.CultureInfo.InvariantCulture).Substring(0, 8);
-            return selectedPosition.Value.X + ", " + selectedPosition.Value.Y;
+            return selectedPosition.Value.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + selectedPosition.Value.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
