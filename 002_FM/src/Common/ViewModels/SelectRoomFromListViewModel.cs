@@ -161,7 +161,7 @@ namespace FM.Common.ViewModels
                 roomItems.Insert(0, new RoomItem
                 {
                     BuildingMasterId = SelectedBuilding.MasterID,
-                    Checked = SelectedRoomMasterID <= 0,
+                    Checked = (SelectedRoomMasterID ?? 0) <= 0,
                     Name = L.T("All rooms")
                 });
             }
