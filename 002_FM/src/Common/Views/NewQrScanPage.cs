@@ -58,8 +58,11 @@ namespace FM.Common.Views
             }
             else
             {
-                HasScanned = false;
-                DisplayAlert(L.T("Invalid QR-code"), L.T("Scan a valid QR-code"), L.T("OK"));
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await DisplayAlert(L.T("Invalid QR-code"), L.T("Scan a valid QR-code"), L.T("OK"));
+                    HasScanned = false;
+                });
             }
         }
 
@@ -161,9 +164,10 @@ namespace FM.Common.Views
             // It is however possible to trigger focusing multiple times which will actually take
             // effect on iOS.
 
-            await Task.Delay(2000);
-
             var cts = CancelAutofocusCTS;
+            await Task.Delay(2000);
+            if (cts.IsCancellationRequested)
+                return;
             Device.StartTimer(TimeSpan.FromSeconds(2),
                 () =>
                 {
