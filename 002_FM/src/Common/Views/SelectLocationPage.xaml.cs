@@ -48,6 +48,10 @@ namespace FM.Common.Views
 
         bool ShouldAutoSelectNearestLocation = true;
 
+        bool IsPageVisible;
+
+        bool IsAutoSelecting;
+
         public SelectLocationPage(
             SelectLocationPageSettings settings,
             int selectedId = 0,
@@ -154,6 +158,7 @@ namespace FM.Common.Views
             }
 
 
+            IsAutoSelecting = true;
             switch (ViewModel.SelectLocationType)
             {
                 case SelectLocationType.BuildingLotAndGps:
@@ -199,11 +204,13 @@ namespace FM.Common.Views
                 default:
                     break;
             }
+            IsAutoSelecting = false;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            IsPageVisible = true;
             if (HasBeenInitialized != true)
             {
                 DelayedInitialize();
@@ -296,7 +303,7 @@ namespace FM.Common.Views
 
         void StartLocationMonitoring()
         {
-            if (LocationMonitoringStarted == true)
+            if (LocationMonitoringStarted == true || !IsPageVisible)
                 return;
 
             LocationHelper.Instance.PermissionStatusUpdated += LocationPermissionUpdated;
@@ -320,6 +327,7 @@ namespace FM.Common.Views
 
         protected override void OnDisappearing()
         {
+            IsPageVisible = false;
             StopLocationMonitoring();
             SetMapVisibility(false);
             base.OnDisappearing();
@@ -432,6 +440,8 @@ namespace FM.Common.Views
 			if (ViewModel.IsReadOnly)
 				return;
 			
+            if (!IsAutoSelecting)
+                ShouldAutoSelectNearestLocation = false;
             bool allowSelectedBuildings = false;
             bool allowSelectedLots = false;
             bool allowSelectedGPS = false;
