@@ -114,7 +114,7 @@ namespace FM.Common.Views
                 }
             }
 
-            else
+            else if (e.SelectedItem != null)
             {
                 this.TopicSelected?.Invoke(this, e.SelectedItem as TopicMobile);
             }
