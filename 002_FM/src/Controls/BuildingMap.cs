@@ -376,6 +376,15 @@ namespace FM.Controls
         {
             Buildings = buildings != null ? buildings.Where(x => x.Coordinates != null && x.Coordinates.Count > 0).ToList() : new List<MapEntry>();
 
+            var removedPolygons = BuildingToPolygon.Where(kv => !Buildings.Any(b => b.ObjectType == kv.Key.Item1 && b.ID == kv.Key.Item2)).ToList();
+            foreach (var kv in removedPolygons)
+            {
+                tileRender.RemoveOverlayElement(kv.Value);
+                buildingPolygons.Remove(kv.Value);
+                BuildingToPolygon.Remove(kv.Key);
+                PolygonToEntry.Remove(kv.Value);
+            }
+
             if (Buildings.Any())
             {
                 lock (Buildings)
@@ -401,6 +410,14 @@ namespace FM.Controls
                     }
                 }
             }
+
+            foreach (var clusterSigns in ClusterSignOverlayDict.Values)
+                tileRender.RemoveOverlayElement(clusterSigns);
+            ClusterSignOverlayDict.Clear();
+            ClusterDict.Clear();
+            SignToClusterDict.Clear();
+            ComputeClusters();
+            Redraw();
 
             if (userGeoPos != null && IsValidLocation(userGeoPos.Value))
                 CurrentLocation = userGeoPos.Value;
@@ -752,7 +769,7 @@ namespace FM.Controls
             var lon2 = lon2d;
             var lat2 = lat2d;
             var theta = lon1 - lon2;
-            var angleInRadians = Math.Acos(Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta)));
+            var angleInRadians = Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta)))));
             var distance = Rad2Deg(angleInRadians) * COLLAPSING_DISTANCE_CONSTANT * 1.1515 * 1.609344; // 1.609344 -> km
             return distance;
         }
