@@ -103,7 +103,7 @@ namespace FM.Models
 
             if (includeFromServer && level.IsPlaced())
             {
-                bimClient.BeginRoomGetForLevel(level.ID, (e, x) => { }, r =>
+                bimClient.BeginRoomGetForLevel(level.ID, (e, x) => { callback(null); }, r =>
                 {
                     var roomData = AddRooms(level, r);
 
