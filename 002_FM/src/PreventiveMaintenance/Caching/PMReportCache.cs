@@ -63,6 +63,10 @@ namespace FM.PreventiveMaintenance.Caching
 
                     FinishedUpdating(true);
                 }
+                else
+                {
+                    LoadRemoteFailed(new InvalidOperationException("Report preparation is not available."), null);
+                }
             }
             catch (Exception e)
             {
@@ -102,7 +106,7 @@ namespace FM.PreventiveMaintenance.Caching
         {
             lock (Database)
             {
-                Database.Table<ReportEntry>().Delete(x => x.MasterID == masterID);
+                Database.Table<ReportEntry>().Delete(x => x.MasterID == masterID && x.ObjectType == (int)objectType);
                 Database.Insert(new ReportEntry { MasterID = masterID, ObjectType = (int)objectType, Data = new ReportData { Report = report, WorkOrder = workOrder, HelpDesk = helpDesk } });
             }
         }
