@@ -232,7 +232,7 @@ namespace FM.Rooms.Caching
         {
             lock (Database)
             {
-                RoomReportEntry entry = GetEntry();
+                RoomReportEntry entry = Database.Table<RoomReportEntry>().FirstOrDefault(x => x.MasterID == masterID);
 
                 if (entry != null)
                 {
@@ -273,9 +273,12 @@ namespace FM.Rooms.Caching
 
         public RoomMobile GetRoom(int masterId)
         {
-            if (AllRoomsDictionary.ContainsKey(masterId))
+            lock (locker)
             {
-                return AllRoomsDictionary[masterId];
+                if (AllRoomsDictionary.ContainsKey(masterId))
+                {
+                    return AllRoomsDictionary[masterId];
+                }
             }
 
             return null;
@@ -283,9 +286,12 @@ namespace FM.Rooms.Caching
 
         public async Task<RoomMobile> GetRoomAsync(int masterId)
         {
-            if (AllRoomsDictionary.ContainsKey(masterId))
+            lock (locker)
             {
-                return AllRoomsDictionary[masterId];
+                if (AllRoomsDictionary.ContainsKey(masterId))
+                {
+                    return AllRoomsDictionary[masterId];
+                }
             }
             try
             {
