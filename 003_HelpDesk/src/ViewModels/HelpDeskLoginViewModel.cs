@@ -208,6 +208,10 @@ namespace HelpDesk.ViewModels
                         OnConnectionError();
                     }
                 }
+                else
+                {
+                    OnConnectionError();
+                }
             }, RegionIdReceived);
         }
 
