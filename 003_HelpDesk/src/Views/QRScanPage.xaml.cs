@@ -69,8 +69,11 @@ namespace HelpDesk.Views
             }
             else
             {
-                HasScanned = false;
-                DisplayAlert(T("Invalid QR-code"), T("Scan a valid QR-code"), T("OK"));
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await DisplayAlert(T("Invalid QR-code"), T("Scan a valid QR-code"), T("OK"));
+                    HasScanned = false;
+                });
             }
         }
 
@@ -116,8 +119,10 @@ namespace HelpDesk.Views
                 return;
             }
 
-            await Task.Delay(2000);
             var cts = CancelAutofocusCTS;
+            await Task.Delay(2000);
+            if (cts.IsCancellationRequested)
+                return;
             Device.StartTimer(TimeSpan.FromSeconds(2), () =>
             {
                 if (cts.IsCancellationRequested)
