@@ -90,7 +90,7 @@ namespace Common.AR
             if (previousRotations.Count > 2)
             {
                 var av = previousRotations.Average();
-                if (Math.Abs(value) > 10 * Math.Abs(av))
+                if (av != 0 && Math.Abs(value) > 10 * Math.Abs(av))
                 {
                     value = av;
                 }
