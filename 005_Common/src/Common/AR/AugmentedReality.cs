@@ -247,14 +247,17 @@ namespace Common.AR
         {
             if (isConnected)
             {
-                isConnected = false;
-                if (camtexture != null)
+                lock (rendererView)
                 {
-                    camtexture.Dispose();
-                    camtexture = null;
+                    isConnected = false;
+                    if (camtexture != null)
+                    {
+                        camtexture.Dispose();
+                        camtexture = null;
+                    }
+                    paused = true;
+                    renderready = false;
                 }
-                paused = true;
-                renderready = false;
                 AR.OnPause();
             }
         }
