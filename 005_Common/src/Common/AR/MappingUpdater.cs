@@ -335,7 +335,7 @@ namespace Common.AR
         public void AdjustFloorOffset(int floorDelta)
         {
             floorHeightOffset += floorDelta;
-            var floorOffset = floorHeightOffset / 100.0;
+            var floorOffset = floorDelta / 100.0;
             AdjustFloorHeight(floorOffset);
         }
         void AdjustFloorHeight(double heightAdjustment)
@@ -415,8 +415,11 @@ namespace Common.AR
 
         void ClearPoints()
         {
-            pointsPerSecond = new List<Float3>[POINTSSECONDS];
-            pointsListIndex = 0;
+            lock (pointsPerSecond)
+            {
+                Array.Clear(pointsPerSecond, 0, pointsPerSecond.Length);
+                pointsListIndex = 0;
+            }
         }
 
 
@@ -447,9 +450,19 @@ namespace Common.AR
                     {
                         continue;
                     }
-                    var elem = XElement.Parse(room.Triangles);
-                    var coords = elem.Attribute("coords").Value.Split(' ').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-                    var indices = elem.Attribute("indices").Value.Split(' ').Select(int.Parse).ToArray();
+                    XElement elem;
+                    double[] coords;
+                    int[] indices;
+                    try
+                    {
+                        elem = XElement.Parse(room.Triangles);
+                        coords = elem.Attribute("coords").Value.Split(' ').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+                        indices = elem.Attribute("indices").Value.Split(' ').Select(int.Parse).ToArray();
+                    }
+                    catch (Exception)
+                    {
+                        continue;
+                    }
                     var XZcoords = new List<Double2>();
                     bool hitsroom = false;
                     for (int i = 0; i < coords.Length; i += 2)
