@@ -55,7 +55,7 @@ namespace Common.BimEngine {
             double zoom = Viewing.FovToZoom(controller.FieldOfViewY);
             // Rows are counted from the bottom, so screen y is flipped, and both coordinates are
             // truncated to whole pixels.
-            int i = (((int)pixelpos.X) + ((int)h - (int)pixelpos.Y) * (int)w) * 8;
+            int i = (((int)pixelpos.X) + ((int)h - 1 - (int)pixelpos.Y) * (int)w) * 8;
 
             double ax, ay;
             // Each normal component is a two-byte value mapped to roughly -1..1: both bytes 0 give
@@ -66,12 +66,12 @@ namespace Common.BimEngine {
             // Byte 5 is the most significant part of a three-byte depth.
             double depth = buffer[i + 5] / 255.0f * 256.0f * 256.0f + buffer[i + 6] / 255.0f * 256.0f + buffer[i + 7] / 255.0f;
 
-            Double4x4 cti = Double4x4.Invert(controller.GetViewMatrix());
+            Double4x4 cti = Double4x4.Invert(viewMatrix);
 
             // z is rebuilt from unit length and clamped at 0; the view-space normal is transformed
             // as a point by the inverse view, and subtracting the eye position turns it into a
             // world direction.
-            Double3 n = cti.TransformCoordinate(new Double3(ax, ay, Math.Sqrt(Math.Max(0, 1.0 - ax * ax - ay * ay)))) - controller.EyePos;
+            Double3 n = cti.TransformCoordinate(new Double3(ax, ay, Math.Sqrt(Math.Max(0, 1.0 - ax * ax - ay * ay)))) - cti.TransformCoordinate(new Double3(0, 0, 0));
 
             const float epsilon = 0.002f;
             // Near-vertical normals become exactly up or down, and near-horizontal ones lose their
@@ -94,7 +94,7 @@ namespace Common.BimEngine {
             float origvalue = 0;
             int w = (int)controller.ScreenResolution.X;
             int h = (int)controller.ScreenResolution.Y;
-            pixelpos.Y = h - pixelpos.Y;
+            pixelpos.Y = h - 1 - pixelpos.Y;
 
             int iradius = (int)Math.Floor(radius);
 
@@ -163,7 +163,7 @@ namespace Common.BimEngine {
                 bestpos = bestpos + new Double2((int)pixelpos.X, (int)pixelpos.Y);
             }
 
-            bestpos.Y = h - bestpos.Y;
+            bestpos.Y = h - 1 - bestpos.Y;
             return (bestpos);
         }
     }
