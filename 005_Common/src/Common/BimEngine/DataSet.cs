@@ -115,10 +115,13 @@ namespace Common.BimEngine
 				switch (Format)
 				{
 					case "4in16":
+					case "4i16":
 						return checked(Count * 8);
 					case "1u16":
+					case "1i16":
 						return checked(Count * 2);
 					case "1u32":
+					case "1i32":
 						return checked(Count * 4);
 					default:
 						throw new Exception("Unknown buffer format " + Format);
