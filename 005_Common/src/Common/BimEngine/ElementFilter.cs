@@ -150,6 +150,7 @@ namespace Common.BimEngine
                     foreach (var mre in manualResetEvents)
                     {
                         mre.WaitOne();
+                        mre.Dispose();
                     }
                     if (error != null)
                     {
@@ -165,7 +166,7 @@ namespace Common.BimEngine
 
         public void Reset(int maxid)
         {
-            map = new uint[(maxid + 1023) & ~1023];
+            map = new uint[(maxid + 1024) & ~1023];
             this.hiddenElements.Clear();
             MarkedID = -1;
             Update(true, true, null);
@@ -211,7 +212,7 @@ namespace Common.BimEngine
                 changed = true;
             }
 
-            MarkedID = 0;
+            MarkedID = -1;
             if (renderColor > 0 && renderColor < map.Length)
             {
                 MarkedID = renderColor;
