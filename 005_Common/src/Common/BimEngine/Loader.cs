@@ -581,6 +581,7 @@ namespace Common.BimEngine
             {
                 result.ElementsDirName = targetdir;
                 mre.Set();
+                return;
             }
             Action<Stream> success = dlstream =>
             {
