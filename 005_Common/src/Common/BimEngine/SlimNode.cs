@@ -109,7 +109,10 @@ namespace Common.BimEngine
 									var ints = buf.Ints;
 									while (n > 0)
 									{
-										n = f.Read(buf.Bytes, 0, buf.Bytes.Length);
+										n = 0;
+										int r;
+										while (n < buf.Bytes.Length && (r = f.Read(buf.Bytes, n, buf.Bytes.Length - n)) > 0)
+											n += r;
 										if (delta16)
 											for (int i = 0; i < n / 2; i++)
 											{
