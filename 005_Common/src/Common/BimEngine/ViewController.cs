@@ -95,6 +95,8 @@ namespace Common.BimEngine
 			var center = Float3.Zero;
 			foreach (var n in nodes)
 				center += n.WorldBoundingSphere.Center;
+			if (nodes.Count == 0)
+				return;
 			center *= 1f / nodes.Count;
 			var centerpos = new Double3(center.X, center.Y, center.Z);
             EyePos = centerpos - GetViewDirection() * 20;
