@@ -96,7 +96,7 @@ namespace Common.BitmapFont {
             // gives "App.Fonts", and page file names are resolved under this prefix.
             var path = resname.Substring(0, resname.LastIndexOf('.'));
             if (path.Contains(".")) path = path.Substring(0, path.LastIndexOf('.'));
-            var f = new StreamReader(BitmapFontLoader.GetEmbeddedResource(resname));
+            using (var f = new StreamReader(BitmapFontLoader.GetEmbeddedResource(resname)))
 
             while (!f.EndOfStream) {
                 var line = Split(f.ReadLine(), ' ');
@@ -280,8 +280,11 @@ namespace Common.BitmapFont {
 
                     bool quoted = (x != -1 && pos > x && pos < y);
 
-                    if (quoted)
+                    if (quoted) {
                         pos = s.IndexOf(delimiter, y + 1);
+                        if (pos == -1)
+                            pos = s.Length;
+                    }
 
                     tokens.Add(s.Substring(i + 1, pos - i - 1));
 
@@ -341,8 +344,8 @@ namespace Common.BitmapFont {
         }
 
         public Colored2DMesh GetDrawingMesh(uint color) {
-            // The color, like the arrays, is taken only on a rebuild, so a call with a new color
-            // after an unchanged frame returns the mesh with the earlier color.
+            // The arrays are copied only on a rebuild, while the color is applied on every call.
+            mesh.Color = color;
             if (meshdirty) {
                 // building current frame
                 meshdirty = false;
