@@ -234,7 +234,16 @@ namespace Common.Caching
                 {
                     CalbedexUtil.ReportError(e);
                     if (ThrowOnArgumentMissingException)
+                    {
+                        LoadingLocalData = false;
+                        DispatchStatusChanged();
                         throw;
+                    }
+                } catch (Exception)
+                {
+                    LoadingLocalData = false;
+                    DispatchStatusChanged();
+                    throw;
                 }
 
                 if (changed)

@@ -147,8 +147,16 @@ namespace Common.Caching
 					CalbedexUtil.ReportError(ex);
 					if (ThrowOnArgumentMissingException)
 					{
+						LoadingLocalData = false;
+						DispatchStatusChanged();
 						throw;
 					}
+				}
+				catch (Exception)
+				{
+					LoadingLocalData = false;
+					DispatchStatusChanged();
+					throw;
 				}
 
 				if (cacheHasData)
