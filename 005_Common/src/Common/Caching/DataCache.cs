@@ -85,7 +85,14 @@ namespace Common.Caching
                 // Remove for one URL exclude each other.
                 lock (string.Intern(path))
                 {
-                    return FS.ReadAllBytes(path);
+                    try
+                    {
+                        return FS.ReadAllBytes(path);
+                    }
+                    catch (IOException e) when (e is FileNotFoundException || e is DirectoryNotFoundException)
+                    {
+                        return null;
+                    }
                 }
             }
             return null;
