@@ -66,9 +66,9 @@ namespace Common.Caching
 					return null;
 				}
 
-				// The lock covers only the disposed check and the scheduling; the delegate itself
-				// runs later on a thread-pool thread.
-				return Task.Run(() => action.Invoke(this));
+				// The delegate runs later on a thread-pool thread, through Execute, so it takes
+				// the lock and repeats the disposed check there.
+				return Task.Run(() => Execute(action));
 			}
 		}
 
