@@ -74,13 +74,13 @@ namespace Common.Caching.Synchronization
 		/// <summary>Send next item in Outbox, or retry if previous failed</summary>
 		public void Fire(bool clearErrors = false)
 		{
-			// Without internet nothing is sent, and both the processed item and Updating are
+			// Without internet nothing is sent, and unless an item is still in flight Updating is
 			// cleared so the next Fire can start afresh.
 			if (!DependencyServiceFactory.AppUtils.IsInternetAvailable())
 			{
 				OnNoInternet();
-				processedAction = null;
-				Updating = false;
+				if (processedAction == null)
+					Updating = false;
 				return;
 			}
 
