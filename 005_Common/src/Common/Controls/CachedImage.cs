@@ -23,10 +23,17 @@ namespace Common.Controls
               typeof(string),
               typeof(CachedImage),
               default(string),
-              propertyChanged: (bindable, value, newValue) =>
+              propertyChanged: async (bindable, value, newValue) =>
               {
                   var control = (CachedImage)bindable;
-                  control.LoadAsync();
+                  try
+                  {
+                      await control.LoadAsync();
+                  }
+                  catch (Exception e)
+                  {
+                      control.DataCache_Failed(e, control.SourceUrl);
+                  }
               });
 
         public static readonly BindableProperty ImageLoadingProperty =

@@ -121,7 +121,15 @@ namespace Common.Controls
                         
                     }, (List<DataCache.StreamResult> r) => { SetImageSource(r.First().GetBytes()); });
                 }
-            }).ContinueWith(CalbedexUtil.ReportError, TaskContinuationOptions.OnlyOnFaulted);
+            }).ContinueWith(t =>
+            {
+                CalbedexUtil.ReportError(t);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    ImageLoading = false;
+                    LoadingFailed = true;
+                });
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void SetImageSource(byte[] imageBytes)
