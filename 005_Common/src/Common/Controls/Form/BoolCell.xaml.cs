@@ -1,3 +1,4 @@
+using System.IO;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -26,6 +27,10 @@ namespace Common.Controls.Form
             else if (!string.IsNullOrEmpty(entry.Image))
             {
                 IconImage.Source = ImageSource.FromFile(entry.Image);
+            }
+            else
+            {
+                IconImage.Source = ImageSource.FromStream(() => new MemoryStream(entry.ImageBytes));
             }
 
             MySwitch.Toggled += MySwitch_Toggled;
