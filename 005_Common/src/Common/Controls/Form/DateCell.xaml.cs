@@ -77,7 +77,7 @@ namespace Common.Controls.Form
             {
                 nullValue = value;
                 if (!SelectedDate.HasValue)
-                    Label = nullValue;
+                    DateValue.Text = string.IsNullOrWhiteSpace(Entry.PlaceHolderWithRequiredText) ? nullValue : Entry.PlaceHolderWithRequiredText;
             }
         }
 
