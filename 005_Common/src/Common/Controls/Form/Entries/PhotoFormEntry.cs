@@ -113,6 +113,10 @@ namespace Common.Controls.Form.Entries
         void AddPhotoFromCamera_Tapped()
         {
             Analytics.TrackEvent("Photo", "Add photo directly clicked", "PhotoFormEntry");
+            if (IsValidAmount(Value) == false)
+            {
+                return;
+            }
             TakePhoto(LatestPhoto, UpdatePhotos, list => EditPhotos(list));
         }
 
@@ -158,7 +162,7 @@ namespace Common.Controls.Form.Entries
         /// </summary>
         void UpdatePhotos(IEnumerable<PhotoFile> photos)
         {
-            var currentPhotos = new List<PhotoFile>(Value);
+            var currentPhotos = new List<PhotoFile>(Value ?? Enumerable.Empty<PhotoFile>());
             currentPhotos.AddRange(photos);
 
             Value = new ObservableCollection<PhotoFile>(currentPhotos);
@@ -170,7 +174,7 @@ namespace Common.Controls.Form.Entries
         /// </summary>
         void EditPhotos(IEnumerable<PhotoFile> newPhotos)
         {
-            var photos = Value.Where(x => x.IsReadOnly == false).ToList();
+            var photos = Value?.Where(x => x.IsReadOnly == false).ToList() ?? new List<PhotoFile>();
             photos.AddRange(newPhotos);
             ShowAnnotationPage(photos, photos.LastOrDefault());
         }
@@ -208,7 +212,7 @@ namespace Common.Controls.Form.Entries
 
             // Read-only photos are kept first, and the saved set replaces all editable ones, so a
             // photo removed in the annotation page leaves Value.
-            var photos = new List<PhotoFile>(Value.Where(x => x.IsReadOnly == true));
+            var photos = new List<PhotoFile>(Value?.Where(x => x.IsReadOnly == true) ?? Enumerable.Empty<PhotoFile>());
             photos.AddRange(editedPhotos);
             Value = new ObservableCollection<PhotoFile>(photos);
 
