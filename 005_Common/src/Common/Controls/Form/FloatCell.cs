@@ -15,6 +15,10 @@ namespace Common.Controls.Form
             set
             {
                 _InputValue = value;
+                if (InputValueAsText != null && CalbedexUtil.ParseDouble(InputValueAsText.EndsWith(",") || InputValueAsText.EndsWith(".") ? InputValueAsText + "0" : InputValueAsText) != value)
+                {
+                    InputValueAsText = null;
+                }
                 Text= InputValueAsText ?? (InputValue??0).ToString() ?? "";
 
             }
