@@ -196,7 +196,7 @@ namespace Common.Controls.Form
         protected bool GetIsRequiredValue()
         {
             if (string.IsNullOrEmpty(IsRequiredPropertyName)) { return false; }
-            var requiredPropertyInfo = BindingContext.GetType().GetTypeInfo().GetDeclaredProperty(IsRequiredPropertyName);
+            var requiredPropertyInfo = BindingContext.GetType().GetRuntimeProperty(IsRequiredPropertyName);
             return requiredPropertyInfo == null
                 || BindingContext == null
                 || string.IsNullOrWhiteSpace(IsRequiredPropertyName)
