@@ -18,7 +18,7 @@ namespace Common.Controls.Form
             {
                 int result;
                 var oldValue = Value;
-                if (int.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out result)){
+                if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result)){
                     Value = result;
                 }
                 else {
