@@ -13,8 +13,11 @@ namespace Common.Controls.Form
         {
             set
             {
-                PickerGrid.ColumnDefinitions[1].Width = 0;
-                PickerGrid.ColumnSpacing = 0;
+                if (!value)
+                {
+                    PickerGrid.ColumnDefinitions[1].Width = 0;
+                    PickerGrid.ColumnSpacing = 0;
+                }
             }
         }
 
