@@ -2,8 +2,8 @@
  * Shows a form entry's optional time of day in a cell, with a hidden picker that opens when the
  * cell is tapped. The constructor subscribes to the entry's ValueChanged and seeds the display
  * from Entry.Value. A tap copies the entry's time, or the current time, into the picker and
- * focuses it. Any property change on the picker is copied into SelectedTime, whose setter only
- * rewrites the value label's text and colour.
+ * focuses it. A change of the picker's time is copied into the entry and into SelectedTime, whose
+ * setter only rewrites the value label's text and colour.
  */
 using System;
 using System.ComponentModel;
@@ -57,7 +57,7 @@ namespace Common.Controls.Form
                 nullValue = value;
                 if (!SelectedTime.HasValue)
                 {
-                    Label = nullValue;
+                    SelectedTime = SelectedTime;
                 }
             }
         }
@@ -84,17 +84,21 @@ namespace Common.Controls.Form
         }
 
         /// <summary>
-        /// PropertyChanged fires for every picker property, so the time is reread on any change,
-        /// including focus changes.
+        /// PropertyChanged fires for every picker property, so only changes of the time are used.
         /// </summary>
         private void UpdateTime(object sender, PropertyChangedEventArgs e)
         {
+            if (e.PropertyName != TimePicker.TimeProperty.PropertyName)
+                return;
+            Entry.Value = MyTimePicker.Time;
             SelectedTime = MyTimePicker.Time;
         }
 
         void TimeCell_Tapped(object sender, EventArgs e)
         {
+            MyTimePicker.PropertyChanged -= UpdateTime;
             MyTimePicker.Time = Entry.Value.HasValue ? Entry.Value.Value : DateTime.Now.TimeOfDay;
+            MyTimePicker.PropertyChanged += UpdateTime;
             MyTimePicker.Focus();
         }
     }
