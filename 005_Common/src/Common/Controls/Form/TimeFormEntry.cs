@@ -33,7 +33,7 @@ namespace Common.Controls.Form
                 return Value / 60; 
             }
             set {
-                if (Value == -1){
+                if (Value == null || Value == -1){
                     Value = 0;
                 }
                 var m = (value * 60);
@@ -52,7 +52,7 @@ namespace Common.Controls.Form
             }
             set
             {
-                if (Value == -1){
+                if (Value == null || Value == -1){
                     Value = 0;
                 }
                 var m = (Hours * 60);
