@@ -121,6 +121,7 @@ namespace Common.Controls
             }
             else
             {
+                ContentGrid.ColumnSpacing = 1.0;
                 ContentGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 ContentGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 ContentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
