@@ -83,17 +83,15 @@ namespace Common.Controls
             BindableProperty.Create(nameof(Command), typeof(Command), typeof(TaskViewCell), null);
 
         /// <summary>
-        /// Command and CommandParameter register bindable properties, but their accessors read and
-        /// write the private fields declared above and raise change notification by name instead of
-        /// calling GetValue and SetValue.
+        /// Command and CommandParameter register bindable properties, and their accessors call
+        /// GetValue and SetValue with them.
         /// </summary>
         public Command Command
         {
-            get { return command; }
+            get { return (Command)GetValue(CommandProperty); }
             set
             {
-                command = value;
-                OnPropertyChanged(nameof(Command));
+                SetValue(CommandProperty, value);
             }
         }
 
@@ -102,11 +100,10 @@ namespace Common.Controls
 
         public object CommandParameter
         {
-            get { return commandParameter; }
+            get { return GetValue(CommandParameterProperty); }
             set
             {
-                commandParameter = value;
-                OnPropertyChanged(nameof(CommandParameter));
+                SetValue(CommandParameterProperty, value);
             }
         }
 
