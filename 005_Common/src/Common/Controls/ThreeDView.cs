@@ -485,6 +485,8 @@ namespace Common.Controls
             }
 
             if (this.currentCubeHash == hash) {
+                this.cubedownloader.CancelPendingRequests();
+                this.CubeIsLoading = false;
                 return;
             }
 
