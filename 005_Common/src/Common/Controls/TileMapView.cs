@@ -181,7 +181,7 @@ namespace Common.Controls
 
             if (tileRender == null)
             {
-                return false;
+                return true;
             }
 
             // A frame is requested only when the scene has changed and the view is shown, so a
@@ -411,7 +411,7 @@ namespace Common.Controls
         /// Set by the gesture callback when a pinch starts; cleared in OnDisplay after
         /// EndPinchZoom.
         /// </summary>
-        private static bool pinching;
+        private bool pinching;
 
         private double GetAnimationMultiplier(double t)
         {
