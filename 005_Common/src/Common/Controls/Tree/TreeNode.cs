@@ -30,7 +30,7 @@ namespace Common.Controls.Tree
         /// A node shows when it matches fully or partly or has a matching descendant, and when its
         /// parent is expanded. Top-level children count the root as expanded.
         /// </summary>
-        public bool IsVisible => IsIncluded || DescendantIncluded || IsIncludedPartially ? Parent?.IsExpanded ?? true : false;
+        public bool IsVisible => IsIncluded || DescendantIncluded || IsIncludedPartially ? (Parent == null || Parent.IsTreeRoot || Parent.IsExpanded) : false;
         /// <summary>
         /// The root has depth −1, so its children get depth 0 and no indent, and grandchildren are
         /// indented by 30.
