@@ -1,6 +1,6 @@
 /*
  * Turns a JPEG's EXIF dates and orientation into name/value pairs, or builds fallback date pairs
- * from the current time when there is no EXIF data. Every date string passes through ToUTC, which
+ * from the current time when there is no EXIF data. Every EXIF date string passes through ToUTC, which
  * normalizes it to the shared date format.
  */
 using System.Collections.Generic;
@@ -20,8 +20,8 @@ namespace Common.Extensions {
 
         public static List<KeyValuePair<string, string>> GetDefaultExifInfo() {
             return new List<KeyValuePair<string, string>> {
-                new KeyValuePair<string, string>("DateTime", ToUTC(System.DateTime.UtcNow.ToString(CalbedexUtil.CalbedexDateTimeFormat))),
-                new KeyValuePair<string, string>("DateTimeOriginal", ToUTC(System.DateTime.UtcNow.ToString(CalbedexUtil.CalbedexDateTimeFormat)))
+                new KeyValuePair<string, string>("DateTime", System.DateTime.UtcNow.ToString(CalbedexUtil.CalbedexDateTimeFormat)),
+                new KeyValuePair<string, string>("DateTimeOriginal", System.DateTime.UtcNow.ToString(CalbedexUtil.CalbedexDateTimeFormat))
             };
         }
 
