@@ -27,7 +27,7 @@ namespace Common.Models
 		/// The 0,0 position, which the string constructor produces for empty or unparsable input,
 		/// reports as not available.
 		/// </summary>
-		public bool IsAvailable => Latitude + Longitude != 0;
+		public bool IsAvailable => Latitude != 0 || Longitude != 0;
 
 		public GeoPosition(double latitude, double longitude)
 		{
@@ -81,7 +81,7 @@ namespace Common.Models
 			var distance = this.GetDistanceTo(latitude, longitude, 3);
 			if (distance < 1)
 			{
-				var metr = distance * 1000;
+				var metr = Math.Round(distance * 1000);
 				return $"{metr} m";
 			}
 			return $"{distance:N1} km";
@@ -117,7 +117,7 @@ namespace Common.Models
 		public static double Distance(double lat1, double lon1, double lat2, double lon2)
 		{
 			var theta = lon1 - lon2;
-			var dist = Math.Acos(Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta)));
+			var dist = Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta)))));
 			dist = Rad2Deg(dist);
 			dist = dist * 60 * 1.1515;
 			dist = dist * 1.609344;

@@ -166,7 +166,7 @@ namespace Common.Utilities
             double theta = lon1 - lon2;
             // Spherical law of cosines, giving the central angle between the two points in
             // radians.
-            double dist = Math.Acos(Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta)));
+            double dist = Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta)))));
             // Degrees of arc times 60 give nautical miles, times 1.1515 statute miles and times
             // 1.609344 kilometres; points one degree of latitude apart come out at about 111.19
             // km.
