@@ -128,7 +128,7 @@ namespace Common.Overlay
                 meshes.Add(triangleMesh);
             }
 
-            if (StrokeColor != null)
+            if (StrokeColor != null && LineVertices != null)
             {
                 if (lineMesh == null) // upload to gpu
                 {
