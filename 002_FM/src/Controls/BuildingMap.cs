@@ -173,7 +173,7 @@ namespace FM.Controls
 
         public bool IsValidLocation(Double2 location)
         {
-            return Math.Abs(location.X) > 0.1f && Math.Abs(location.Y) > 0.1f;
+            return Math.Abs(location.X) > 0.1f || Math.Abs(location.Y) > 0.1f;
         }
 
         private double _distanceToNearestBuilding;

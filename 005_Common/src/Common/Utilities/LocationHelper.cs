@@ -89,6 +89,7 @@ namespace Common.Utilities
 
             var locator = Plugin.Geolocator.CrossGeolocator.Current;
             locator.DesiredAccuracy = desiredAccuracy;
+            locator.PositionChanged -= LocationChanged;
             locator.PositionChanged += LocationChanged;
 
             if (!IsListening)
@@ -151,9 +152,9 @@ namespace Common.Utilities
 
         public static bool IsValidLocation(double latitude, double longitude)
         {
-            // Both coordinates must be more than 0.1 degree from zero, so positions that close to
-            // the equator or to the prime meridian count as invalid too.
-            return (Math.Abs(latitude) > 0.1f && Math.Abs(longitude) > 0.1f);
+            // Only positions with both coordinates within 0.1 degree of zero count as invalid, so
+            // positions near the equator or the prime meridian alone stay valid.
+            return (Math.Abs(latitude) > 0.1f || Math.Abs(longitude) > 0.1f);
         }
 
         public static double GetDistance(Plugin.Geolocator.Abstractions.Position pos1, Plugin.Geolocator.Abstractions.Position pos2)
