@@ -47,9 +47,9 @@ namespace Common.Utilities
 			int i = 0;
 			while (true)
 			{
-				// Running out of parts with no difference counts as equal.
+				// Running out of parts with no difference puts the one with fewer parts first.
 				if (i > xs.Length - 1 || i > ys.Length - 1)
-					return 0;
+					return xs.Length.CompareTo(ys.Length);
 				int diff = PartCompare(xs[i], ys[i]);
 				if (diff != 0)
 					return diff;
