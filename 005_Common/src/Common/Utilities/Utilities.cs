@@ -152,13 +152,13 @@ namespace Common.Utilities
 			TimeSpan timeDifference = now - date;
 			double secondsAgo = Math.Abs(timeDifference.TotalSeconds);
 
-			// A date on the same UTC calendar day shows only the time; the DateTime.Today used
-			// next is local time.
+			// A date on the same UTC calendar day shows only the time; the yesterday test next
+			// also uses the UTC date.
 			if (date.Date == now.Date)
 			{
 				return date.ToShortTimeString();
 			}
-			else if (DateTime.Today - date.Date == TimeSpan.FromDays(1))
+			else if (now.Date - date.Date == TimeSpan.FromDays(1))
 			{
 				return L.T("yesterday");
 			}
@@ -224,7 +224,7 @@ namespace Common.Utilities
 			}
 			else
 			{
-				return Language.TranslateNumber(Convert.ToInt32(Math.Floor(((double)timeDifference.Days) / 365)), "one year ago", "{0} years ago");
+				return Language.TranslateNumber(Math.Max(1, Convert.ToInt32(Math.Floor(((double)timeDifference.Days) / 365))), "one year ago", "{0} years ago");
 			}
 		}
 
