@@ -124,6 +124,11 @@ namespace Common.Utilities
             Device.BeginInvokeOnMainThread(async () =>
             {
                 Page page = CalbedexUtil.GetCurrentPage();
+                if (page == null)
+                {
+                    showingAlert = false;
+                    return;
+                }
 
                 if (await page.DisplayAlert(L.T("App update ready"), GetUpgradeText(currentVersion), L.T("Update now"), L.T("Later")))
                     OpenAppStore();
@@ -139,7 +144,10 @@ namespace Common.Utilities
             showingAlert = true;
             Page page = CalbedexUtil.GetCurrentPage();
             if (page == null)
+            {
+                showingAlert = false;
                 return;
+            }
 
             Device.BeginInvokeOnMainThread(async () =>
             {
@@ -273,16 +281,18 @@ namespace Common.Utilities
 
             if (v1 == v2)
                 return false;
+            if (v2 == "")
+                return false;
             if (v1 == "")
                 return true;
 
             var list1 = v1.Split('.').Select(int.Parse).ToList();
             var list2 = v2.Split('.').Select(int.Parse).ToList();
 
-            for (int i = 0; i < list1.Count; i++)
+            for (int i = 0; i < Math.Max(list1.Count, list2.Count); i++)
             {
-                int versionNumber1 = list1[i];
-                int versionNumber2 = list2[i];
+                int versionNumber1 = i < list1.Count ? list1[i] : 0;
+                int versionNumber2 = i < list2.Count ? list2[i] : 0;
                 if (versionNumber1 < versionNumber2)
                     return true;
                 if (versionNumber1 > versionNumber2)
