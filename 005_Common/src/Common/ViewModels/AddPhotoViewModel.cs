@@ -139,6 +139,7 @@ namespace Common.ViewModels
 		{
 			Interlocked.Decrement(ref PendingPhotos);
 			SetBusy(HasPendingPhotos);
+			OnPropertyChanged("FinishButtonLabel");
 		}
 
 		public List<PhotoFile> GetPhotoList()
