@@ -120,7 +120,7 @@ namespace Common.ViewModels
 				var groups = new ObservableCollection<ItemGroup>();
 				foreach (var group in GroupedItems)
 				{
-					var items = SortItems(group);
+					var items = SortItems(group).ToList();
 					if (items.Any())
 					{
 						group.Clear();
@@ -129,10 +129,12 @@ namespace Common.ViewModels
 						groups.Add(group);
 					}
 				}
+				if (UpdateSearch()) return;
 				SearchedItems = groups;
 			}
 			else
 			{
+				if (UpdateSearch()) return;
 				var items = SortItems(UngroupedItems) ?? new List<T>();
 				SearchedItems = new ObservableCollection<T>(items);
 			}
@@ -151,16 +153,24 @@ namespace Common.ViewModels
 
 			string search = searchString.ToLower();
 			lastCancelSource = new CancellationTokenSource();
+			var token = lastCancelSource.Token;
 			Task.Run(() => {
 				if (search =="" && Filter == null)
 				{
 					if (DeselectableItem != null && Items is ObservableCollection<T>)
 					{
-						var itemList = (Items as ObservableCollection<T>).ToList();
+						var itemList = SortItems(Items as ObservableCollection<T>).ToList();
 						itemList.Insert(0, DeselectableItem);
+						if (token.IsCancellationRequested) return;
 						SearchedItems = new ObservableCollection<T>(itemList);
 					}
-					else SearchedItems = Items;
+					else if (Items is ObservableCollection<T>)
+					{
+						var sortedList = SortItems(UngroupedItems).ToList();
+						if (token.IsCancellationRequested) return;
+						SearchedItems = new ObservableCollection<T>(sortedList);
+					}
+					else if (!token.IsCancellationRequested) SearchedItems = Items;
 				}
 				else if (GroupItems)
 				{
@@ -176,11 +186,13 @@ namespace Common.ViewModels
 							groups.Add(newGroup);
 						}
 					}
+					if (token.IsCancellationRequested) return;
 					SearchedItems = groups;
 				}
 				else
 				{
 					var items = GetFilteredAndSortedItems(UngroupedItems, search);
+					if (token.IsCancellationRequested) return;
 					SearchedItems = new ObservableCollection<T>(items);
 				}
 			}, lastCancelSource.Token).ContinueWith(Common.Utilities.CalbedexUtil.ReportError, TaskContinuationOptions.OnlyOnFaulted);
