@@ -355,7 +355,8 @@ namespace Common.Views
         void AcceptModal()
         {
             var items = ViewModel.Items as ObservableCollection<ListItem>;
-			var selectedItems = items?.Where(x => x.Checked).ToList();
+            var groups = ViewModel.Items as ObservableCollection<SelectItemViewModel.ItemGroup>;
+			var selectedItems = (items ?? groups?.SelectMany(g => g.Cast<ListItem>()))?.Where(x => x.Checked).ToList();
 
 			InvokeItemsSelected(selectedItems);
         }
