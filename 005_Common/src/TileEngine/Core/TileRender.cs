@@ -117,10 +117,7 @@ namespace TileEngine.Core
             get { return _tileMap.TileProvider; }
             set
             {
-                if (_tileMap.TileProvider == null && value != null)
-                {
-                    MapReady?.Invoke(this, EventArgs.Empty);
-                }
+                var firstProvider = _tileMap.TileProvider == null && value != null;
 
                 _tileMap.TileProvider = value;
 
@@ -130,6 +127,11 @@ namespace TileEngine.Core
                 _tileMap.TileProvider.Stopped = false;
                 ZoomLevel = Math.Min(_level, _tileMap.TileProvider.MaxZoomLevel + NumExtraZoomLevels);
                 ZoomLevel = Math.Max(_level, _tileMap.TileProvider.MinZoomLevel);
+
+                if (firstProvider)
+                {
+                    MapReady?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
 
@@ -482,8 +484,11 @@ namespace TileEngine.Core
 
         public List<OverlayElementBase> GetOverlayElements(Double2 mapSpacePoint, double uiToTilePixelScale)
         {
-            var result = OverlayElements.Where(o => o.ContainsPoint(mapSpacePoint, uiToTilePixelScale)).ToList();
-            return result;
+            lock (OverlayElements)
+            {
+                var result = OverlayElements.Where(o => o.ContainsPoint(mapSpacePoint, uiToTilePixelScale)).ToList();
+                return result;
+            }
         }
     }
 }
