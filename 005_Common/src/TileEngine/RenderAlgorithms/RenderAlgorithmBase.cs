@@ -15,6 +15,7 @@ namespace TileEngine.RenderAlgorithms
         internal void Clear()
         {
             SceneObjects = new List<SceneObject>();
+            Dirty = false;
         }
 
         internal void Enqueue(SceneObject sceneObject)
