@@ -47,7 +47,7 @@ namespace TileEngine.TileProvider
 					case Type.Map:
 						return "m";
 					case Type.Satellite:
-						return "m";
+						return "s";
 					case Type.Labels:
 						return "h";
 					default:
@@ -69,7 +69,7 @@ namespace TileEngine.TileProvider
 			int tileSize = 256;
 			return new GoogleMapsTileProvider(GetBaseURL(type), tileSize,
 					bbox_EPSG3785.Min, bbox_EPSG3785.Max, 
-					GoogleMapsTileProvider.EarthSize / tileSize, 22);
+					GoogleMapsTileProvider.EarthSize / tileSize, 22) { MapType = type };
 		}
 
 		public override Double2 MapToTileSpace(Double2 position, int level)
