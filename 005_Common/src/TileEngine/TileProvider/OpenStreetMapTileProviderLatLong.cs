@@ -38,7 +38,7 @@ namespace TileEngine.TileProvider
 			int tileSize = 256;
 			return new OpenStreetMapTileProviderLatLong(tileSize,
 					bbox_EPSG3785.Min, bbox_EPSG3785.Max, 
-					EarthSize / tileSize, 19);
+					EarthSize / tileSize, 19) { MapType = type };
 		}
 
 		public override Double2 MapToTileSpace (Double2 mapPosition, int level)
