@@ -42,7 +42,8 @@ namespace TileEngine.TileProvider
                 lock(EventLocker)
                 {
                     if (tileIndex != null)
-                        PendingTiles.Remove(tileIndex);
+                        lock (PendingTiles)
+                            PendingTiles.Remove(tileIndex);
 
                     if (handler != null)
                         handler.Invoke(this, tile);
@@ -50,7 +51,8 @@ namespace TileEngine.TileProvider
             else
             {
                 if (tileIndex != null)
-                    PendingTiles.Remove(tileIndex);
+                    lock (PendingTiles)
+                        PendingTiles.Remove(tileIndex);
 
                 if (handler != null)
                     handler.Invoke(this, tile);
@@ -116,7 +118,11 @@ namespace TileEngine.TileProvider
                         url = Utilities.RemoveFileProtocol(url);
                         var fs = Common.DependencyServices.DependencyServiceFactory.FileSystem;
                         if (!fs.FileExists(url))
+                        {
+                            tile.IsMissing = true;
+                            HandleEventLocked(TileFailed, tile, tileIndex);
                             return null;
+                        }
                         else
                         {
                             var reader = new MemoryStream(fs.ReadAllBytes(url));
