@@ -267,6 +267,11 @@ namespace HelpDesk.Tests
 				device.Messages();
 				Run("tap Update now");
 				Until(() => device.Messages().Contains("play.google.com"));
+
+				// Versions of different lengths are compared part by part.
+				File.WriteAllText(file, "<Versions><Current><Version Number=\"android-1.1.1\" Status=\"appstore\" /><Version Number=\"android-1.1\" Status=\"appstore\" /></Current><Supported /></Versions>");
+				SignedIn();
+				Assert.Contains("1.1.1", Shows("dialog: App update ready"));
 			}
 			finally
 			{

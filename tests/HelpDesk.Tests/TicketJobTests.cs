@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Common.Caching.Synchronization;
+using Common.Utilities;
 using DeviceStandIn;
 using FM.PreventiveMaintenance.Caching;
 using FM.Rooms.Caching;
@@ -109,6 +110,11 @@ namespace HelpDesk.Tests
 			SignIn();
 			Do("tap Ticket");
 			Until("View as list");
+			// A position near the prime meridian is taken as well.
+			Do("position 51.5 -0.05");
+			for (var wait = 0; wait < 50 && LocationHelper.SavedPosition.Latitude != 51.5; wait++)
+				Thread.Sleep(100);
+			Assert.Equal(51.5, LocationHelper.SavedPosition.Latitude);
 			MoveToTheHeadOffice();
 			Do("tap View as list", "tap Lot");
 			var lots = Until("Parking lot");
@@ -130,6 +136,10 @@ namespace HelpDesk.Tests
 				Thread.Sleep(700);
 				Do("tap ?");
 			}
+			// Moving about keeps the place that the user picked.
+			Do("position 55.70 12.60", "position 55.6756 12.5698");
+			Thread.Sleep(1000);
+			Until("Lot: Parking lot");
 			Do("tap Report on location");
 			Assert.Contains("Parking", Until("Snow clearing"));
 			Do("tap Parking", "type Description = A car blocks the gate", "tap Send");
@@ -146,13 +156,17 @@ namespace HelpDesk.Tests
 			SignIn();
 			Do("tap Ticket");
 			MoveToTheHeadOffice();
-			Do("tap Report in building", "tap Toilet out of order", "type Description = The toilet is blocked", "tap Send");
+			Do("tap Report in building", "tap Toilet out of order", "type Description = The toilet is blocked", "tap Urgency", "tap High");
+			Thread.Sleep(300); // a form row takes one tap a quarter of a second
+			Do("tap Send");
 			Assert.Contains("Missing fields / The following fields are required:", Until("Room"));
 			Do("tap OK", "tap Room");
 			Until("0.03 Toilet");
 			Do("tap 0.03 Toilet", "tap Send");
 			Until("The ticket has been sent");
 			Assert.Equal(103, Stored("The toilet is blocked").RelatedRoomMasterID);
+			// The urgency chosen before the room stays chosen.
+			Assert.Equal(7013, Stored("The toilet is blocked").LayerData.Single(d => d.LayerFieldMasterID == 701).LayerFieldValueMasterID);
 		}
 
 		[Fact]
