@@ -188,10 +188,10 @@ namespace Common.Droid.Controls
             // Example with FocusAreaSize 200 on a 1080x1440 view: a tap at (50, 700) gives left
             // clamp(-50, 0, 880) = 0 and top clamp(600, 0, 1240) = 600, so the box is (0, 600,
             // 200, 800) and stays inside the view.
-            int left = (int)(FocusAreaSize * coefficient);
-            int num = clamp((int)x - left / 2, 0, Width - left);
-            int num2 = clamp((int)y - left / 2, 0, Height - left);
-            var rectF = new RectF(num, num2, num + left, num2 + left);
+            int areaSize = (int)(FocusAreaSize * coefficient);
+            int left = clamp((int)x - areaSize / 2, 0, Width - areaSize);
+            int top = clamp((int)y - areaSize / 2, 0, Height - areaSize);
+            var rectF = new RectF(left, top, left + areaSize, top + areaSize);
 
             Matrix matrix = new Matrix();
             matrix.PostRotate(GetCameraAngle());
@@ -317,18 +317,18 @@ namespace Common.Droid.Controls
             // Camera sizes are given with the long side as width; a 1280x960 preview gives 1.333,
             // so a 1080x1920 portrait spec measures to 1080x1440 and a 1920x1080 landscape spec to
             // 1440x1080.
-            var num3 = (float)OptimalPreviewSize.Width / OptimalPreviewSize.Height;
+            var previewAspectRatio = (float)OptimalPreviewSize.Width / OptimalPreviewSize.Height;
             int newWidth;
             int newHeight;
             if (width < height)
             {
                 newWidth = width;
-                newHeight = (int)(num3 * (float)width);
+                newHeight = (int)(previewAspectRatio * width);
             }
             else
             {
                 newHeight = height;
-                newWidth = (int)(num3 * (float)height);
+                newWidth = (int)(previewAspectRatio * height);
             }
             SetMeasuredDimension(newWidth, newHeight);
         }
