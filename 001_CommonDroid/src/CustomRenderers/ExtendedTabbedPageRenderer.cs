@@ -326,7 +326,7 @@ namespace Common.Droid.CustomRenderers
             ShowCurrentPage();
         }
 
-        BottomBar CreateBottomBar(IEnumerable<Page> pageIntents)
+        BottomBar CreateBottomBar(IEnumerable<Page> pages)
         {
             var bar = new BottomBar(Context);
             bar.SetOnTabClickListener(this);
@@ -337,7 +337,7 @@ namespace Common.Droid.CustomRenderers
             // selected item color.
             bar.SetFixedInactiveIconColor(((TabbedPage)Element).BarTextColor.ToAndroid());
             bar.SetActiveTabColor(Element.SelectedItemColor.ToAndroid());
-            PopulateBottomBarItems(bar, pageIntents);
+            PopulateBottomBarItems(bar, pages);
             SetBottomBarBadges(bar);
 
             bar.ItemContainer.SetBackgroundColor(((TabbedPage)Element).BarBackgroundColor.ToAndroid());

@@ -167,8 +167,8 @@ namespace HelpDesk.Views
         {
             Device.BeginInvokeOnMainThread(async () => 
             {
-                var loginViewModel = sender as HelpDeskLoginPage;
-                loginViewModel.LoginComplete -= LoginComplete;
+                var loginPage = sender as HelpDeskLoginPage;
+                loginPage.LoginComplete -= LoginComplete;
                 
                 ViewModel.ReloadAfterLogin();
                 RefreshUI(this, null);

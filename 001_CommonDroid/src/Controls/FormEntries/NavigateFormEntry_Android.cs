@@ -128,7 +128,7 @@ namespace Common.Droid.Controls.FormEntries
                 });
         }
 
-        private void Entry_IsRequiredChanged(object o, bool boolean)
+        private void Entry_IsRequiredChanged(object sender, bool isRequired)
         {
             Device.BeginInvokeOnMainThread(() => UpdateDetailText());
         }

@@ -71,8 +71,8 @@ namespace FM.Common.Caching
 			var i = Folders.IndexOf(folder);
 			if (i > 0)
 			{
-				var headless = Folders.Take(i);
-				return headless.LastOrDefault(x => x.IsHeader)?.Name;
+				var precedingFolders = Folders.Take(i);
+				return precedingFolders.LastOrDefault(x => x.IsHeader)?.Name;
 			}
 			return null;
 		}

@@ -84,10 +84,10 @@ namespace Common.BimEngine
 		{
 			var tr = Double4x4.Invert(this.GetViewMatrix() * this.GetProjectionMatrix(screensize.X / screensize.Y));
 
-			var frompiring = new Double3(pixelpos.X * 2 / screensize.X - 1,
+			var ndcPoint = new Double3(pixelpos.X * 2 / screensize.X - 1,
 										 1 - pixelpos.Y * 2 / screensize.Y,
 										 -1);
-			return Double3.Normalize(tr.TransformCoordinate(frompiring) - this.EyePos);
+			return Double3.Normalize(tr.TransformCoordinate(ndcPoint) - this.EyePos);
 		}
 		
 		public void ZoomAll(List<SlimNode> nodes, bool smooth = false)

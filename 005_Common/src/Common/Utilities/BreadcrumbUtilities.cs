@@ -61,8 +61,8 @@ namespace Common.Utilities
                                 UpdateBreadcrumb(child.Navigation.ModalStack, true);
 
                             var desc = CalbedexUtil.Join("\n", breadcrumb);
-                            var isActive = active ? " [ACTIVE TAB]" : "";
-                            var title = child.Title + isActive;
+                            var activeSuffix = active ? " [ACTIVE TAB]" : "";
+                            var title = child.Title + activeSuffix;
                             tabWisedList.Add(new Tuple<string, string>(title, desc));
                         }
 

@@ -150,14 +150,14 @@ namespace Common.iOS.DependencyServices
         private static System.Collections.Generic.List<string> RecursiveGetFiles(string dirPath)
         {
             var files = new System.Collections.Generic.List<string>();
-            var dict = new System.Collections.Generic.List<string>();
+            var subdirectories = new System.Collections.Generic.List<string>();
             // If a folder cannot be listed, the exception is swallowed and the folder contributes
             // nothing. If GetFiles succeeds but GetDirectories fails, that folder's own files are
             // still kept and its subfolders are skipped.
             try
             {
                 files.AddRange(System.IO.Directory.GetFiles(dirPath));
-                dict.AddRange(System.IO.Directory.GetDirectories(dirPath));
+                subdirectories.AddRange(System.IO.Directory.GetDirectories(dirPath));
             }
             catch (Exception)
             {
@@ -165,8 +165,8 @@ namespace Common.iOS.DependencyServices
 
             // Each subfolder's files are appended after the current folder's, giving a depth-first
             // pre-order listing.
-            foreach (string val in dict)
-                files.AddRange(RecursiveGetFiles(val));
+            foreach (string subdirectory in subdirectories)
+                files.AddRange(RecursiveGetFiles(subdirectory));
 
             return files;
         }

@@ -53,32 +53,32 @@ namespace Common.Controls.Form
         {
             get
             {
-                string isRequired = string.Empty;
+                string text = string.Empty;
                 if (IsRequired)
                 {
-                    isRequired = L.T("Required");
+                    text = L.T("Required");
                 }
                 else if (ShowOptionalText)
                 {
-                    isRequired = L.T("Optional");
+                    text = L.T("Optional");
                 }
-                return isRequired;
+                return text;
             }   
         }
         public string RequiredTextLower
         {
             get
             {
-                string isRequired = string.Empty;
+                string text = string.Empty;
                 if (IsRequired)
                 {
-                    isRequired = L.T("required");
+                    text = L.T("required");
                 }
                 else if (ShowOptionalText)
                 {
-                    isRequired = L.T("optional");
+                    text = L.T("optional");
                 }
-                return isRequired;
+                return text;
             }
         }
         public string PlaceHolderWithRequiredText
