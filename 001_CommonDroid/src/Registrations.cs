@@ -11,7 +11,6 @@ using Common.Droid.CustomRenderers;
 using Common.Droid.DependencyServices;
 using Common.Droid.Effects;
 using Common.Droid.GLRenderer;
-using Common.iOS.DependencyServices;
 using Xamarin.Forms;
 
 [assembly: Dependency(typeof(AppSettings_Android))]

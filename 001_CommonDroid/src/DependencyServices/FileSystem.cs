@@ -9,7 +9,7 @@ using System;
 using Common.Droid.Utils;
 using Xamarin.Forms.Internals;
 
-namespace Common.iOS.DependencyServices
+namespace Common.Droid.DependencyServices
 {
     /// <summary>
     /// Asks the Xamarin linker to keep this type even when no code references it directly.
