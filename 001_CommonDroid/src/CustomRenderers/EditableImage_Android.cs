@@ -521,8 +521,7 @@ namespace Common.Droid.CustomRenderers
         {
             try
             {
-                var dpValue = 22;
-                var dpSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, dpValue, this.Resources.DisplayMetrics);
+                var dpSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, EditableImageViewShape.TEXT_SIZE, this.Resources.DisplayMetrics);
 
                 var loadedBitmap = BitmapFactory.DecodeFile(photo.OriginalImagePath);
                 var bitmap = loadedBitmap.Copy(Bitmap.Config.Argb8888, true);
@@ -563,8 +562,7 @@ namespace Common.Droid.CustomRenderers
             var originalPoints = new Dictionary<FreeFormShape, List<Point>>();
             try
             {
-                var dpValue = 22;
-                var dpSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, dpValue, this.Resources.DisplayMetrics);
+                var dpSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, EditableImageViewShape.TEXT_SIZE, this.Resources.DisplayMetrics);
 
                 loadedBitmap = BitmapFactory.DecodeFile(photo.OriginalImagePath);
                 bitmap = loadedBitmap.Copy(Bitmap.Config.Argb8888, true);

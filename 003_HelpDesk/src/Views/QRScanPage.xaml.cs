@@ -33,7 +33,7 @@ namespace HelpDesk.Views
 
         private void ManualClicked(object sender, EventArgs eventArgs)
         {
-            if (Device.RuntimePlatform != "Android")
+            if (Device.RuntimePlatform != Device.Android)
             {
                 Scanner.IsScanning = false;
             }
@@ -55,7 +55,7 @@ namespace HelpDesk.Views
             QRObject qrObject = QRObject.Parse(result.Text);
             if (qrObject != null)
             {
-                if (Device.RuntimePlatform != "Android")
+                if (Device.RuntimePlatform != Device.Android)
                 {
                     Scanner.IsScanning = false;
                 }
@@ -92,7 +92,7 @@ namespace HelpDesk.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            if (Device.RuntimePlatform != "Android")
+            if (Device.RuntimePlatform != Device.Android)
             {
                 Scanner.IsScanning = true;
             }
@@ -102,7 +102,7 @@ namespace HelpDesk.Views
 
         protected override void OnDisappearing()
         {
-            if (Device.RuntimePlatform != "Android")
+            if (Device.RuntimePlatform != Device.Android)
             {
                 Scanner.IsScanning = false;
             }
@@ -114,7 +114,7 @@ namespace HelpDesk.Views
         CancellationTokenSource CancelAutofocusCTS;
         async void DelayedStartAutoFocusing()
         {
-            if (Device.RuntimePlatform != "Android")
+            if (Device.RuntimePlatform != Device.Android)
             {
                 return;
             }
@@ -139,7 +139,7 @@ namespace HelpDesk.Views
 
         void StopAutoFocusing()
         {
-            if (Device.RuntimePlatform != "Android")
+            if (Device.RuntimePlatform != Device.Android)
             {
                 return;
             }

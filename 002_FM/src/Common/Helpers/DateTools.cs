@@ -14,9 +14,8 @@ namespace FM.Common.Helpers
             var date1 = new DateTime(input1.Year, input1.Month, input1.Day, 0, 0, 0);
             var date2 = new DateTime(input2.Year, input2.Month, input2.Day, 12, 0, 0);
 
-            long ticksDelta = (long)date2.Ticks - (long)date1.Ticks;
-            const long ticksInDay = 864000000000;
-            return (int)Math.Floor(ticksDelta / (double)ticksInDay);
+            long ticksDelta = date2.Ticks - date1.Ticks;
+            return (int)Math.Floor(ticksDelta / (double)TimeSpan.TicksPerDay);
         }
     }
 }

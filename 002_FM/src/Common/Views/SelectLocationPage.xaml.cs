@@ -142,7 +142,7 @@ namespace FM.Common.Views
             CustomMap.CurrentLocation = new Double2(location.Latitude, location.Longitude);
 
             // Animate to new position
-            CustomMap.AnimateTo(new MapPosition(CustomMap.CurrentLocation, 17));
+            CustomMap.AnimateTo(new MapPosition(CustomMap.CurrentLocation, BuildingMap.CLOSE_ZOOM_LEVEL));
 
             if (ShouldAutoSelectNearestLocation == true)
             {
@@ -377,7 +377,7 @@ namespace FM.Common.Views
                     LocationHelper.SavedPosition.Latitude,
                     LocationHelper.SavedPosition.Longitude
                 );
-                CustomMap.AnimateTo(new MapPosition(CustomMap.CurrentLocation, 17));
+                CustomMap.AnimateTo(new MapPosition(CustomMap.CurrentLocation, BuildingMap.CLOSE_ZOOM_LEVEL));
                 if (ShouldAutoSelectNearestLocation == true)
                 {
                     AutoSelectNearestLocation(LocationHelper.SavedPosition);
@@ -558,7 +558,7 @@ namespace FM.Common.Views
             var locator = CrossGeolocator.Current;
             if (LocationHelper.SavedPosition is var position && position != null && LocationHelper.IsValidLocation(position.Latitude, position.Longitude))
             {
-                CustomMap?.AnimateTo(new MapPosition(CustomMap.CurrentLocation, 17));
+                CustomMap?.AnimateTo(new MapPosition(CustomMap.CurrentLocation, BuildingMap.CLOSE_ZOOM_LEVEL));
             }
 
             if (awaitingLocation == true || CustomMap == null || locator == null)
@@ -575,7 +575,7 @@ namespace FM.Common.Views
                     CustomMap.CurrentLocation = new Double2(location.Latitude, location.Longitude);
                     if (position is null || GeoPosition.Distance(location.Latitude, location.Longitude, position.Latitude, position.Longitude) > 0.5)
                     {
-                        CustomMap.AnimateTo(new MapPosition(CustomMap.CurrentLocation, 17));
+                        CustomMap.AnimateTo(new MapPosition(CustomMap.CurrentLocation, BuildingMap.CLOSE_ZOOM_LEVEL));
                     }
                 }
             }

@@ -41,7 +41,7 @@ namespace TileEngine.Core.TileReplacementStrategy
             } 
 
             tile.TileReplacementData.Count++;
-            tile.TileReplacementData.TileValue = this.UsageCounter++ + 10 * (26.0 - tile.Position3D.Z);
+            tile.TileReplacementData.TileValue = this.UsageCounter++ + 10 * (SparseQuadTree.MAX_MIP_LEVEL - tile.Position3D.Z);
         }
 
         public WeightedLRU()
