@@ -371,7 +371,7 @@ namespace Common.Droid.GLRenderer
                     if (bitmaps[0].Bitmap != null)
                         GLUtils.TexImage2D((int)TextureTarget.Texture2D, 0, bitmaps[0].Bitmap, 0);
                     else
-                        GL.TexImage2D((TextureTarget)TextureTarget.Texture2D, 0, bitmaps[0].Format, bitmaps[0].Width, bitmaps[0].Height, 0, bitmaps[0].Format, PixelType.UnsignedByte, bitmaps[0].Data);
+                        GL.TexImage2D(TextureTarget.Texture2D, 0, bitmaps[0].Format, bitmaps[0].Width, bitmaps[0].Height, 0, bitmaps[0].Format, PixelType.UnsignedByte, bitmaps[0].Data);
                 }
                 GL.TexParameter(Target, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
                 GL.TexParameter(Target, TextureParameterName.TextureMagFilter, (int)TextureMinFilter.Linear);

@@ -95,7 +95,7 @@ namespace HelpDesk.ViewModels
         public OutboxItem(TicketAction action)
         {
             Created = action.Created;
-            var data = action.Data as TicketActionWrapper;
+            var data = action.Data;
             Title = data.TicketMobile.Description;
             Detail = data.TicketMobile.PlacementDescription;
         }

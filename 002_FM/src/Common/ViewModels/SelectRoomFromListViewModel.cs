@@ -194,7 +194,7 @@ namespace FM.Common.ViewModels
 
         public void Update(bool loadFromCache = false)
         {
-            if (((ICache)Cache).Updating)
+            if (Cache.Updating)
                 return;
                 
             Task.Run(() =>

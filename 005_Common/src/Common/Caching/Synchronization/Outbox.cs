@@ -300,7 +300,7 @@ namespace Common.Caching.Synchronization
 		void Action_ProcessSucceeded(object sender, EventArgs e)
 		{
 			var action = sender as T;
-			DeleteAction((T)action);
+			DeleteAction(action);
 			processedAction = null;
 			// The next send starts before the Changed and Sent events for this item are raised, so
 			// listeners may see the next item already being processed.
