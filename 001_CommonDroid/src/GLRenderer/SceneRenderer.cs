@@ -848,7 +848,6 @@ namespace Common.Droid.GLRenderer
         {
             Double4x4 projection = Viewing.ProjectionFOV(1, 1000, 0.5, 1000);
             Double4x4 view = Viewing.LookAt(origin.ToDouble3(), (origin + dir).ToDouble3());
-            Double4x4 invview = Double4x4.Invert(view * projection);
 
             rc.projection = OpenTK.Matrix4.Transpose(projection.ToMatrix());
             rc.view = OpenTK.Matrix4.Transpose(view.ToMatrix());

@@ -40,8 +40,8 @@ namespace Common.Droid.Controls.EditableImageDrawers
             var arrowHeadAngle = ShapeHelper.AngleOfLine(firstPoint, secondPoint);
             var angle1 = arrowHeadAngle + ANGLE_OF_ARROW_HEAD + 180;
             var arrowHead1 = new Xamarin.Forms.Point(
-                (float)(secondPoint.X + ARROW_HEAD_LENGTH * DistanceThreshold * cosD(arrowHeadAngle + ANGLE_OF_ARROW_HEAD + 180)),
-                (float)(secondPoint.Y - ARROW_HEAD_LENGTH * DistanceThreshold * sinD(arrowHeadAngle + ANGLE_OF_ARROW_HEAD + 180)));
+                (float)(secondPoint.X + ARROW_HEAD_LENGTH * DistanceThreshold * cosD(angle1)),
+                (float)(secondPoint.Y - ARROW_HEAD_LENGTH * DistanceThreshold * sinD(angle1)));
             var arrowHead2 = new Xamarin.Forms.Point(
                 (float)(secondPoint.X + ARROW_HEAD_LENGTH * DistanceThreshold * cosD(arrowHeadAngle - ANGLE_OF_ARROW_HEAD + 180)),
                 (float)(secondPoint.Y - ARROW_HEAD_LENGTH * DistanceThreshold * sinD(arrowHeadAngle - ANGLE_OF_ARROW_HEAD + 180)));

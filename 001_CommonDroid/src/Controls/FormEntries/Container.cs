@@ -43,7 +43,6 @@ namespace Common.Droid.Controls.FormEntries
                 return;
             }
 
-            var element = _child.Element;
             var context = Context;
 
             var width = (int)context.FromPixels(MeasureSpecFactory.GetSize(widthMeasureSpec));

@@ -60,7 +60,6 @@ namespace Common.BimEngine
 
 		public static void Unpack(string dc3file, string outbasefile)
 		{
-			var starttime = DateTime.Now;
 			// Unzip the file
 			var tmpfiles = new List<string>();
 			using (var datastr = DependencyServiceFactory.FileSystem.OpenStreamRead(dc3file))

@@ -135,7 +135,6 @@ namespace Common.BitmapFont {
                         case "page":
                             int id = GetNamedInt(line, "id");
                             string file = GetNamedString(line, "file");
-                            string name = Path.GetFileNameWithoutExtension(file);
                             // A file "arial_0.png" becomes the resource name
                             // "App.Fonts.arial_0.png"; a repeated page id makes Add throw.
                             pages.Add(id, new Page(id, path + "." + file));

@@ -18,7 +18,7 @@ namespace Common.Models
         /// <summary>
         /// Always returns true, so even a zero-length arrow from a tap counts as valid.
         /// </summary>
-        public override bool IsValid { get { var x = P1; var y = P2; return true; } }
+        public override bool IsValid { get { return true; } }
 
         public override void TouchDown(Point point)
         {

@@ -25,7 +25,7 @@ namespace Common.Models
         public double Top => Math.Min(P1.Y, P2.Y);
         public double Bottom => Math.Max(P1.Y, P2.Y);
 
-        public override bool IsValid { get { var x = P1; var y = P2; return true; } }
+        public override bool IsValid { get { return true; } }
 
         public override void TouchDown(Point point)
         {
