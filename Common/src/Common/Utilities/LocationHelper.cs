@@ -164,36 +164,13 @@ namespace Common.Utilities
 
         public static double GetDistance(double lat1, double lon1, double lat2, double lon2)
         {
-            double theta = lon1 - lon2;
-            // Spherical law of cosines, giving the central angle between the two points in
-            // radians.
-            double dist = Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta)))));
-            // Degrees of arc times 60 give nautical miles, times 1.1515 statute miles and times
-            // 1.609344 kilometres; points one degree of latitude apart come out at about 111.19
-            // km.
-            dist = Rad2Deg(dist) * 60 * 1.1515 * 1.609344; /* Miles, *1.609344 = km */
-            return dist;
+            return GeoPosition.Distance(lat1, lon1, lat2, lon2);
         }
 
         public static bool IsValidLocation(GeoPosition userGeoPos)
         {
             return userGeoPos != null && IsValidLocation(userGeoPos.Latitude, userGeoPos.Longitude);
         }
-
-        #region Helper methods
-
-        // This function converts decimal degrees to radians
-        private static double Deg2Rad(double deg)
-        {
-            return (deg * Math.PI / 180.0);
-        }
-        // This function converts radians to decimal degrees
-        private static double Rad2Deg(double rad)
-        {
-            return (rad / Math.PI * 180.0);
-        }
-
-        #endregion Helper methods
 
         /// <summary>
         /// Returns false without prompting only when access is not allowed and askForPermission is
