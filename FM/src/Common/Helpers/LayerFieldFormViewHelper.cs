@@ -174,7 +174,7 @@ namespace FM.Common.Helpers
         private void AddLayerFieldEnum(LayerFieldMobile layerField, FormSection section)
         {
             var value = LayerFieldUtil.GetLayerFieldStringValue(LayerData, layerField);
-            if (!string.IsNullOrEmpty(layerField.DefaultValue) && LayerData?.Any(x => x.LayerFieldMasterID == layerField.MasterID) != true)
+            if (!string.IsNullOrEmpty(layerField.DefaultValue) && LayerFieldUtil.GetInstance(LayerData, layerField) == null)
             {
                 var defaultValue = layerField.LayerFieldValues.FirstOrDefault(l => l.MasterID == int.Parse(layerField.DefaultValue));
                 LayerFieldUtil.SetLayerFieldEnumValue(ref LayerData, layerField, defaultValue);
@@ -224,7 +224,7 @@ namespace FM.Common.Helpers
         private void AddLayerFieldTree(LayerFieldMobile layerField, FormSection section)
         {
             var value = LayerFieldUtil.GetLayerFieldStringValue(LayerData, layerField);
-            if (!string.IsNullOrEmpty(layerField.DefaultValue) && LayerData?.Any(x => x.LayerFieldMasterID == layerField.MasterID) != true)
+            if (!string.IsNullOrEmpty(layerField.DefaultValue) && LayerFieldUtil.GetInstance(LayerData, layerField) == null)
             {
                 var defaultValueMasterID = int.Parse(layerField.DefaultValue);
                 var defaultValues = new List<LayerFieldValueMobile>();

@@ -16,7 +16,7 @@ namespace FM.Common.Helpers
     {
         const string DateFormat = "yyyy-MM-ddTHH:mm:ss";
 
-        static LayerFieldInstanceMobile GetInstance(List<LayerFieldInstanceMobile> layerData, LayerFieldMobile layerField)
+        internal static LayerFieldInstanceMobile GetInstance(List<LayerFieldInstanceMobile> layerData, LayerFieldMobile layerField)
         {
             return layerData?.FirstOrDefault(x => x.LayerFieldMasterID == layerField.MasterID);
         }
