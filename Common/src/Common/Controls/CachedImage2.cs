@@ -111,25 +111,22 @@ namespace Common.Controls
                 }
                 else
                 {
-                    DataCache.Instance.DownloadAndAdd(SourceUrl, (Exception e, string s) => 
-                    {
-                        Device.BeginInvokeOnMainThread(() =>
-                        {
-                            ImageLoading = false;
-                            LoadingFailed = true;
-                        });
-                        
-                    }, (List<DataCache.StreamResult> r) => { SetImageSource(r.First().GetBytes()); });
+                    DataCache.Instance.DownloadAndAdd(SourceUrl, (Exception e, string s) => ShowLoadingFailed(), (List<DataCache.StreamResult> r) => { SetImageSource(r.First().GetBytes()); });
                 }
             }).ContinueWith(t =>
             {
                 CalbedexUtil.ReportError(t);
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    ImageLoading = false;
-                    LoadingFailed = true;
-                });
+                ShowLoadingFailed();
             }, TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        private void ShowLoadingFailed()
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                ImageLoading = false;
+                LoadingFailed = true;
+            });
         }
 
         private void SetImageSource(byte[] imageBytes)
