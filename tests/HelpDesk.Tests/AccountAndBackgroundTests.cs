@@ -49,7 +49,7 @@ namespace HelpDesk.Tests
 			return StartTests.Start("reporter@acme.example", "acme", upgradedService, online: online);
 		}
 
-		static void Until(Func<bool> condition, int seconds = 10, Func<string> failure = null)
+		internal static void Until(Func<bool> condition, int seconds = 10, Func<string> failure = null)
 		{
 			var watch = Stopwatch.StartNew();
 			bool met;

@@ -112,9 +112,7 @@ namespace HelpDesk.Tests
 			Until("View as list");
 			// A position near the prime meridian is taken as well.
 			Do("position 51.5 -0.05");
-			for (var wait = 0; wait < 50 && LocationHelper.SavedPosition.Latitude != 51.5; wait++)
-				Thread.Sleep(100);
-			Assert.Equal(51.5, LocationHelper.SavedPosition.Latitude);
+			AccountAndBackgroundTests.Until(() => LocationHelper.SavedPosition.Latitude == 51.5);
 			MoveToTheHeadOffice();
 			Do("tap View as list", "tap Lot");
 			var lots = Until("Parking lot");
@@ -164,9 +162,10 @@ namespace HelpDesk.Tests
 			Until("0.03 Toilet");
 			Do("tap 0.03 Toilet", "tap Send");
 			Until("The ticket has been sent");
-			Assert.Equal(103, Stored("The toilet is blocked").RelatedRoomMasterID);
+			var ticket = Stored("The toilet is blocked");
+			Assert.Equal(103, ticket.RelatedRoomMasterID);
 			// The urgency chosen before the room stays chosen.
-			Assert.Equal(7013, Stored("The toilet is blocked").LayerData.Single(d => d.LayerFieldMasterID == 701).LayerFieldValueMasterID);
+			Assert.Equal(7013, ticket.LayerData.Single(d => d.LayerFieldMasterID == 701).LayerFieldValueMasterID);
 		}
 
 		[Fact]
