@@ -70,6 +70,17 @@ namespace HelpDesk.Tests
 		};
 
 		[Fact]
+		public async Task AFileNotYetCachedIsDownloadedAndItsBytesRead()
+		{
+			Common.Droid.Utils.CommonUtils.CachePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "helpdesk-cache-" + Guid.NewGuid());
+			Xamarin.Forms.Forms.Init(new Android.App.Activity(), null);
+			var cache = new Common.Caching.DataCache("DataCache");
+			var url = server.Url + "/1/0/0.png";
+			var file = await cache.GetOrDownload(url);
+			Assert.Equal(cache.Get(url), file.GetBytes());
+		}
+
+		[Fact]
 		public async Task LoginGoesFromTheAccountToItsRegionAndCustomerData()
 		{
 			var account = await Call<Account>((error, ok) => new AccountService().BeginGetAccountInformation("acme", error, ok));

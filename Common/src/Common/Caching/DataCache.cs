@@ -195,8 +195,7 @@ namespace Common.Caching
                 // locked; results follow completion order, not input order.
                 lock (output)
                 {
-                    // No stream is kept here; callers read the file through LocalPath.
-                    output.Add(new StreamResult(path, url, null));
+                    output.Add(new StreamResult(path, url, new MemoryStream(bytes)));
                 }
             }));
             return output;
@@ -220,8 +219,7 @@ namespace Common.Caching
                     {
                         var path = GetLocalFilePath(url);
                         // Cached results come first and downloaded ones after; for example, with A
-                        // cached and B not, the output is A with a stream, then B with a null
-                        // stream.
+                        // cached and B not, the output is A, then B.
                         output.Add(new StreamResult(path, url, new MemoryStream(cachedBytes)));
                     }
                 }
