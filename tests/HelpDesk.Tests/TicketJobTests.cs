@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Common.Caching.Synchronization;
+using Common.Models;
 using Common.Utilities;
 using DeviceStandIn;
 using FM.PreventiveMaintenance.Caching;
@@ -205,6 +206,13 @@ namespace HelpDesk.Tests
 			var photos = Stored("It leaks water").Photos;
 			Assert.Equal(2, photos.Count);
 			Assert.All(photos, p => Assert.NotEmpty(p.Data));
+
+			// The annotation page draws on copies: a stroke drawn on further there leaves the photo's own stroke as it was.
+			var stroke = new FreeFormShape();
+			stroke.TouchDown(new Xamarin.Forms.Point(1, 1));
+			var photo = new PhotoFile(null, photoShapes: new System.Collections.ObjectModel.ObservableCollection<BaseShape> { stroke });
+			((FreeFormShape)photo.Clone().PhotoShapes[0]).TouchMove(new Xamarin.Forms.Point(2, 2));
+			Assert.Single(stroke.Points);
 		}
 
 		[Fact]

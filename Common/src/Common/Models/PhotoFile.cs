@@ -88,8 +88,9 @@ namespace Common.Models
         }
 
         /// <summary>
-        /// The new shape collection holds the same shape instances, so adding or removing shapes on
-        /// one side does not affect the other. EditedImageBytes is the same array reference.
+        /// The new shape collection holds the same shape instances, except free-form shapes, which are
+        /// copied with their own point list; adding or removing shapes on one side does not affect
+        /// the other. EditedImageBytes is the same array reference.
         /// PhotoFolderPath, LoadedBitmap and IsReadOnly are not carried over and keep their
         /// defaults.
         /// </summary>
@@ -110,11 +111,11 @@ namespace Common.Models
             };
             var clonedShapes = new ObservableCollection<BaseShape>(PhotoShapes);
 
-            foreach (var shape in clonedShapes)
+            for (var i = 0; i < clonedShapes.Count; i++)
             {
-                if (shape is FreeFormShape)
+                if (clonedShapes[i] is FreeFormShape shape)
                 {
-                    (shape as FreeFormShape).Points = new List<Point>((shape as FreeFormShape).Points);
+                    clonedShapes[i] = new FreeFormShape { Points = new List<Point>(shape.Points), AllowDrawing = shape.AllowDrawing };
                 }
 
             }
