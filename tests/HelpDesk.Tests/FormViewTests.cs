@@ -19,7 +19,12 @@ namespace HelpDesk.Tests
 
 			bool topicSelected;
 			public bool TopicSelected { get => topicSelected; set { topicSelected = value; OnPropertyChanged(); } }
+
+			int? urgency;
+			public int? Urgency { get => urgency; set { urgency = value; OnPropertyChanged(); } }
 		}
+
+		enum Urgency { Low = 1, High = 2 }
 
 		/// <summary>A table page that can be pulled to refresh.</summary>
 		class PulledPage : TablePage
@@ -53,6 +58,11 @@ namespace HelpDesk.Tests
 			Assert.True(description.Visible);
 			description.Value = "Leaking tap in the kitchen";
 			Assert.Equal("Leaking tap in the kitchen", ticket.Description);
+
+			// A picker row shows the choice that its view model takes.
+			var picker = new EnumFormEntry(ticket, nameof(TicketForm.Urgency), typeof(Urgency)).GetCell().FindByName<Picker>("ItemPicker");
+			ticket.Urgency = (int)Urgency.High;
+			Assert.Equal(1, picker.SelectedIndex);
 
 			// A new layer-field section under the same UID takes the old one's place; the rest stay.
 			var newProperties = new FormSection { UID = "properties", Children = new List<FormEntry> { new LabelFormEntry { Label = "Room" } } };

@@ -17,6 +17,7 @@ namespace Common.Controls.Form
         {
             get { return _SelectedItem; }
             set {
+                var oldItem = _SelectedItem;
                 if (Value != null){
                     if (ValueMapping.ContainsKey((int)Value)){
                         _SelectedItem = ValueMapping[(int)Value];
@@ -27,7 +28,7 @@ namespace Common.Controls.Form
                 } else {
                     _SelectedItem = null;
                 }
-                if (ListenToPropertyChange){
+                if (ListenToPropertyChange || _SelectedItem != oldItem){
                     SelectedItemChanged?.Invoke(SelectedItem);
                 }
             }
