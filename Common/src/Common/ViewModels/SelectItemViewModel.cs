@@ -28,8 +28,8 @@ namespace Common.ViewModels
 
         public SelectItemViewModel(IEnumerable<ListItem> items, SortType orderBy = SortType.String)
         {
+            OrderBy = orderBy;
             SetCollectionFromList(items);
-            SetOrderBy(orderBy);
 		}
 
 		public SelectItemViewModel()
